@@ -3,6 +3,7 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
 using System.Xml.Serialization;
+using Quarinix.Common;
 
 namespace Quarinix.Communication.Internal
 {
