@@ -1,0 +1,9 @@
+namespace Quarinix.Device.Editor
+{
+    /// <summary>
+    /// How values are displayed.
+    /// </summary>
+    public enum DisplayTypes
+    {
+    }
+}

@@ -1,0 +1,493 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
+
+namespace Quarinix.Device
+{
+    /// <summary>
+    /// A device: its categories, tables and notifies, its state and its settings.
+    /// </summary>
+    [Serializable]
+    public class GXDevice : GXObject
+    {
+        // Devices are numbered 0x10000 apart; the items of a device get the numbers between.
+        static int m_LastDeviceID;
+        [NonSerialized]
+        int m_ID;
+        int m_LastItemID;
+        string m_DeviceType, m_ProtocolName, m_Description;
+        GXCategoryCollection m_Categories;
+        GXTableCollection m_Tables;
+        GXEvents m_Events;
+        [NonSerialized]
+        States m_Status;
+        [NonSerialized]
+        bool m_IsErrorOccurred;
+        bool m_Dirty;
+        int m_ResendCount = 3, m_WaitTime = 5000, m_UpdateInterval = 1;
+        DisabledActions m_DisabledActions;
+        [NonSerialized]
+        GXStatistics m_Statistics = new GXStatistics();
+
+        [field: NonSerialized]
+        public event ItemUpdatedEventHandler OnUpdated;
+        [field: NonSerialized]
+        public event ErrorEventHandler OnError;
+        [field: NonSerialized]
+        public event DisplayTypeChangedEventHandler OnDisplayTypeChanged;
+
+        public GXDevice()
+        {
+            m_ID = NewDeviceID();
+            m_Categories = new GXCategoryCollection(this);
+            m_Tables = new GXTableCollection(this);
+            m_Events = new GXEvents(this);
+        }
+
+        static int NewDeviceID()
+        {
+            return System.Threading.Interlocked.Add(ref m_LastDeviceID, 0x10000);
+        }
+
+        [OnDeserialized]
+        void OnDeserialized(StreamingContext context)
+        {
+            m_ID = NewDeviceID();
+            m_Statistics = new GXStatistics();
+        }
+
+        /// <summary>
+        /// Number of the device; the numbers of its items follow it.
+        /// </summary>
+        [Browsable(false)]
+        public int ID
+        {
+            get
+            {
+                return m_ID;
+            }
+        }
+
+        /// <summary>
+        /// Number of an item of this device: the device number plus the item's own number,
+        /// which is given when the number is first asked for.
+        /// </summary>
+        internal static int ItemID(GXDevice device, ref int id)
+        {
+            if (device == null)
+            {
+                return id;
+            }
+            if (id == 0)
+            {
+                id = ++device.m_LastItemID;
+            }
+            else if (id > device.m_LastItemID)
+            {
+                device.m_LastItemID = id;
+            }
+            return device.ID + id;
+        }
+
+        /// <summary>
+        /// Name of the device type.
+        /// </summary>
+        [ReadOnly(true)]
+        public string DeviceType
+        {
+            get
+            {
+                return m_DeviceType;
+            }
+            set
+            {
+                m_DeviceType = value;
+            }
+        }
+
+        /// <summary>
+        /// Name of the protocol add-in of the device.
+        /// </summary>
+        [ReadOnly(true)]
+        public string ProtocolName
+        {
+            get
+            {
+                return m_ProtocolName;
+            }
+            set
+            {
+                m_ProtocolName = value;
+            }
+        }
+
+        public string Description
+        {
+            get
+            {
+                return m_Description;
+            }
+            set
+            {
+                m_Description = value;
+            }
+        }
+
+        [Browsable(false)]
+        public GXCategoryCollection Categories
+        {
+            get
+            {
+                return m_Categories;
+            }
+        }
+
+        [Browsable(false)]
+        public GXTableCollection Tables
+        {
+            get
+            {
+                return m_Tables;
+            }
+        }
+
+        /// <summary>
+        /// The notify categories and tables of the device.
+        /// </summary>
+        [Browsable(false)]
+        public GXEvents Events
+        {
+            get
+            {
+                return m_Events;
+            }
+        }
+
+        [Browsable(false)]
+        public GXDeviceCollection Parent
+        {
+            get
+            {
+                return m_Parent as GXDeviceCollection;
+            }
+        }
+
+        [Browsable(false)]
+        public GXDeviceList DeviceList
+        {
+            get
+            {
+                return FindParent<GXDeviceList>(this);
+            }
+        }
+
+        [Browsable(false)]
+        public States Status
+        {
+            get
+            {
+                return m_Status;
+            }
+        }
+
+        /// <summary>
+        /// Sets and clears states and tells the views which states changed.
+        /// </summary>
+        internal void SetStatus(States set, States clear)
+        {
+            m_Status = (m_Status & ~clear) | set;
+            Notify(GXEventType.Updated, this, new GXDeviceEventArgs(this, set | clear));
+        }
+
+        /// <summary>
+        /// Has an error occurred since the errors were last reset.
+        /// </summary>
+        [Browsable(false)]
+        public bool IsErrorOccurred
+        {
+            get
+            {
+                return m_IsErrorOccurred;
+            }
+        }
+
+        [Browsable(false)]
+        public bool Dirty
+        {
+            get
+            {
+                return m_Dirty;
+            }
+            set
+            {
+                m_Dirty = value;
+            }
+        }
+
+        /// <summary>
+        /// How many times a request is sent again before it fails.
+        /// </summary>
+        public int ResendCount
+        {
+            get
+            {
+                return m_ResendCount;
+            }
+            set
+            {
+                m_ResendCount = value;
+            }
+        }
+
+        /// <summary>
+        /// How long a reply is waited for, in milliseconds.
+        /// </summary>
+        public int WaitTime
+        {
+            get
+            {
+                return m_WaitTime;
+            }
+            set
+            {
+                m_WaitTime = value;
+            }
+        }
+
+        /// <summary>
+        /// How often the device is read while it is monitored, in seconds.
+        /// </summary>
+        public int UpdateInterval
+        {
+            get
+            {
+                return m_UpdateInterval;
+            }
+            set
+            {
+                m_UpdateInterval = value;
+            }
+        }
+
+        [Browsable(false)]
+        public DisabledActions DisabledActions
+        {
+            get
+            {
+                return m_DisabledActions;
+            }
+            set
+            {
+                m_DisabledActions = value;
+            }
+        }
+
+        [Browsable(false)]
+        public GXStatistics Statistics
+        {
+            get
+            {
+                return m_Statistics;
+            }
+        }
+
+        /// <summary>
+        /// Every property of the device: of its categories, tables and notifies.
+        /// </summary>
+        internal System.Collections.Generic.IEnumerable<GXProperty> GetProperties()
+        {
+            foreach (GXCategoryCollection cats in new GXCategoryCollection[] { m_Categories, m_Events.Categories })
+            {
+                foreach (GXCategory cat in cats)
+                {
+                    foreach (GXProperty it in cat.Properties)
+                    {
+                        yield return it;
+                    }
+                }
+            }
+            foreach (GXTableCollection tables in new GXTableCollection[] { m_Tables, m_Events.Tables })
+            {
+                foreach (GXTable table in tables)
+                {
+                    foreach (GXProperty it in table.Columns)
+                    {
+                        yield return it;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Finds the device, category, table or property with the given number, or null.
+        /// </summary>
+        public object FindItemByID(int id)
+        {
+            if (id == ID)
+            {
+                return this;
+            }
+            foreach (GXCategoryCollection cats in new GXCategoryCollection[] { m_Categories, m_Events.Categories })
+            {
+                foreach (GXCategory it in cats)
+                {
+                    if (it.ID == id)
+                    {
+                        return it;
+                    }
+                }
+            }
+            foreach (GXTableCollection tables in new GXTableCollection[] { m_Tables, m_Events.Tables })
+            {
+                foreach (GXTable it in tables)
+                {
+                    if (it.ID == id)
+                    {
+                        return it;
+                    }
+                }
+            }
+            foreach (GXProperty it in GetProperties())
+            {
+                if (it.ID == id)
+                {
+                    return it;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Reports an error of the device to the views without throwing it.
+        /// </summary>
+        public void NotifyError(object sender, Exception ex)
+        {
+            m_IsErrorOccurred = true;
+            SetStatus(States.Error | States.HasError, States.None);
+            Notify(GXEventType.Error, this, new ErrorEventArgs(ex));
+        }
+
+        /// <summary>
+        /// Resets the state, the errors or the values of the device.
+        /// </summary>
+        public void Reset(ResetTypes type)
+        {
+            States clear = States.None;
+            if ((type & ResetTypes.Status) != 0)
+            {
+                clear = m_Status & ~(States.Connected | States.Monitoring);
+            }
+            if ((type & ResetTypes.Errors) != 0)
+            {
+                m_IsErrorOccurred = false;
+                clear |= m_Status & (States.Error | States.HasError);
+            }
+            if (clear != States.None)
+            {
+                SetStatus(States.None, clear);
+            }
+            foreach (GXProperty it in GetProperties())
+            {
+                it.Reset(type);
+            }
+        }
+
+        /// <summary>
+        /// Makes a copy of the device and everything in it, outside any group.
+        /// </summary>
+        public GXDevice Clone()
+        {
+            // Every item is numbered first, so that the copy keeps the numbers.
+            FindItemByID(0);
+            object parent = m_Parent;
+            m_Parent = null;
+            try
+            {
+                using (MemoryStream ms = new MemoryStream())
+                {
+                    BinaryFormatter bf = new BinaryFormatter();
+                    bf.Serialize(ms, this);
+                    ms.Position = 0;
+                    bf.Binder = new GXBinder();
+                    return (GXDevice)bf.Deserialize(ms);
+                }
+            }
+            finally
+            {
+                m_Parent = parent;
+            }
+        }
+
+        /// <summary>
+        /// Checks the properties of the device and lists the problems in the task list.
+        /// </summary>
+        public void Validate(GXTaskCollection tasks)
+        {
+            tasks.ResetTasks();
+            foreach (GXProperty it in GetProperties())
+            {
+                it.Validate(tasks);
+                tasks.RemoveUnusedTasks(it, true);
+            }
+        }
+
+        internal override GXItemEventArgs NameChanged()
+        {
+            return new GXDeviceEventArgs(this, States.None);
+        }
+
+        internal override void Raise(GXEventType type, object sender, EventArgs e)
+        {
+            if (type == GXEventType.Updated && OnUpdated != null)
+            {
+                OnUpdated(sender, (GXItemEventArgs)e);
+            }
+            else if (type == GXEventType.Error && OnError != null)
+            {
+                OnError(sender, (ErrorEventArgs)e);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Devices of a group. A collection made with new is a plain list of devices.
+    /// </summary>
+    [Serializable]
+    public class GXDeviceCollection : GXCollection<GXDevice>
+    {
+        public GXDeviceCollection()
+        {
+        }
+
+        internal GXDeviceCollection(object parent) : base(parent)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Finds the types of a copied or loaded device among the loaded assemblies, so that the
+    /// types of add-ins loaded from a file are found too.
+    /// </summary>
+    class GXBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            string name = new AssemblyName(assemblyName).Name;
+            foreach (Assembly it in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (it.GetName().Name == name)
+                {
+                    Type type = it.GetType(typeName);
+                    if (type != null)
+                    {
+                        return type;
+                    }
+                }
+            }
+            return Type.GetType(typeName + ", " + assemblyName);
+        }
+    }
+}

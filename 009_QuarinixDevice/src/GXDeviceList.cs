@@ -1,0 +1,162 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+
+namespace Quarinix.Device
+{
+    /// <summary>
+    /// The root of the device model: device groups, the selected item and the events of
+    /// everything below it.
+    /// </summary>
+    public class GXDeviceList : GXObject, IServiceProvider
+    {
+        GXDeviceGroupCollection m_DeviceGroups;
+        object m_SelectedItem;
+        byte[] m_CustomUI;
+        DisabledActions m_DisabledActions;
+
+        public event ItemAddedEventHandler OnAdded;
+        public event ItemRemovedEventHandler OnRemoved;
+        public event ItemUpdatedEventHandler OnUpdated;
+        public event ItemClearEventHandler OnClear;
+        public event SelectedItemChangedEventHandler OnSelectedItemChanged;
+        public event LocaleIdentifierChangedEventHandler OnLocaleIdentifierChanged;
+        public event LoadEndEventHandler OnLoadEnd;
+        public event DisplayTypeChangedEventHandler OnDisplayTypeChanged;
+        public event ErrorEventHandler OnError;
+        public event TransactionProgressEventHandler OnTransactionProgress;
+
+        public GXDeviceList()
+        {
+            m_DeviceGroups = new GXDeviceGroupCollection(this);
+        }
+
+        public GXDeviceGroupCollection DeviceGroups
+        {
+            get
+            {
+                return m_DeviceGroups;
+            }
+        }
+
+        /// <summary>
+        /// The item that the views show as selected: the list or any object in it.
+        /// </summary>
+        [Browsable(false)]
+        public object SelectedItem
+        {
+            get
+            {
+                return m_SelectedItem;
+            }
+            set
+            {
+                m_SelectedItem = value;
+                if (OnSelectedItemChanged != null)
+                {
+                    OnSelectedItemChanged(this, new GXSelectedItemEventArgs(value));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Only the list itself and the objects that belong to it can be selected.
+        /// </summary>
+        public bool CanChangeSelectedItem(object item)
+        {
+            return item == null || item == this || FindParent<GXDeviceList>(item) == this;
+        }
+
+        /// <summary>
+        /// The designed user interface of the list.
+        /// </summary>
+        [Browsable(false)]
+        public byte[] CustomUI
+        {
+            get
+            {
+                return m_CustomUI;
+            }
+            set
+            {
+                m_CustomUI = value;
+            }
+        }
+
+        /// <summary>
+        /// Actions that are not allowed for any device of the list.
+        /// </summary>
+        public DisabledActions DisabledActions
+        {
+            get
+            {
+                return m_DisabledActions;
+            }
+            set
+            {
+                m_DisabledActions = value;
+            }
+        }
+
+        public object GetService(Type serviceType)
+        {
+            return serviceType.IsInstanceOfType(this) ? this : null;
+        }
+
+        public void Reset(ResetTypes type)
+        {
+            foreach (GXDeviceGroup it in m_DeviceGroups)
+            {
+                it.Reset(type);
+            }
+        }
+
+        internal override GXItemEventArgs NameChanged()
+        {
+            return new GXItemEventArgs(this);
+        }
+
+        internal override void Raise(GXEventType type, object sender, EventArgs e)
+        {
+            switch (type)
+            {
+                case GXEventType.Added:
+                    if (OnAdded != null)
+                    {
+                        OnAdded(sender, (GXItemChangedEventArgs)e);
+                    }
+                    break;
+                case GXEventType.Removed:
+                    if (OnRemoved != null)
+                    {
+                        OnRemoved(sender, (GXItemEventArgs)e);
+                    }
+                    break;
+                case GXEventType.Updated:
+                    if (OnUpdated != null)
+                    {
+                        OnUpdated(sender, (GXItemEventArgs)e);
+                    }
+                    break;
+                case GXEventType.Clear:
+                    if (OnClear != null)
+                    {
+                        OnClear(sender, (GXItemEventArgs)e);
+                    }
+                    break;
+                case GXEventType.Error:
+                    if (OnError != null)
+                    {
+                        OnError(sender, (ErrorEventArgs)e);
+                    }
+                    break;
+                case GXEventType.Progress:
+                    if (OnTransactionProgress != null)
+                    {
+                        OnTransactionProgress(sender, (GXTransactionProgressEventArgs)e);
+                    }
+                    break;
+            }
+        }
+    }
+}
