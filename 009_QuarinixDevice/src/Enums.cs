@@ -36,7 +36,8 @@ namespace Quarinix.Device
     }
 
     /// <summary>
-    /// What changed in a property. -1 is every flag.
+    /// What changed in a property. All is every change of the property's content, without the
+    /// phases of a transaction (Read, Request, Update, Set, OutOfSync, ReadOnly).
     /// </summary>
     [Flags]
     public enum PropertyStates : int
@@ -68,7 +69,8 @@ namespace Quarinix.Device
         Set = 0x800000,
         OutOfSync = 0x1000000,
         ReadOnly = 0x2000000,
-        All = -1
+        All = Value | ValueChanged | Updated | Name | Error | ReadTime | ReadCount | ReadFailCount |
+            WriteCount | WriteFailCount | ExecutionTime | AttributesCount
     }
 
     /// <summary>
