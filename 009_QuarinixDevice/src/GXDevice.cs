@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using Quarinix.Communication;
 
 namespace Quarinix.Device
 {
@@ -31,6 +32,8 @@ namespace Quarinix.Device
         DisabledActions m_DisabledActions;
         [NonSerialized]
         GXStatistics m_Statistics = new GXStatistics();
+        GXMediaTypeCollection m_AllowedMediaTypes = new GXMediaTypeCollection();
+        GXClient m_Client = new GXClient();
 
         [field: NonSerialized]
         public event ItemUpdatedEventHandler OnUpdated;
@@ -400,24 +403,145 @@ namespace Quarinix.Device
         /// </summary>
         public GXDevice Clone()
         {
-            // Every item is numbered first, so that the copy keeps the numbers.
+            using (MemoryStream ms = new MemoryStream())
+            {
+                Serialize(ms);
+                ms.Position = 0;
+                return Deserialize(ms);
+            }
+        }
+
+        /// <summary>
+        /// Writes the device without its group. Every item is numbered first, so that the copy
+        /// keeps the numbers.
+        /// </summary>
+        void Serialize(Stream stream)
+        {
             FindItemByID(0);
             object parent = m_Parent;
             m_Parent = null;
             try
             {
-                using (MemoryStream ms = new MemoryStream())
-                {
-                    BinaryFormatter bf = new BinaryFormatter();
-                    bf.Serialize(ms, this);
-                    ms.Position = 0;
-                    bf.Binder = new GXBinder();
-                    return (GXDevice)bf.Deserialize(ms);
-                }
+                new BinaryFormatter().Serialize(stream, this);
             }
             finally
             {
                 m_Parent = parent;
+            }
+        }
+
+        static GXDevice Deserialize(Stream stream)
+        {
+            BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new GXBinder();
+            return (GXDevice)bf.Deserialize(stream);
+        }
+
+        /// <summary>
+        /// Folder of the device templates, with a folder for each protocol.
+        /// </summary>
+        internal static string DevicesPath
+        {
+            get
+            {
+                return Path.Combine(GXCommon.ApplicationDataPath, "Quarinix", "Devices");
+            }
+        }
+
+        /// <summary>
+        /// Template file of the device type.
+        /// </summary>
+        [Browsable(false)]
+        public string DeviceTemplatePath
+        {
+            get
+            {
+                return Path.Combine(DevicesPath, m_ProtocolName, m_DeviceType + ".gxt");
+            }
+        }
+
+        /// <summary>
+        /// File of the designed user interface of the device type.
+        /// </summary>
+        [Browsable(false)]
+        public string DeviceUIPath
+        {
+            get
+            {
+                return Path.ChangeExtension(DeviceTemplatePath, ".gxu");
+            }
+        }
+
+        /// <summary>
+        /// Media that the device can use, with their default settings. Empty allows all.
+        /// </summary>
+        [Browsable(false)]
+        public GXMediaTypeCollection AllowedMediaTypes
+        {
+            get
+            {
+                return m_AllowedMediaTypes;
+            }
+        }
+
+        /// <summary>
+        /// The connection of the device.
+        /// </summary>
+        [Browsable(false)]
+        public GXClient GXClient
+        {
+            get
+            {
+                return m_Client;
+            }
+        }
+
+        /// <summary>
+        /// Creates a device of the device type, from its template if it has one.
+        /// </summary>
+        public static GXDevice Create(string protocol, string deviceType, string name)
+        {
+            GXProtocolAddIn addIn = GXDeviceList.Protocols[protocol];
+            if (addIn == null)
+            {
+                throw new Exception("Unknown protocol: " + protocol);
+            }
+            GXDevice device = new GXDevice();
+            device.m_ProtocolName = protocol;
+            device.m_DeviceType = deviceType;
+            if (File.Exists(device.DeviceTemplatePath))
+            {
+                device = Load(device.DeviceTemplatePath, addIn);
+            }
+            device.m_Name = name;
+            return device;
+        }
+
+        /// <summary>
+        /// Saves the device as the template of its type.
+        /// </summary>
+        public void Save(string path, GXProtocolAddIn addIn)
+        {
+            m_ProtocolName = addIn.Name;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (FileStream fs = File.Create(path))
+            {
+                Serialize(fs);
+            }
+            GXCommon.UpdateFileSecurity(path);
+            m_Dirty = false;
+        }
+
+        /// <summary>
+        /// Loads a device from a template of the add-in.
+        /// </summary>
+        public static GXDevice Load(string path, GXProtocolAddIn addIn)
+        {
+            using (FileStream fs = File.OpenRead(path))
+            {
+                GXDevice device = Deserialize(fs);
+                device.m_ProtocolName = addIn.Name;
+                return device;
             }
         }
 

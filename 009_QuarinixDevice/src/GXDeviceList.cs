@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Reflection;
+using Quarinix.Communication;
 
 namespace Quarinix.Device
 {
@@ -10,6 +12,7 @@ namespace Quarinix.Device
     /// </summary>
     public class GXDeviceList : GXObject, IServiceProvider
     {
+        static GXProtocolAddInCollection m_Protocols;
         GXDeviceGroupCollection m_DeviceGroups;
         object m_SelectedItem;
         byte[] m_CustomUI;
@@ -96,6 +99,98 @@ namespace Quarinix.Device
             {
                 m_DisabledActions = value;
             }
+        }
+
+        /// <summary>
+        /// The protocol add-ins, loaded from GXCommon.ProtocolAddInsPath when first asked for.
+        /// </summary>
+        public static GXProtocolAddInCollection Protocols
+        {
+            get
+            {
+                if (m_Protocols == null)
+                {
+                    UpdateProtocols();
+                }
+                return m_Protocols;
+            }
+        }
+
+        /// <summary>
+        /// Loads the add-ins of the add-in folder that are not loaded yet. A file that is not an
+        /// add-in is skipped.
+        /// </summary>
+        public static void UpdateProtocols()
+        {
+            if (m_Protocols == null)
+            {
+                m_Protocols = new GXProtocolAddInCollection();
+            }
+            if (!Directory.Exists(GXCommon.ProtocolAddInsPath))
+            {
+                return;
+            }
+            foreach (string file in Directory.GetFiles(GXCommon.ProtocolAddInsPath, "*.dll"))
+            {
+                try
+                {
+                    foreach (Type it in Assembly.LoadFrom(file).GetTypes())
+                    {
+                        if (it.IsSubclassOf(typeof(GXProtocolAddIn)) && !it.IsAbstract)
+                        {
+                            GXProtocolAddIn addIn = (GXProtocolAddIn)Activator.CreateInstance(it);
+                            if (!m_Protocols.ContainsKey(addIn.Name))
+                            {
+                                m_Protocols.Add(addIn.Name, addIn);
+                            }
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    //Not an add-in.
+                }
+            }
+        }
+
+        /// <summary>
+        /// The device types of the saved templates. An empty protocol gives the types of every
+        /// protocol; only the types of loaded add-ins are given unless uninstalled is set.
+        /// </summary>
+        public GXDeviceType[] GetDeviceTypes(string protocol, bool uninstalled)
+        {
+            System.Collections.Generic.List<GXDeviceType> types = new System.Collections.Generic.List<GXDeviceType>();
+            string root = GXDevice.DevicesPath;
+            if (Directory.Exists(root))
+            {
+                foreach (string dir in Directory.GetDirectories(root))
+                {
+                    string name = Path.GetFileName(dir);
+                    if ((protocol == string.Empty || protocol == name) && (uninstalled || Protocols[name] != null))
+                    {
+                        foreach (string file in Directory.GetFiles(dir, "*.gxt"))
+                        {
+                            types.Add(new GXDeviceType(Path.GetFileNameWithoutExtension(file), name, file));
+                        }
+                    }
+                }
+            }
+            return types.ToArray();
+        }
+
+        /// <summary>
+        /// The media types that can be selected.
+        /// </summary>
+        public static GXMediaTypeCollection GetMediaTypes()
+        {
+            GXMediaTypeCollection types = new GXMediaTypeCollection();
+            // The media are in the add-in folder too.
+            UpdateProtocols();
+            foreach (string it in GXClient.GetAvailableMedias())
+            {
+                types.Add(new GXMediaType(it, null));
+            }
+            return types;
         }
 
         public object GetService(Type serviceType)
