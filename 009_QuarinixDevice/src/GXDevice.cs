@@ -4,7 +4,9 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using Quarinix.Communication;
+using Quarinix.Communication.Internal;
 
 namespace Quarinix.Device
 {
@@ -34,6 +36,10 @@ namespace Quarinix.Device
         GXStatistics m_Statistics = new GXStatistics();
         GXMediaTypeCollection m_AllowedMediaTypes = new GXMediaTypeCollection();
         GXClient m_Client = new GXClient();
+        [NonSerialized]
+        object m_Sync = new object();
+        [NonSerialized]
+        ManualResetEvent m_StopMonitoring;
 
         [field: NonSerialized]
         public event ItemUpdatedEventHandler OnUpdated;
@@ -60,6 +66,7 @@ namespace Quarinix.Device
         {
             m_ID = NewDeviceID();
             m_Statistics = new GXStatistics();
+            m_Sync = new object();
         }
 
         /// <summary>
@@ -556,6 +563,220 @@ namespace Quarinix.Device
                 it.Validate(tasks);
                 tasks.RemoveUnusedTasks(it, true);
             }
+        }
+
+        /// <summary>
+        /// Refuses an action that the device or its list disables.
+        /// </summary>
+        void CheckAction(DisabledActions action)
+        {
+            GXDeviceList list = DeviceList;
+            if (((m_DisabledActions | (list == null ? DisabledActions.None : list.DisabledActions)) & action) != 0)
+            {
+                throw new Exception(action + " is disabled for " + Name + ".");
+            }
+        }
+
+        IGXMedia2 GetMedia()
+        {
+            IGXMedia2 media = m_Client.Media as IGXMedia2;
+            if (media == null)
+            {
+                throw new Exception(Name + " has no media.");
+            }
+            return media;
+        }
+
+        /// <summary>
+        /// Opens the media of the device.
+        /// </summary>
+        internal void Connect()
+        {
+            CheckAction(DisabledActions.Connect);
+            if ((m_Status & (States.Connected | States.Connecting)) != 0)
+            {
+                return;
+            }
+            IGXMedia2 media = GetMedia();
+            SetStatus(States.Connecting, States.None);
+            try
+            {
+                media.OpenMedia();
+            }
+            catch (Exception ex)
+            {
+                SetStatus(States.None, States.Connecting);
+                NotifyError(this, ex);
+                throw;
+            }
+            SetStatus(States.Connected, States.Connecting);
+        }
+
+        /// <summary>
+        /// Stops monitoring and closes the media of the device.
+        /// </summary>
+        internal void Disconnect()
+        {
+            CheckAction(DisabledActions.Disconnect);
+            StopMonitoring();
+            lock (m_Sync)
+            {
+                IGXMedia2 media = m_Client.Media as IGXMedia2;
+                if (media != null && media.IsOpen)
+                {
+                    media.Close();
+                }
+            }
+            SetStatus(States.None, m_Status & (States.Connected | States.Reading | States.Writing | States.WriteStart));
+        }
+
+        internal void Read(System.Collections.Generic.List<GXProperty> properties)
+        {
+            CheckAction(DisabledActions.Read);
+            properties.RemoveAll(p => p.AccessMode == AccessMode.Write);
+            Transaction(properties, true);
+        }
+
+        internal void Write(System.Collections.Generic.List<GXProperty> properties)
+        {
+            CheckAction(DisabledActions.Write);
+            properties.RemoveAll(p => p.AccessMode == AccessMode.Read);
+            Transaction(properties, false);
+        }
+
+        /// <summary>
+        /// Reads or writes the properties one by one through the protocol add-in and the media.
+        /// A request that times out is sent again ResendCount times. The first failure is
+        /// reported to the views and thrown.
+        /// </summary>
+        void Transaction(System.Collections.Generic.List<GXProperty> properties, bool read)
+        {
+            if ((m_Status & States.Connected) == 0)
+            {
+                throw new Exception(Name + " is not connected.");
+            }
+            GXProtocolAddIn addIn = GXDeviceList.Protocols[m_ProtocolName];
+            if (addIn == null)
+            {
+                throw new Exception("Unknown protocol: " + m_ProtocolName);
+            }
+            IGXMedia2 media = GetMedia();
+            States busy = read ? States.Reading : States.Writing | States.WriteStart;
+            States ready = read ? States.ReadingReady : States.WritingReady;
+            lock (m_Sync)
+            {
+                SetStatus(busy, States.ReadingReady | States.WritingReady);
+                try
+                {
+                    for (int pos = 0; pos != properties.Count; ++pos)
+                    {
+                        GXProperty it = properties[pos];
+                        DateTime start = DateTime.Now;
+                        try
+                        {
+                            for (int tries = 0; ; ++tries)
+                            {
+                                try
+                                {
+                                    if (read)
+                                    {
+                                        object value = addIn.Read(it, media);
+                                        it.SetReadValue(value, (DateTime.Now - start).TotalMilliseconds);
+                                    }
+                                    else
+                                    {
+                                        addIn.Write(it, media);
+                                        it.SetWritten((DateTime.Now - start).TotalMilliseconds);
+                                    }
+                                    break;
+                                }
+                                catch (TimeoutException)
+                                {
+                                    if (tries >= m_ResendCount)
+                                    {
+                                        throw;
+                                    }
+                                }
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            m_Statistics.Add(read, false, 0);
+                            it.SetFailed(read);
+                            NotifyError(this, ex);
+                            throw;
+                        }
+                        m_Statistics.Add(read, true, (DateTime.Now - start).TotalMilliseconds);
+                        Notify(GXEventType.Progress, this, new GXTransactionProgressEventArgs(it, busy, pos + 1, properties.Count));
+                    }
+                }
+                finally
+                {
+                    SetStatus(ready, busy);
+                    Notify(GXEventType.Progress, this, new GXTransactionProgressEventArgs(this, ready, properties.Count, properties.Count));
+                }
+            }
+        }
+
+        /// <summary>
+        /// Starts to read the device every UpdateInterval seconds on a thread of its own.
+        /// </summary>
+        internal void StartMonitoring()
+        {
+            CheckAction(DisabledActions.Monitor);
+            if ((m_Status & States.Connected) == 0)
+            {
+                throw new Exception(Name + " is not connected.");
+            }
+            if (m_StopMonitoring != null)
+            {
+                return;
+            }
+            m_StopMonitoring = new ManualResetEvent(false);
+            Thread thread = new Thread(Monitor);
+            thread.IsBackground = true;
+            SetStatus(States.Monitoring | States.MonitorStart, States.MonitorEnd);
+            thread.Start(m_StopMonitoring);
+        }
+
+        void Monitor(object stop)
+        {
+            do
+            {
+                try
+                {
+                    Read(new System.Collections.Generic.List<GXProperty>(GetProperties()));
+                }
+                catch (Exception)
+                {
+                    //The error is shown in the views.
+                }
+            }
+            while (!((ManualResetEvent)stop).WaitOne(Math.Max(1, m_UpdateInterval) * 1000));
+        }
+
+        internal void StopMonitoring()
+        {
+            if (m_StopMonitoring != null)
+            {
+                m_StopMonitoring.Set();
+                m_StopMonitoring = null;
+                SetStatus(States.MonitorEnd, States.Monitoring | States.MonitorStart);
+            }
+        }
+
+        /// <summary>
+        /// Stops the transactions of the device and closes its media.
+        /// </summary>
+        public override void Dispose()
+        {
+            StopMonitoring();
+            IGXMedia2 media = m_Client.Media as IGXMedia2;
+            if (media != null && media.IsOpen)
+            {
+                media.Close();
+            }
+            base.Dispose();
         }
 
         internal override GXItemEventArgs NameChanged()

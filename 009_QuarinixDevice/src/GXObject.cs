@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.ComponentModel;
 
 namespace Quarinix.Device
@@ -154,7 +155,7 @@ namespace Quarinix.Device
     /// added and tells the views; a collection without an owner is a plain list.
     /// </summary>
     [Serializable]
-    public class GXCollection<T> : CollectionBase, IGXNode where T : class
+    public class GXCollection<T> : CollectionBase, IEnumerable<T>, IGXNode where T : class
     {
         internal object m_Parent;
 
@@ -226,6 +227,14 @@ namespace Quarinix.Device
                 }
             }
             return null;
+        }
+
+        IEnumerator<T> IEnumerable<T>.GetEnumerator()
+        {
+            foreach (T it in List)
+            {
+                yield return it;
+            }
         }
 
         protected override void OnInsertComplete(int index, object value)

@@ -266,6 +266,54 @@ namespace Quarinix.Device
         }
 
         /// <summary>
+        /// Reads the value from the device.
+        /// </summary>
+        public void Read()
+        {
+            new GXTransactionManager().Read(this);
+        }
+
+        /// <summary>
+        /// Writes the value to the device.
+        /// </summary>
+        public void Write()
+        {
+            new GXTransactionManager().Write(this);
+        }
+
+        /// <summary>
+        /// Keeps a value read from the device and tells the views.
+        /// </summary>
+        internal void SetReadValue(object value, double time)
+        {
+            PropertyStates changed = object.Equals(value, m_Value) ? PropertyStates.None : PropertyStates.ValueChanged;
+            m_Value = m_ReadValue = value;
+            m_ReadTime = DateTime.Now;
+            m_Status = (m_Status & ~(PropertyStates.Error | PropertyStates.ValueChanged)) | PropertyStates.Updated;
+            m_Statistics.Add(true, true, time);
+            Notify(GXEventType.Updated, this, new GXPropertyEventArgs(this, changed | PropertyStates.Value | PropertyStates.Updated |
+                PropertyStates.Set | PropertyStates.ReadTime | PropertyStates.ReadCount | PropertyStates.ExecutionTime));
+        }
+
+        /// <summary>
+        /// The value was written to the device.
+        /// </summary>
+        internal void SetWritten(double time)
+        {
+            m_ReadValue = m_Value;
+            m_Status &= ~(PropertyStates.Error | PropertyStates.ValueChanged);
+            m_Statistics.Add(false, true, time);
+            Notify(GXEventType.Updated, this, new GXPropertyEventArgs(this, PropertyStates.Updated | PropertyStates.WriteCount | PropertyStates.ExecutionTime));
+        }
+
+        internal void SetFailed(bool read)
+        {
+            m_Status |= PropertyStates.Error;
+            m_Statistics.Add(read, false, 0);
+            Notify(GXEventType.Updated, this, new GXPropertyEventArgs(this, PropertyStates.Error | (read ? PropertyStates.ReadFailCount : PropertyStates.WriteFailCount)));
+        }
+
+        /// <summary>
         /// Resets the errors, the read value, or a value set since the last read.
         /// </summary>
         public void Reset(ResetTypes type)

@@ -95,6 +95,16 @@ namespace Quarinix.Device
         /// </summary>
         public abstract GXProperty[] GetProperties(object parent);
 
+        /// <summary>
+        /// Reads the value of the property from the device through the media.
+        /// </summary>
+        public abstract object Read(GXProperty property, IGXMedia2 media);
+
+        /// <summary>
+        /// Writes the value of the property to the device through the media.
+        /// </summary>
+        public abstract void Write(GXProperty property, IGXMedia2 media);
+
         public abstract bool IsWizardAvailable(object target);
 
         public abstract Functionalities GetFunctionalities(object target);

@@ -148,14 +148,7 @@ namespace Quarinix.Stubs
             media.OpenMedia();
             try
             {
-                object reply;
-                media.SendSync("LIST\r\n", VariantType.String, null, "\r\n", 0, device.WaitTime, false, VariantType.String, out reply);
-                string registers = ((string)reply).TrimEnd();
-                if (registers.StartsWith("ERR"))
-                {
-                    throw new Exception(registers);
-                }
-                AddRegisters(device, registers.Split('|'), trace, progress);
+                AddRegisters(device, Request(media, "LIST", device.WaitTime).Split('|'), trace, progress);
                 if (device.AllowedMediaTypes[media.MediaTypeAsString] == null)
                 {
                     device.AllowedMediaTypes.Add(new GXMediaType(media.MediaTypeAsString, media.GetSettings()));
@@ -179,6 +172,32 @@ namespace Quarinix.Stubs
                 AddRegisters(device, File.ReadAllLines(it), trace, progress);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Sends a request to the meter and returns its answer.
+        /// </summary>
+        static string Request(IGXMedia2 media, string request, int waitTime)
+        {
+            object reply;
+            media.SendSync(request + "\r\n", VariantType.String, null, "\r\n", 0, waitTime, false, VariantType.String, out reply);
+            string answer = ((string)reply).TrimEnd();
+            if (answer.StartsWith("ERR"))
+            {
+                throw new Exception(answer.Substring(4));
+            }
+            return answer;
+        }
+
+        public override object Read(GXProperty property, IGXMedia2 media)
+        {
+            return Request(media, "READ " + ((MeterProperty)property).Register, property.Device.WaitTime);
+        }
+
+        public override void Write(GXProperty property, IGXMedia2 media)
+        {
+            string value = Convert.ToString(property.GetValue(false), System.Globalization.CultureInfo.InvariantCulture);
+            Request(media, "WRITE " + ((MeterProperty)property).Register + " " + value, property.Device.WaitTime);
         }
 
         public override GXCategory[] GetCategories(GXCategoryCollection target)
