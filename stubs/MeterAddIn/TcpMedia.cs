@@ -1,6 +1,7 @@
 // Stand-in for a communication media (the media objects are outside code): IGXMedia2 over
 // TCP to a host of this machine. Settings: <Host>localhost</Host><Port>4061</Port>.
 // Only the members that the programs call do work; the others throw NotSupportedException.
+// The media has no property pages: COM pages cannot be created on this platform.
 using System;
 using System.Drawing;
 using System.IO;
@@ -10,10 +11,11 @@ using System.Windows.Forms;
 using System.Xml;
 using Microsoft.Win32;
 using Quarinix.Communication.Internal;
+using Quarinix.Win32;
 
 namespace Quarinix.Stubs
 {
-    public class TcpMedia : IGXMedia2
+    public class TcpMedia : IGXMedia2, ISpecifyPropertyPages
     {
         string m_Host = "localhost";
         int m_Port = 4061;
@@ -25,6 +27,12 @@ namespace Quarinix.Stubs
             {
                 return "Net";
             }
+        }
+
+        public void GetPages(ref CAUUID pages)
+        {
+            pages.cElems = 0;
+            pages.pElems = IntPtr.Zero;
         }
 
         public string Name
