@@ -9,7 +9,7 @@ namespace Quarinix.Device
     /// A value of a device: a property of a category or a column of a table.
     /// </summary>
     [Serializable]
-    public class GXProperty : GXObject
+    public partial class GXProperty : GXObject
     {
         int m_ID;
         string m_Unit;
