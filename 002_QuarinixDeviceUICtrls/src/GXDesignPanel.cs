@@ -565,7 +565,7 @@ namespace Quarinix.DeviceUICtrls
                 IRootDesigner rootDesigner = (IRootDesigner)host.GetDesigner(value);
 
                 // Get the view for the root designer, this is what we want to display in our document window.
-                Control view = (Control)rootDesigner.GetView(ViewTechnology.WindowsForms);
+                Control view = (Control)rootDesigner.GetView(ViewTechnology.Default);
 
                 // Set it to fill out the document window and add it to the document window.
                 view.Dock = DockStyle.Fill;

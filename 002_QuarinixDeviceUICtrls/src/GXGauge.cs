@@ -122,7 +122,7 @@ namespace Quarinix.DeviceUICtrls
 
             // Timer setup is done lazily here. UpdateFrequency only starts it if it already
             // exists, so a frequency set before SetDevice is stored but the timer is not started.
-            if(Convert.ToInt64(DataIOSource.Action) == (long)GXDataIOSourceType.Property)
+            if(Convert.ToInt64(DataIOSource.Action) == (long)GXProperty.AvailableTargets.All)
             {
                 m_Property = DataIOSource.Target as GXProperty;
                 if (m_Property != null)

@@ -188,7 +188,6 @@ namespace GXDirector
             dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient7;
             dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
             dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-            this.dockPanel.Skin = dockPanelSkin1;
             this.dockPanel.TabIndex = 6;
             //
             // mainMenu
@@ -471,6 +470,7 @@ namespace GXDirector
             List = list;
             byte[] ui = null;
             InitializeComponent();
+            this.dockPanel.Theme = new WeifenLuo.WinFormsUI.Docking.DockTheme();
             ui = List.CustomUI;
             if (m_DesignForm.DesignPanel.MainContainer.GetService(typeof(Quarinix.Device.GXDeviceList)) == null)
             {

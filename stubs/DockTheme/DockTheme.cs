@@ -217,6 +217,15 @@ namespace WeifenLuo.WinFormsUI.Docking
             {
             }
 
+            /// <summary>
+            /// The panel gives the strip its whole area; with no strip to show it takes none, so
+            /// that it covers no dock window.
+            /// </summary>
+            protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+            {
+                base.SetBoundsCore(x, y, 0, 0, specified);
+            }
+
             protected override int MeasureHeight()
             {
                 return 0;

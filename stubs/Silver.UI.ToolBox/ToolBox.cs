@@ -83,6 +83,16 @@ namespace Silver.UI
         }
 
         /// <summary>
+        /// The item under the mouse is selected when the button goes down, so that it can be
+        /// dragged out.
+        /// </summary>
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            SelectedNode = GetNodeAt(e.Location);
+            base.OnMouseDown(e);
+        }
+
+        /// <summary>
         /// A drag that ends outside the toolbox drops the selected item there.
         /// </summary>
         protected override void OnMouseUp(MouseEventArgs e)
