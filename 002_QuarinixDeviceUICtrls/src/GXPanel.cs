@@ -130,7 +130,7 @@ namespace Quarinix.DeviceUICtrls
         private void PropertyChanged(object sender, EventArgs e)
         {            
             GXPropertyEventArgs it = e as GXPropertyEventArgs;            
-            DataIOSource.GetDefaultText((int)it.Status);
+            Text = DataIOSource.GetDefaultText((int)it.Status);
         }
 
         /// <summary>

@@ -145,10 +145,11 @@ namespace Quarinix.DeviceUICtrls
                 {
                     m_Property.OnUpdated += new ItemUpdatedEventHandler(OnPropertyChanged);
                     object val = m_Property.GetValue(true);
+                    // The range of the property is taken first: TrackBar.Value throws when the
+                    // value lies outside Minimum..Maximum.
+                    SetRange(Minimum, Maximum);
                     if (val != null)
                     {
-                        // TrackBar.Value throws when the value lies outside Minimum..Maximum, so
-                        // the property's value must fit that range.
                         base.Value = Convert.ToInt32(val);
                     }
                 }
