@@ -272,7 +272,7 @@ namespace Quarinix.DeviceUICtrls
         {
             GXPropertyEventArgs it = e as GXPropertyEventArgs;
             // Only name changes alter the caption. All other status bits are ignored.
-            if ((it.Status & PropertyStates.NameChanged) == 0)
+            if ((it.Status & PropertyStates.Name) == 0)
             {
                 //Do not update if text is not changed.
                 return;
@@ -318,9 +318,9 @@ namespace Quarinix.DeviceUICtrls
         private void DeviceStateChanged(object sender, EventArgs e)
         {
             GXDeviceEventArgs it = e as GXDeviceEventArgs;
-            // The button is enabled only while the Initialize bit is set. For example, a status
-            // without that bit disables it.
-            this.Enabled = (it.Status & DeviceStates.Initialize) != 0;
+            // The button is enabled only while the device is connected. Any update of the device
+            // (a property's too) checks its state again.
+            this.Enabled = (m_Device.Status & States.Connected) != 0;
         }
 
         /// <summary>

@@ -254,7 +254,7 @@ namespace Quarinix.DeviceUICtrls
         {
             GXPropertyEventArgs prop = e as GXPropertyEventArgs;
             //Skip text changed from this class.
-            if ((prop.Status & (GXMessageStatus.GXMessageStatusTextChanged | GXMessageStatus.GXMessageStatusLimitChanged)) != 0)
+            if ((prop.Status & PropertyStates.Name) != 0)
             {
                 return;
             }

@@ -81,8 +81,8 @@ namespace Quarinix.DeviceUICtrls
         public void SetDevice(Object dev)
         {
             m_Device = (GXDevice)dev;
-            // The picture is enabled only while the device has the Started status flag.
-            this.Enabled = (m_Device.Status & GXDeviceStatus.Started) != 0;
+            // The picture is enabled only while the device is connected.
+            this.Enabled = (m_Device.Status & States.Connected) != 0;
             // Items are found by the device ID plus the data source target ID; DataIOSource has to
             // be set or this throws.
             Object FoundItem = m_Device.FindItemByID(m_Device.ID + this.DataIOSource.TargetID);

@@ -139,9 +139,9 @@ namespace Quarinix.DeviceUICtrls
             {
 				m_Device = (GXDevice)dev;
 				m_Property = m_Device.FindItemByID(m_Device.ID + DataIOSource.TargetID) as GXProperty;
-                // The control only follows device updates when the action is Get. For other
-                // actions it starts at whatever value it already has.
-                if (m_Property != null && Convert.ToInt64(DataIOSource.Action) == (long)GXPropertyFlags.Get)
+                // The control only follows device updates when the action is Actions (read and
+                // write). For other actions it starts at whatever value it already has.
+                if (m_Property != null && Convert.ToInt64(DataIOSource.Action) == (long)GXProperty.AvailableTargets.Actions)
                 {
                     m_Property.OnUpdated += new ItemUpdatedEventHandler(OnPropertyChanged);
                     object val = m_Property.GetValue(true);
