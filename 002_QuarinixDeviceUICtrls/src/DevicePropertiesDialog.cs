@@ -627,7 +627,7 @@ namespace Quarinix.DeviceUICtrls
             if (m_Device.Parent == null)
             {
                 //Remove temp device.
-                ((GXSite)m_Device).Dispose();
+                m_Device.Dispose();
             }
             this.Close();
         }
@@ -691,7 +691,7 @@ namespace Quarinix.DeviceUICtrls
                     GXDeviceType oldType = this.DeviceTypeCb.SelectedItem as GXDeviceType;
                     if (m_Device != null)
                     {
-                        ((GXSite)m_Device).Dispose();
+                        m_Device.Dispose();
                     }
                     // A new device is built for the selected type. It takes the name typed so far,
                     // not the old device's settings.

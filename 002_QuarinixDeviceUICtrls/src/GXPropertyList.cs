@@ -493,7 +493,7 @@ namespace Quarinix.DeviceUICtrls
             {
                 GXProperty p = (GXProperty)SelectedItems[0].Tag;
                 // The dialog gets true as its second argument when the device is connected.
-                bool Enabled = ((p.Device.Status & GXDeviceStatus.Connected) == 0);
+                bool Enabled = ((p.Device.Status & States.Connected) == 0);
                 ModifyValueDialog dlg = new ModifyValueDialog(p, !Enabled, DataIOSource.UseUIValue);
                 dlg.ShowDialog();
             }
@@ -545,7 +545,7 @@ namespace Quarinix.DeviceUICtrls
                 if (i.Tag is GXProperty)
                 {
                     dev = ((GXProperty)i.Tag).Device;
-                    if (dev != null && (dev.Status & GXDeviceStatus.Connected) == 0)
+                    if (dev != null && (dev.Status & States.Connected) == 0)
                     {
                         enable = false;
                         break;

@@ -14,6 +14,7 @@ namespace Quarinix.Device
     {
         static GXProtocolAddInCollection m_Protocols;
         GXDeviceGroupCollection m_DeviceGroups;
+        GXScheduleCollection m_Schedules;
         object m_SelectedItem;
         byte[] m_CustomUI;
         DisabledActions m_DisabledActions;
@@ -32,6 +33,7 @@ namespace Quarinix.Device
         public GXDeviceList()
         {
             m_DeviceGroups = new GXDeviceGroupCollection(this);
+            m_Schedules = new GXScheduleCollection(this);
         }
 
         public GXDeviceGroupCollection DeviceGroups
@@ -39,6 +41,14 @@ namespace Quarinix.Device
             get
             {
                 return m_DeviceGroups;
+            }
+        }
+
+        public GXScheduleCollection Schedules
+        {
+            get
+            {
+                return m_Schedules;
             }
         }
 

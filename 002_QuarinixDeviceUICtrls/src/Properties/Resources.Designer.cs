@@ -179,5 +179,679 @@ namespace Quarinix.DeviceUICtrls.Properties {
                 return ResourceManager.GetString("TrackBarTxt", resourceCulture);
             }
         }
+
+        // Device views (issue 10)
+
+        internal static string AddDeviceGroupTxt {
+            get {
+                return ResourceManager.GetString("AddDeviceGroupTxt", resourceCulture);
+            }
+        }
+
+        internal static string AddDeviceTxt {
+            get {
+                return ResourceManager.GetString("AddDeviceTxt", resourceCulture);
+            }
+        }
+
+        internal static string CancelHelp {
+            get {
+                return ResourceManager.GetString("CancelHelp", resourceCulture);
+            }
+        }
+
+        internal static string CancelTransactionTxt {
+            get {
+                return ResourceManager.GetString("CancelTransactionTxt", resourceCulture);
+            }
+        }
+
+        internal static string CancelTxt {
+            get {
+                return ResourceManager.GetString("CancelTxt", resourceCulture);
+            }
+        }
+
+        internal static string ClearTxt {
+            get {
+                return ResourceManager.GetString("ClearTxt", resourceCulture);
+            }
+        }
+
+        internal static string CloneTxt {
+            get {
+                return ResourceManager.GetString("CloneTxt", resourceCulture);
+            }
+        }
+
+        internal static string CloseTxt {
+            get {
+                return ResourceManager.GetString("CloseTxt", resourceCulture);
+            }
+        }
+
+        internal static string CollapseAllTxt {
+            get {
+                return ResourceManager.GetString("CollapseAllTxt", resourceCulture);
+            }
+        }
+
+        internal static string ConnectTxt {
+            get {
+                return ResourceManager.GetString("ConnectTxt", resourceCulture);
+            }
+        }
+
+        internal static string CopyTxt {
+            get {
+                return ResourceManager.GetString("CopyTxt", resourceCulture);
+            }
+        }
+
+        internal static string CreateDeviceGroupErrTxt {
+            get {
+                return ResourceManager.GetString("CreateDeviceGroupErrTxt", resourceCulture);
+            }
+        }
+
+        internal static string DeleteTxt {
+            get {
+                return ResourceManager.GetString("DeleteTxt", resourceCulture);
+            }
+        }
+
+        internal static string DeviceErrorStatusTxt {
+            get {
+                return ResourceManager.GetString("DeviceErrorStatusTxt", resourceCulture);
+            }
+        }
+
+        internal static string DeviceGroupHelp {
+            get {
+                return ResourceManager.GetString("DeviceGroupHelp", resourceCulture);
+            }
+        }
+
+        internal static string DeviceGroupTxt {
+            get {
+                return ResourceManager.GetString("DeviceGroupTxt", resourceCulture);
+            }
+        }
+
+        internal static string DeviceListTxt {
+            get {
+                return ResourceManager.GetString("DeviceListTxt", resourceCulture);
+            }
+        }
+
+        internal static string DeviceNameHelp {
+            get {
+                return ResourceManager.GetString("DeviceNameHelp", resourceCulture);
+            }
+        }
+
+        internal static string DeviceNameTxt {
+            get {
+                return ResourceManager.GetString("DeviceNameTxt", resourceCulture);
+            }
+        }
+
+        internal static string DeviceOKStatusTxt {
+            get {
+                return ResourceManager.GetString("DeviceOKStatusTxt", resourceCulture);
+            }
+        }
+
+        internal static string DevicePropertiesTxt {
+            get {
+                return ResourceManager.GetString("DevicePropertiesTxt", resourceCulture);
+            }
+        }
+
+        internal static string DeviceTypeHelp {
+            get {
+                return ResourceManager.GetString("DeviceTypeHelp", resourceCulture);
+            }
+        }
+
+        internal static string DeviceTypeTxt {
+            get {
+                return ResourceManager.GetString("DeviceTypeTxt", resourceCulture);
+            }
+        }
+
+        internal static string DisabledActionsTxt {
+            get {
+                return ResourceManager.GetString("DisabledActionsTxt", resourceCulture);
+            }
+        }
+
+        internal static string DisconnectTxt {
+            get {
+                return ResourceManager.GetString("DisconnectTxt", resourceCulture);
+            }
+        }
+
+        internal static string EditValueTxt {
+            get {
+                return ResourceManager.GetString("EditValueTxt", resourceCulture);
+            }
+        }
+
+        internal static string ErrDevListNameEmptyTxt {
+            get {
+                return ResourceManager.GetString("ErrDevListNameEmptyTxt", resourceCulture);
+            }
+        }
+
+        internal static string ErrDeviceTypeMissingTxt {
+            get {
+                return ResourceManager.GetString("ErrDeviceTypeMissingTxt", resourceCulture);
+            }
+        }
+
+        internal static string ErrNameEmptyTxt {
+            get {
+                return ResourceManager.GetString("ErrNameEmptyTxt", resourceCulture);
+            }
+        }
+
+        internal static string ErrUnknownNodeTxt {
+            get {
+                return ResourceManager.GetString("ErrUnknownNodeTxt", resourceCulture);
+            }
+        }
+
+        internal static string ExecutionTimeTxt {
+            get {
+                return ResourceManager.GetString("ExecutionTimeTxt", resourceCulture);
+            }
+        }
+
+        internal static string ExpandAllTxt {
+            get {
+                return ResourceManager.GetString("ExpandAllTxt", resourceCulture);
+            }
+        }
+
+        internal static string FindNextTxt {
+            get {
+                return ResourceManager.GetString("FindNextTxt", resourceCulture);
+            }
+        }
+
+        internal static string FindTxt {
+            get {
+                return ResourceManager.GetString("FindTxt", resourceCulture);
+            }
+        }
+
+        internal static string FindWhatTxt {
+            get {
+                return ResourceManager.GetString("FindWhatTxt", resourceCulture);
+            }
+        }
+
+        internal static string FollowLastTxt {
+            get {
+                return ResourceManager.GetString("FollowLastTxt", resourceCulture);
+            }
+        }
+
+        internal static string HelpNotAvailable {
+            get {
+                return ResourceManager.GetString("HelpNotAvailable", resourceCulture);
+            }
+        }
+
+        internal static string IncorrectResendCountTxt {
+            get {
+                return ResourceManager.GetString("IncorrectResendCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string InfoTxt {
+            get {
+                return ResourceManager.GetString("InfoTxt", resourceCulture);
+            }
+        }
+
+        internal static string InvalidCharsNameTxt {
+            get {
+                return ResourceManager.GetString("InvalidCharsNameTxt", resourceCulture);
+            }
+        }
+
+        internal static string MatchCaseTxt {
+            get {
+                return ResourceManager.GetString("MatchCaseTxt", resourceCulture);
+            }
+        }
+
+        internal static string MatchWholeWordTxt {
+            get {
+                return ResourceManager.GetString("MatchWholeWordTxt", resourceCulture);
+            }
+        }
+
+        internal static string MediaListHelp {
+            get {
+                return ResourceManager.GetString("MediaListHelp", resourceCulture);
+            }
+        }
+
+        internal static string MediaTxt {
+            get {
+                return ResourceManager.GetString("MediaTxt", resourceCulture);
+            }
+        }
+
+        internal static string NameIsNumberTxt {
+            get {
+                return ResourceManager.GetString("NameIsNumberTxt", resourceCulture);
+            }
+        }
+
+        internal static string NoDevicesInstalledTxt {
+            get {
+                return ResourceManager.GetString("NoDevicesInstalledTxt", resourceCulture);
+            }
+        }
+
+        internal static string NoSearchHitsTxt {
+            get {
+                return ResourceManager.GetString("NoSearchHitsTxt", resourceCulture);
+            }
+        }
+
+        internal static string NotifyCategoriesTxt {
+            get {
+                return ResourceManager.GetString("NotifyCategoriesTxt", resourceCulture);
+            }
+        }
+
+        internal static string NotifyCountTxt {
+            get {
+                return ResourceManager.GetString("NotifyCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string OKHelp {
+            get {
+                return ResourceManager.GetString("OKHelp", resourceCulture);
+            }
+        }
+
+        internal static string OKTxt {
+            get {
+                return ResourceManager.GetString("OKTxt", resourceCulture);
+            }
+        }
+
+        internal static string OptionsTxt {
+            get {
+                return ResourceManager.GetString("OptionsTxt", resourceCulture);
+            }
+        }
+
+        internal static string ParametersTxt {
+            get {
+                return ResourceManager.GetString("ParametersTxt", resourceCulture);
+            }
+        }
+
+        internal static string PauseTxt {
+            get {
+                return ResourceManager.GetString("PauseTxt", resourceCulture);
+            }
+        }
+
+        internal static string ReadCountTxt {
+            get {
+                return ResourceManager.GetString("ReadCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string ReadTxt {
+            get {
+                return ResourceManager.GetString("ReadTxt", resourceCulture);
+            }
+        }
+
+        internal static string ReadingTxt {
+            get {
+                return ResourceManager.GetString("ReadingTxt", resourceCulture);
+            }
+        }
+
+        internal static string RefreshRateHelp {
+            get {
+                return ResourceManager.GetString("RefreshRateHelp", resourceCulture);
+            }
+        }
+
+        internal static string RefreshRateTxt {
+            get {
+                return ResourceManager.GetString("RefreshRateTxt", resourceCulture);
+            }
+        }
+
+        internal static string ResendCountMustBeSetTxt {
+            get {
+                return ResourceManager.GetString("ResendCountMustBeSetTxt", resourceCulture);
+            }
+        }
+
+        internal static string ResendCountTxt {
+            get {
+                return ResourceManager.GetString("ResendCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string ResetCountersTxt {
+            get {
+                return ResourceManager.GetString("ResetCountersTxt", resourceCulture);
+            }
+        }
+
+        internal static string ResetDeviceTxt {
+            get {
+                return ResourceManager.GetString("ResetDeviceTxt", resourceCulture);
+            }
+        }
+
+        internal static string ResetErrorsTxt {
+            get {
+                return ResourceManager.GetString("ResetErrorsTxt", resourceCulture);
+            }
+        }
+
+        internal static string ResetPropertiesTxt {
+            get {
+                return ResourceManager.GetString("ResetPropertiesTxt", resourceCulture);
+            }
+        }
+
+        internal static string ResetToLastTxt {
+            get {
+                return ResourceManager.GetString("ResetToLastTxt", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleActivatedTxt {
+            get {
+                return ResourceManager.GetString("ScheduleActivatedTxt", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleDeactivatedTxt {
+            get {
+                return ResourceManager.GetString("ScheduleDeactivatedTxt", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleEndTxt {
+            get {
+                return ResourceManager.GetString("ScheduleEndTxt", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleStartTxt {
+            get {
+                return ResourceManager.GetString("ScheduleStartTxt", resourceCulture);
+            }
+        }
+
+        internal static string SearchNameOnlyTxt {
+            get {
+                return ResourceManager.GetString("SearchNameOnlyTxt", resourceCulture);
+            }
+        }
+
+        internal static string SearchTxt {
+            get {
+                return ResourceManager.GetString("SearchTxt", resourceCulture);
+            }
+        }
+
+        internal static string SelectAllTxt {
+            get {
+                return ResourceManager.GetString("SelectAllTxt", resourceCulture);
+            }
+        }
+
+        internal static string SetDefaultDeviceTypeTxt {
+            get {
+                return ResourceManager.GetString("SetDefaultDeviceTypeTxt", resourceCulture);
+            }
+        }
+
+        internal static string SeverityTxt {
+            get {
+                return ResourceManager.GetString("SeverityTxt", resourceCulture);
+            }
+        }
+
+        internal static string StartMonitorTxt {
+            get {
+                return ResourceManager.GetString("StartMonitorTxt", resourceCulture);
+            }
+        }
+
+        internal static string StatusTxt {
+            get {
+                return ResourceManager.GetString("StatusTxt", resourceCulture);
+            }
+        }
+
+        internal static string StopMonitorTxt {
+            get {
+                return ResourceManager.GetString("StopMonitorTxt", resourceCulture);
+            }
+        }
+
+        internal static string SystemTxt {
+            get {
+                return ResourceManager.GetString("SystemTxt", resourceCulture);
+            }
+        }
+
+        internal static string TimeTxt {
+            get {
+                return ResourceManager.GetString("TimeTxt", resourceCulture);
+            }
+        }
+
+        internal static string TypeTxt {
+            get {
+                return ResourceManager.GetString("TypeTxt", resourceCulture);
+            }
+        }
+
+        internal static string UnitTxt {
+            get {
+                return ResourceManager.GetString("UnitTxt", resourceCulture);
+            }
+        }
+
+        internal static string UnknownDeviceGroupTxt {
+            get {
+                return ResourceManager.GetString("UnknownDeviceGroupTxt", resourceCulture);
+            }
+        }
+
+        internal static string ValueTxt {
+            get {
+                return ResourceManager.GetString("ValueTxt", resourceCulture);
+            }
+        }
+
+        internal static string WaitTimeMsTxt {
+            get {
+                return ResourceManager.GetString("WaitTimeMsTxt", resourceCulture);
+            }
+        }
+
+        internal static string WriteCountTxt {
+            get {
+                return ResourceManager.GetString("WriteCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string WriteTxt {
+            get {
+                return ResourceManager.GetString("WriteTxt", resourceCulture);
+            }
+        }
+
+        internal static string WritingTxt {
+            get {
+                return ResourceManager.GetString("WritingTxt", resourceCulture);
+            }
+        }
+
+        internal static System.Drawing.Bitmap ActiveServerMask {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("ActiveServerMask", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceList {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceList", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceListError {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceListError", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceGroup {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceGroup", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceGroupError {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceGroupError", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceDisconnect {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceDisconnect", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceConnected {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceConnected", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceMonitor {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceMonitor", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceError {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceError", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceDirty {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceDirty", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceRead {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceRead", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceWrite {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceWrite", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap ScheduleItemOn {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("ScheduleItemOn", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap ScheduleItemExecute {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("ScheduleItemExecute", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceCategories {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceCategories", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceCategory {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceCategory", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceTables {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceTables", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceTable {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceTable", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceProperties {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceProperties", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceProperty {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceProperty", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DevicePropertyError {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DevicePropertyError", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DevicePropertyChanged2 {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DevicePropertyChanged2", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceNotifies {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceNotifies", resourceCulture)));
+            }
+        }
+
+        internal static System.Drawing.Bitmap DatabaseItem {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DatabaseItem", resourceCulture)));
+            }
+        }
     }
 }

@@ -35,6 +35,11 @@ namespace Quarinix.Device.Editor
             m_GroupKey = groupKey;
         }
 
+        public GXToolboxItemAttribute(object kind, Type baseType, Type type, string nameKey, string groupKey)
+            : this(kind, baseType, type, nameKey, groupKey, 0)
+        {
+        }
+
         public Type Type
         {
             get
