@@ -403,17 +403,18 @@ namespace Quarinix.DeviceUICtrls
         {
             try
             {
-                // With nothing selected, the search starts from index 0.
+                // The search starts after the selected row, or from index 0 with nothing
+                // selected.
                 int index = 0;
                 if (m_List.SelectedItems.Count > 0)
                 {
-                    index = m_List.SelectedItems[0].Index;
+                    index = m_List.SelectedItems[0].Index + 1;
                 }
                 ListViewItem resultItem = m_List.Find(index, FindTB.Text, MatchCaseCB.Checked, MatchWholeWordCB.Checked, NameOnlyCb.Checked);
                 if (resultItem != null)
                 {
-                    // Clearing first leaves only the hit selected, so SelectedItems[0] is the
-                    // start point of the next press.
+                    // Clearing first leaves only the hit selected, so the next press starts
+                    // after it.
                     m_List.SelectedItems.Clear();
                     resultItem.Selected = true;
                 }

@@ -863,8 +863,8 @@ namespace Quarinix.DeviceUICtrls
                 return m_List;
             }
             // Handlers are detached from the old list before the new one is stored; otherwise the
-            // old list would keep updating this control. Rows are cleared but not rebuilt; they
-            // are filled when the new list raises OnLoadEnd. m_ObjectSwapNode is not cleared here.
+            // old list would keep updating this control. The rows and m_ObjectSwapNode are then
+            // rebuilt from the new list.
             set
             {
                 if (m_List != null)
@@ -893,6 +893,7 @@ namespace Quarinix.DeviceUICtrls
                     m_List.OnLoadEnd += new LoadEndEventHandler(OnLoadEnd);
                     m_List.OnClear += new ItemClearEventHandler(OnClear);
                 }
+                UpdateDevices();
             }
         } 
         
@@ -1052,7 +1053,9 @@ namespace Quarinix.DeviceUICtrls
         {
             GXDeviceEventArgs deviceEvent = e as GXDeviceEventArgs;
             GXDevice device = deviceEvent.Item as GXDevice;
-            Quarinix.Device.States status = deviceEvent.Status;
+            // The event tells which states changed (none for a new name); the icon and the text
+            // follow the states that the device now has.
+            Quarinix.Device.States status = deviceEvent.Status == 0 ? 0 : device.Status;
             GXListViewItem2 item = (GXListViewItem2)m_ObjectSwapNode[device];
             if (item != null)
             {

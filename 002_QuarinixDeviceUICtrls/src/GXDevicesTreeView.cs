@@ -221,9 +221,8 @@ namespace Quarinix.DeviceUICtrls
             {
                 return false;
             }
-            // This assumes GetValue(true) is not null. A property with no value would make
-            // ToString throw.
-            return Compare(text, ((GXProperty)prop).GetValue(true).ToString(), matchCase, wholeWord);
+            // A property with no value is compared as an empty text.
+            return Compare(text, Convert.ToString(((GXProperty)prop).GetValue(true)), matchCase, wholeWord);
         }
 
         private bool FindByName(string text, object param, bool matchCase, bool wholeWord)
@@ -317,8 +316,13 @@ namespace Quarinix.DeviceUICtrls
                         return node;
                     }
                     break;
-                // Searching by PropertyType is accepted but never matches.
+                // The type is the name of the value type of the property, as Double.
                 case FindTargetType.PropertyType:
+                    if (value is GXProperty && ((GXProperty)value).ValueType != null &&
+                        Compare(text, ((GXProperty)value).ValueType.Name, matchCase, wholeWord))
+                    {
+                        return node;
+                    }
                     break;
                 case FindTargetType.PropertyValue:
                     if (FindPropertyValue(text, value, matchCase, wholeWord))
@@ -1608,7 +1612,8 @@ namespace Quarinix.DeviceUICtrls
             States target = it.Status;
             // States.None only refreshes the node text and leaves the icon as it is. Every other
             // state picks one image, checked in order of priority: error, dirty, reading, writing,
-            // monitoring, then plain connected.
+            // monitoring, then plain connected. The event tells which states changed; the device
+            // tells whether it is still reading or writing.
             if (target == States.None)
             {
                 TreeNode deviceNode = (TreeNode)m_ObjectSwapNode[dev];
@@ -1628,11 +1633,11 @@ namespace Quarinix.DeviceUICtrls
                 {
                     node.SelectedImageIndex = node.ImageIndex = 9;
                 }
-                else if ((target & (States.Reading | States.ColumnDelete)) != 0)
+                else if ((dev.Status & States.Reading) != 0 || (target & States.ColumnDelete) != 0)
                 {
                     node.SelectedImageIndex = node.ImageIndex = 10;
                 }
-                else if ((target & States.Writing) != 0)
+                else if ((dev.Status & States.Writing) != 0)
                 {
                     node.SelectedImageIndex = node.ImageIndex = 11;
                 }
@@ -1648,7 +1653,7 @@ namespace Quarinix.DeviceUICtrls
             else if ((dev.Status & States.HasError) != 0)
             {
                 //We are not connected and there is error.
-                node.SelectedImageIndex = node.ImageIndex = 24;
+                node.SelectedImageIndex = node.ImageIndex = 8;
             }
             else
             {
@@ -1827,8 +1832,12 @@ namespace Quarinix.DeviceUICtrls
         private void OnUpdated(object sender, GXItemEventArgs e)
         {
             // Every OnUpdated event is marshalled to the UI thread before any node is touched. The
-            // tree nodes may only be changed on the thread that owns the control.
-            BeginInvoke(new ItemUpdatedEventHandler(Updated), new object[2] { sender, e });
+            // tree nodes may only be changed on the thread that owns the control. BeginInvoke
+            // needs a window handle, so events before it exists are dropped.
+            if (IsHandleCreated)
+            {
+                BeginInvoke(new ItemUpdatedEventHandler(Updated), new object[2] { sender, e });
+            }
         }
 
         protected override void OnBeforeSelect(TreeViewCancelEventArgs e)

@@ -72,6 +72,8 @@ namespace Quarinix.DeviceUICtrls
             }
             LogPath = GXCommon.ApplicationDataPath + "\\Quarinix\\EventLog.txt";
             CopyMenuItem.Visible = true;
+            // The texts of the rows are loaded here for the device list too.
+            OnLocaleIdentifierChanged(CultureInfo.CurrentCulture);
         }
 
         /// <summary>
@@ -344,7 +346,8 @@ namespace Quarinix.DeviceUICtrls
         {
             // The pause item is taken off the menu each time it opens, so pausing is not offered
             // from this view.
-            ContextMenu.MenuItems.Remove(PauseMenuItem);
+            if (ContextMenu.MenuItems.Contains(PauseMenuItem))
+                ContextMenu.MenuItems.Remove(PauseMenuItem);
         }
 
         /// <summary>

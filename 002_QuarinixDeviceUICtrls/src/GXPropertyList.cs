@@ -47,7 +47,6 @@ namespace Quarinix.DeviceUICtrls
             m_PropItemHash = new Hashtable();
             View = View.Details;
             base.FullRowSelect = true;
-            base.ShowPopUpMenu = true;
             SeparatorMnu = new MenuItem("-");
             SelectAllMnu = new MenuItem(Properties.Resources.SelectAllTxt);
             SelectAllMnu.Click += new EventHandler(OnSelectAll);
@@ -64,6 +63,7 @@ namespace Quarinix.DeviceUICtrls
             WriteMnu.Click += new EventHandler(OnWrite);
             ResetLastMnu = new MenuItem(Properties.Resources.ResetToLastTxt);
             ResetLastMnu.Click += new EventHandler(OnResetLast);
+            ShowPopUpMenu = true;
             UpdateColumnLabels(null, true, true);
         }
 
@@ -136,7 +136,8 @@ namespace Quarinix.DeviceUICtrls
                 Columns.Clear();
             }
             // The base clear item is taken out of the menu whenever the columns are rebuilt.
-            ContextMenu.MenuItems.Remove(ClearMenuItem);
+            if (ContextMenu.MenuItems.Contains(ClearMenuItem))
+                ContextMenu.MenuItems.Remove(ClearMenuItem);
             bool events = dataSource is GXCategory && ((GXCategory)dataSource).Parent.Parent is GXEvents;
             // Nine columns are added first and the unused ones are then removed by id through
             // FindColumnIndex, because the list positions shift after each RemoveAt.
@@ -313,6 +314,7 @@ namespace Quarinix.DeviceUICtrls
                         list.OnAdded += OnDeviceAdded;
                         list.OnRemoved += new ItemRemovedEventHandler(OnDeviceRemoved);
                         list.OnUpdated += new ItemUpdatedEventHandler(OnUpdated);
+                        list.OnUpdated += new ItemUpdatedEventHandler(OnPropertyChanged);
                         list.OnDisplayTypeChanged += OnDisplayTypeChanged;
                         list.OnLocaleIdentifierChanged += OnLocaleIdentifierChanged;
                         list.OnLoadEnd += OnLoadEnd;
@@ -322,6 +324,7 @@ namespace Quarinix.DeviceUICtrls
                         list.OnAdded -= OnDeviceAdded;
                         list.OnRemoved -= new ItemRemovedEventHandler(OnDeviceRemoved);
                         list.OnUpdated -= new ItemUpdatedEventHandler(OnUpdated);
+                        list.OnUpdated -= new ItemUpdatedEventHandler(OnPropertyChanged);
                         list.OnDisplayTypeChanged -= OnDisplayTypeChanged;
                         list.OnLocaleIdentifierChanged -= OnLocaleIdentifierChanged;
                         list.OnLoadEnd -= OnLoadEnd;
@@ -530,9 +533,12 @@ namespace Quarinix.DeviceUICtrls
         {
             // The pause, follow-last and separator items from the base menu are removed each time
             // the menu opens, so they never appear in this list.
-            ContextMenu.MenuItems.Remove(PauseMenuItem);
-            ContextMenu.MenuItems.Remove(FollowLastMenuItem);
-            ContextMenu.MenuItems.Remove(SeparatorMenuItem);
+            if (ContextMenu.MenuItems.Contains(PauseMenuItem))
+                ContextMenu.MenuItems.Remove(PauseMenuItem);
+            if (ContextMenu.MenuItems.Contains(FollowLastMenuItem))
+                ContextMenu.MenuItems.Remove(FollowLastMenuItem);
+            if (ContextMenu.MenuItems.Contains(SeparatorMenuItem))
+                ContextMenu.MenuItems.Remove(SeparatorMenuItem);
             // Edit needs exactly one selected row; reset needs at least one.
             EditMnu.Enabled = SelectedItems.Count == 1;
             ResetLastMnu.Enabled = ResetMnu.Enabled = SelectedItems.Count != 0;
@@ -836,7 +842,7 @@ namespace Quarinix.DeviceUICtrls
                 // every column.
                 if ((pe.Status & (PropertyStates.AttributesCount | PropertyStates.ExecutionTime | PropertyStates.ReadCount | PropertyStates.ReadFailCount | PropertyStates.WriteCount | PropertyStates.WriteFailCount)) != 0)
                 {
-                    NumberFormatInfo fi = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat;
+                    NumberFormatInfo fi = (NumberFormatInfo)System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.Clone();
                     fi.NumberDecimalDigits = 0;
                     if ((pe.Status & (PropertyStates.ReadCount | PropertyStates.ReadFailCount)) != 0)
                     {
@@ -969,9 +975,9 @@ namespace Quarinix.DeviceUICtrls
         /// <inheritdoc/>
         private void OnDeviceAdded(object sender, GXItemEventArgs e)
         {
-            // A device that already has an entry is not added again, which keeps load-end and add
-            // events from listing it twice.
-            if (m_PropItemHash[e.Item] != null)
+            // A device that already has rows is not added again, which keeps load-end and add
+            // events from listing it twice. Other added items are not devices.
+            if (!(e.Item is GXDevice) || GetDeviceRows((GXDevice)e.Item).Count != 0)
             {
                 return;
             }
@@ -985,13 +991,28 @@ namespace Quarinix.DeviceUICtrls
             {
                 // Only entries present in the table are removed, so a second remove event for the
                 // same device has no effect.
-                System.Windows.Forms.ListViewItem itm = (System.Windows.Forms.ListViewItem)m_PropItemHash[e.Item];
-                if (itm != null)
+                foreach (System.Windows.Forms.ListViewItem itm in GetDeviceRows((GXDevice)e.Item))
                 {
-                    m_PropItemHash.Remove(e.Item);
+                    m_PropItemHash.Remove(itm.Tag);
                     itm.Remove();
                 }
             }
+        }
+
+        /// <summary>
+        /// The rows of the properties of the device; m_PropItemHash is keyed by property.
+        /// </summary>
+        private List<System.Windows.Forms.ListViewItem> GetDeviceRows(GXDevice device)
+        {
+            List<System.Windows.Forms.ListViewItem> rows = new List<System.Windows.Forms.ListViewItem>();
+            foreach (DictionaryEntry it in m_PropItemHash)
+            {
+                if (((GXProperty)it.Key).Device == device)
+                {
+                    rows.Add((System.Windows.Forms.ListViewItem)it.Value);
+                }
+            }
+            return rows;
         }
 
         /// <summary>
