@@ -173,10 +173,15 @@ namespace Quarinix.Tests
             tree.SelectedNode = tree.Nodes[0].Nodes[0];
             Click(tree, "Expand all");
             Assert.True(tree.SelectedNode.IsExpanded);
+            tree.SelectedNode = tree.Nodes[0];
+            OnDialog(dlg => { dlg.Controls.Find("txtDeviceListName", true)[0].Text = "Plant 2"; dlg.AcceptButton.PerformClick(); });
+            Click(tree, "Options");
+            Pump();
+            Assert.Equal("Plant 2", tree.Nodes[0].Text);
         }
 
         [Fact]
-        public void NewDeviceIsAddedThroughTheDevicePropertiesDialog()
+        public void DevicesAreAddedAndClonedThroughTheDevicePropertiesDialog()
         {
             m_Device.Save(Path.Combine(Path.GetDirectoryName(m_Device.DeviceTemplatePath), "Added.gxt"), GXDeviceList.Protocols["Meter"]);
             GXDevicesListView list = Host(new GXDevicesListView());
@@ -186,6 +191,15 @@ namespace Quarinix.Tests
             Click(list, "Add device");
             Assert.Equal("Meter 3", m_Group.Devices[1].Name);
             Assert.Equal("Meter 3", list.Items[1].Text);
+
+            GXDevicesTreeView tree = Host(new GXDevicesTreeView());
+            tree.DeviceList = m_List;
+            tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0];
+            OnDialog(dlg => dlg.AcceptButton.PerformClick());
+            Click(tree, "Clone");
+            Assert.Equal(3, m_Group.Devices.Count);
+            Assert.Equal("Meter 1", tree.Nodes[0].Nodes[0].Nodes[2].Text);
+            Assert.Equal(2, m_Device.Categories.Count);
         }
 
         [Fact]
@@ -224,6 +238,9 @@ namespace Quarinix.Tests
             reloaded.LogPath = path;
             reloaded.DeviceList = m_List;
             Assert.Equal(row, Texts(reloaded.Items[0]));
+            reloaded.OnContextMenuPopup(reloaded, EventArgs.Empty);
+            reloaded.OnContextMenuPopup(reloaded, EventArgs.Empty);
+            Assert.DoesNotContain(reloaded.PauseMenuItem, reloaded.ContextMenu.MenuItems.Cast<MenuItem>());
             reloaded.ClearMenuItem.PerformClick();
             Assert.Equal(0, reloaded.Items.Count);
             Assert.Equal(0, new FileInfo(path).Length);
@@ -309,7 +326,7 @@ namespace Quarinix.Tests
         }
 
         [Fact]
-        public void DialogManagerRefusesOrKeepsWhatTheUserDoesNotAccept()
+        public void DialogManagerResetsCountersAndKeepsWhatTheUserRefuses()
         {
             GXDialogManager manager = new GXDialogManager(m_Form);
             Assert.Throws<Exception>(() => manager.NewDeviceGroup(null, m_Device));
