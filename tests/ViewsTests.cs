@@ -216,7 +216,7 @@ namespace Quarinix.Tests
             Assert.Equal("33 %", status[0]);
             Assert.Equal("OK", list.Items[0].SubItems[3].Text);
             Assert.Equal(6, list.Items[0].ImageIndex);
-            m_Group.Devices.Remove(m_Device);
+            m_List.DeviceGroups.Remove(m_Group);
             Assert.Equal(0, list.Items.Count);
         }
 
@@ -284,8 +284,9 @@ namespace Quarinix.Tests
             m_Manager.Read(Property("General", "Voltage"));
             Pump();
             Assert.Equal("230", props.Items[1].SubItems[1].Text);
-            m_List.DeviceGroups[1].Devices.Remove(second);
+            m_List.DeviceGroups.RemoveAt(1);
             Assert.Equal(5, props.Items.Count);
+            second.Dispose();
         }
 
         [Fact]

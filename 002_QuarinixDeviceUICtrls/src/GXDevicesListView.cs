@@ -945,6 +945,17 @@ namespace Quarinix.DeviceUICtrls
                     }
                     this.m_ObjectSwapNode.Remove(device);
                 }
+                // The devices of a removed group are no longer in a device list.
+                if (e.Item is GXDeviceGroup)
+                {
+                    foreach (GXDevice it in new ArrayList(this.m_ObjectSwapNode.Keys))
+                    {
+                        if (it.DeviceList == null)
+                        {
+                            OnDeviceRemoved(sender, new GXItemEventArgs(it));
+                        }
+                    }
+                }
             }
             catch (Exception ex)
             {

@@ -1005,9 +1005,17 @@ namespace Quarinix.DeviceUICtrls
                 {
                     m_List.Reset(ResetTypes.Errors);
                 }
+                else if (this.SelectedNode.Tag is GXDeviceGroup)
+                {
+                    ((GXDeviceGroup)(this.SelectedNode.Tag)).Reset(ResetTypes.Errors);
+                }
                 else if (this.SelectedNode.Tag is GXDevice)
                 {
                     ((GXDevice)(this.SelectedNode.Tag)).Reset(ResetTypes.Errors);
+                }
+                else if (this.SelectedNode.Tag is GXTable)
+                {
+                    ((GXTable)(this.SelectedNode.Tag)).Reset(ResetTypes.Errors);
                 }
                 else if (this.SelectedNode.Tag is GXCategory)
                 {

@@ -218,7 +218,7 @@ namespace Quarinix.DeviceUICtrls
                 RemoveColumn((int)GXEventLogColumnIdentifier.Name);
                 // Only a GXDevice is accepted here. Any other object throws.
                 m_Device = (GXDevice)dev;
-                object target = m_Device.FindItemByID(DataIOSource.TargetID);
+                object target = m_Device.FindItemByID(m_Device.ID + DataIOSource.TargetID);
                 // Which events are subscribed depends on the kind of item DataIOSource.TargetID
                 // points to. A table or an unknown target subscribes to nothing.
                 if (target is GXDevice)

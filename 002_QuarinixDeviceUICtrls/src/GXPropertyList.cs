@@ -987,11 +987,11 @@ namespace Quarinix.DeviceUICtrls
         /// <inheritdoc/>
         private void OnDeviceRemoved(object sender, GXItemEventArgs e)
         {
-            if (e.Item is GXDevice)
+            if (e.Item is GXDevice || e.Item is GXDeviceGroup)
             {
-                // Only entries present in the table are removed, so a second remove event for the
-                // same device has no effect.
-                foreach (System.Windows.Forms.ListViewItem itm in GetDeviceRows((GXDevice)e.Item))
+                // The rows of the devices that are no longer in a device list are removed: the
+                // device, or the devices of the group. A second remove event has no effect.
+                foreach (System.Windows.Forms.ListViewItem itm in GetDeviceRows(null))
                 {
                     m_PropItemHash.Remove(itm.Tag);
                     itm.Remove();
@@ -1000,14 +1000,16 @@ namespace Quarinix.DeviceUICtrls
         }
 
         /// <summary>
-        /// The rows of the properties of the device; m_PropItemHash is keyed by property.
+        /// The rows of the properties of the device, or with null of the devices that are in no
+        /// device list; m_PropItemHash is keyed by property.
         /// </summary>
         private List<System.Windows.Forms.ListViewItem> GetDeviceRows(GXDevice device)
         {
             List<System.Windows.Forms.ListViewItem> rows = new List<System.Windows.Forms.ListViewItem>();
             foreach (DictionaryEntry it in m_PropItemHash)
             {
-                if (((GXProperty)it.Key).Device == device)
+                GXDevice dev = ((GXProperty)it.Key).Device;
+                if (device == null ? dev == null || dev.DeviceList == null : dev == device)
                 {
                     rows.Add((System.Windows.Forms.ListViewItem)it.Value);
                 }
