@@ -127,6 +127,7 @@ namespace Quarinix.Tests
         [Fact]
         public void TreeShowsTheListAndFollowsItsChanges()
         {
+            Assert.Equal("Plant", new GXDevicesTreeView() { DeviceList = m_List }.Nodes[0].Text);
             GXDevicesTreeView tree = Host(new GXDevicesTreeView());
             tree.ShowProperties = tree.ShowPropertyValue = true;
             tree.DeviceList = m_List;
@@ -244,6 +245,14 @@ namespace Quarinix.Tests
             reloaded.ClearMenuItem.PerformClick();
             Assert.Equal(0, reloaded.Items.Count);
             Assert.Equal(0, new FileInfo(path).Length);
+
+            GXEventLog bound = Host(new GXEventLog());
+            bound.LogPath = string.Empty;
+            bound.DataIOSource.Target = m_Device;
+            bound.SetDevice(m_Device);
+            m_Device.NotifyError(null, new Exception("Lost"));
+            Pump();
+            Assert.Equal(new string[] { "Information", "Lost" }, Texts(bound.Items[0]).Skip(1));
         }
 
         [Fact]
