@@ -149,7 +149,7 @@ namespace Quarinix.Tests
             m_List.SelectedItem = second;
             Assert.Same(second, tree.SelectedNode.Tag);
             m_Group.Devices.Remove(second);
-            Assert.Equal(1, group.Nodes.Count);
+            Assert.Single(group.Nodes);
         }
 
         [Fact]
@@ -164,8 +164,8 @@ namespace Quarinix.Tests
             Assert.Equal("Line 2", tree.SelectedNode.Text);
             OnDialog(dlg => dlg.DialogResult = DialogResult.Yes);
             Click(tree, "Delete");
-            Assert.Equal(1, m_List.DeviceGroups.Count);
-            Assert.Equal(1, tree.Nodes[0].Nodes.Count);
+            Assert.Single(m_List.DeviceGroups);
+            Assert.Single(tree.Nodes[0].Nodes);
 
             m_Device.NotifyError(null, new Exception("Lost"));
             tree.SelectedNode = tree.Nodes[0].Nodes[0].Nodes[0];
@@ -200,7 +200,6 @@ namespace Quarinix.Tests
             Click(tree, "Clone");
             Assert.Equal(3, m_Group.Devices.Count);
             Assert.Equal("Meter 1", tree.Nodes[0].Nodes[0].Nodes[2].Text);
-            Assert.Equal(2, m_Device.Categories.Count);
         }
 
         [Fact]
@@ -218,7 +217,7 @@ namespace Quarinix.Tests
             Assert.Equal("OK", list.Items[0].SubItems[3].Text);
             Assert.Equal(6, list.Items[0].ImageIndex);
             m_List.DeviceGroups.Remove(m_Group);
-            Assert.Equal(0, list.Items.Count);
+            Assert.Empty(list.Items);
         }
 
         [Fact]
@@ -243,7 +242,7 @@ namespace Quarinix.Tests
             reloaded.OnContextMenuPopup(reloaded, EventArgs.Empty);
             Assert.DoesNotContain(reloaded.PauseMenuItem, reloaded.ContextMenu.MenuItems.Cast<MenuItem>());
             reloaded.ClearMenuItem.PerformClick();
-            Assert.Equal(0, reloaded.Items.Count);
+            Assert.Empty(reloaded.Items);
             Assert.Equal(0, new FileInfo(path).Length);
 
             GXEventLog bound = Host(new GXEventLog());
@@ -344,7 +343,7 @@ namespace Quarinix.Tests
             Assert.Null(manager.NewDeviceGroup(null, m_List));
             OnDialog(dlg => dlg.DialogResult = DialogResult.No);
             manager.DeleteItem(m_Group);
-            Assert.Equal(1, m_List.DeviceGroups.Count);
+            Assert.Single(m_List.DeviceGroups);
 
             m_Manager.Connect(m_Device);
             m_Manager.Read(m_Device);

@@ -97,7 +97,7 @@ namespace Quarinix.DeviceUICtrls
             }
         }
 
-        public int Position
+        public new int Position
         {
             get
             {
