@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Quarinix.Communication.Internal;
@@ -245,6 +246,7 @@ namespace Quarinix.Tests
             Assert.Empty(reloaded.Items);
             Assert.Equal(0, new FileInfo(path).Length);
 
+            log.MaximumRowCount = 1;
             GXEventLog bound = Host(new GXEventLog());
             bound.LogPath = string.Empty;
             bound.DataIOSource.Target = m_Device;
@@ -252,6 +254,7 @@ namespace Quarinix.Tests
             m_Device.NotifyError(null, new Exception("Lost"));
             Pump();
             Assert.Equal(new string[] { "Information", "Lost" }, Texts(bound.Items[0]).Skip(1));
+            Assert.Equal("Lost", Texts(Assert.Single(log.Items.Cast<ListViewItem>()))[3]);
         }
 
         [Fact]
@@ -265,6 +268,11 @@ namespace Quarinix.Tests
             Pump();
             Assert.Equal(new string[] { "Interval", "60", "Int32", "s" }, Texts(props.Items[0]).Take(4));
             Assert.Equal("1/0", props.Items[0].SubItems[5].Text);
+            MethodInfo columnClick = typeof(ListView).GetMethod("OnColumnClick", BindingFlags.Instance | BindingFlags.NonPublic);
+            columnClick.Invoke(props, new object[] { new ColumnClickEventArgs(0) });
+            columnClick.Invoke(props, new object[] { new ColumnClickEventArgs(0) });
+            Assert.Equal("Relay", props.Items[0].Text);
+            columnClick.Invoke(props, new object[] { new ColumnClickEventArgs(0) });
 
             props.Items[0].Selected = true;
             Property("Settings", "Interval").SetValue("45", true, PropertyStates.None);
@@ -319,6 +327,10 @@ namespace Quarinix.Tests
                 dlg.Controls["FindTB"].Text = "2.2";
                 next.PerformClick();
                 Assert.Same(Property("General", "Current"), tree.SelectedNode.Tag);
+                ((ComboBox)dlg.Controls["SearchCB"]).SelectedItem = FindTargetType.PropertyType;
+                dlg.Controls["FindTB"].Text = "Boolean";
+                next.PerformClick();
+                Assert.Same(Property("Settings", "Relay"), tree.SelectedNode.Tag);
             }
             GXDevicesListView list = Host(new GXDevicesListView());
             list.DeviceList = m_List;
