@@ -255,6 +255,7 @@ namespace Quarinix.Tests
             Pump();
             Assert.Equal(new string[] { "Information", "Lost" }, Texts(bound.Items[0]).Skip(1));
             Assert.Equal("Lost", Texts(Assert.Single(log.Items.Cast<ListViewItem>()))[3]);
+            File.Delete(path);
         }
 
         [Fact]
