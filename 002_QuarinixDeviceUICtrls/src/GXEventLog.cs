@@ -72,6 +72,8 @@ namespace Quarinix.DeviceUICtrls
             }
             LogPath = GXCommon.ApplicationDataPath + "\\Quarinix\\EventLog.txt";
             CopyMenuItem.Visible = true;
+            // The texts of the rows are loaded here for the device list too.
+            OnLocaleIdentifierChanged(CultureInfo.CurrentCulture);
         }
 
         /// <summary>
@@ -216,7 +218,7 @@ namespace Quarinix.DeviceUICtrls
                 RemoveColumn((int)GXEventLogColumnIdentifier.Name);
                 // Only a GXDevice is accepted here. Any other object throws.
                 m_Device = (GXDevice)dev;
-                object target = m_Device.FindItemByID(DataIOSource.TargetID);
+                object target = m_Device.FindItemByID(m_Device.ID + DataIOSource.TargetID);
                 // Which events are subscribed depends on the kind of item DataIOSource.TargetID
                 // points to. A table or an unknown target subscribes to nothing.
                 if (target is GXDevice)
@@ -344,7 +346,8 @@ namespace Quarinix.DeviceUICtrls
         {
             // The pause item is taken off the menu each time it opens, so pausing is not offered
             // from this view.
-            ContextMenu.MenuItems.Remove(PauseMenuItem);
+            if (ContextMenu.MenuItems.Contains(PauseMenuItem))
+                ContextMenu.MenuItems.Remove(PauseMenuItem);
         }
 
         /// <summary>

@@ -47,7 +47,6 @@ namespace Quarinix.DeviceUICtrls
             m_PropItemHash = new Hashtable();
             View = View.Details;
             base.FullRowSelect = true;
-            base.ShowPopUpMenu = true;
             SeparatorMnu = new MenuItem("-");
             SelectAllMnu = new MenuItem(Properties.Resources.SelectAllTxt);
             SelectAllMnu.Click += new EventHandler(OnSelectAll);
@@ -64,6 +63,7 @@ namespace Quarinix.DeviceUICtrls
             WriteMnu.Click += new EventHandler(OnWrite);
             ResetLastMnu = new MenuItem(Properties.Resources.ResetToLastTxt);
             ResetLastMnu.Click += new EventHandler(OnResetLast);
+            ShowPopUpMenu = true;
             UpdateColumnLabels(null, true, true);
         }
 
@@ -136,7 +136,8 @@ namespace Quarinix.DeviceUICtrls
                 Columns.Clear();
             }
             // The base clear item is taken out of the menu whenever the columns are rebuilt.
-            ContextMenu.MenuItems.Remove(ClearMenuItem);
+            if (ContextMenu.MenuItems.Contains(ClearMenuItem))
+                ContextMenu.MenuItems.Remove(ClearMenuItem);
             bool events = dataSource is GXCategory && ((GXCategory)dataSource).Parent.Parent is GXEvents;
             // Nine columns are added first and the unused ones are then removed by id through
             // FindColumnIndex, because the list positions shift after each RemoveAt.
@@ -313,6 +314,7 @@ namespace Quarinix.DeviceUICtrls
                         list.OnAdded += OnDeviceAdded;
                         list.OnRemoved += new ItemRemovedEventHandler(OnDeviceRemoved);
                         list.OnUpdated += new ItemUpdatedEventHandler(OnUpdated);
+                        list.OnUpdated += new ItemUpdatedEventHandler(OnPropertyChanged);
                         list.OnDisplayTypeChanged += OnDisplayTypeChanged;
                         list.OnLocaleIdentifierChanged += OnLocaleIdentifierChanged;
                         list.OnLoadEnd += OnLoadEnd;
@@ -322,6 +324,7 @@ namespace Quarinix.DeviceUICtrls
                         list.OnAdded -= OnDeviceAdded;
                         list.OnRemoved -= new ItemRemovedEventHandler(OnDeviceRemoved);
                         list.OnUpdated -= new ItemUpdatedEventHandler(OnUpdated);
+                        list.OnUpdated -= new ItemUpdatedEventHandler(OnPropertyChanged);
                         list.OnDisplayTypeChanged -= OnDisplayTypeChanged;
                         list.OnLocaleIdentifierChanged -= OnLocaleIdentifierChanged;
                         list.OnLoadEnd -= OnLoadEnd;
@@ -493,7 +496,7 @@ namespace Quarinix.DeviceUICtrls
             {
                 GXProperty p = (GXProperty)SelectedItems[0].Tag;
                 // The dialog gets true as its second argument when the device is connected.
-                bool Enabled = ((p.Device.Status & GXDeviceStatus.Connected) == 0);
+                bool Enabled = ((p.Device.Status & States.Connected) == 0);
                 ModifyValueDialog dlg = new ModifyValueDialog(p, !Enabled, DataIOSource.UseUIValue);
                 dlg.ShowDialog();
             }
@@ -530,9 +533,12 @@ namespace Quarinix.DeviceUICtrls
         {
             // The pause, follow-last and separator items from the base menu are removed each time
             // the menu opens, so they never appear in this list.
-            ContextMenu.MenuItems.Remove(PauseMenuItem);
-            ContextMenu.MenuItems.Remove(FollowLastMenuItem);
-            ContextMenu.MenuItems.Remove(SeparatorMenuItem);
+            if (ContextMenu.MenuItems.Contains(PauseMenuItem))
+                ContextMenu.MenuItems.Remove(PauseMenuItem);
+            if (ContextMenu.MenuItems.Contains(FollowLastMenuItem))
+                ContextMenu.MenuItems.Remove(FollowLastMenuItem);
+            if (ContextMenu.MenuItems.Contains(SeparatorMenuItem))
+                ContextMenu.MenuItems.Remove(SeparatorMenuItem);
             // Edit needs exactly one selected row; reset needs at least one.
             EditMnu.Enabled = SelectedItems.Count == 1;
             ResetLastMnu.Enabled = ResetMnu.Enabled = SelectedItems.Count != 0;
@@ -545,7 +551,7 @@ namespace Quarinix.DeviceUICtrls
                 if (i.Tag is GXProperty)
                 {
                     dev = ((GXProperty)i.Tag).Device;
-                    if (dev != null && (dev.Status & GXDeviceStatus.Connected) == 0)
+                    if (dev != null && (dev.Status & States.Connected) == 0)
                     {
                         enable = false;
                         break;
@@ -836,7 +842,7 @@ namespace Quarinix.DeviceUICtrls
                 // every column.
                 if ((pe.Status & (PropertyStates.AttributesCount | PropertyStates.ExecutionTime | PropertyStates.ReadCount | PropertyStates.ReadFailCount | PropertyStates.WriteCount | PropertyStates.WriteFailCount)) != 0)
                 {
-                    NumberFormatInfo fi = System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat;
+                    NumberFormatInfo fi = (NumberFormatInfo)System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.Clone();
                     fi.NumberDecimalDigits = 0;
                     if ((pe.Status & (PropertyStates.ReadCount | PropertyStates.ReadFailCount)) != 0)
                     {
@@ -969,9 +975,9 @@ namespace Quarinix.DeviceUICtrls
         /// <inheritdoc/>
         private void OnDeviceAdded(object sender, GXItemEventArgs e)
         {
-            // A device that already has an entry is not added again, which keeps load-end and add
-            // events from listing it twice.
-            if (m_PropItemHash[e.Item] != null)
+            // A device that already has rows is not added again, which keeps load-end and add
+            // events from listing it twice. Other added items are not devices.
+            if (!(e.Item is GXDevice) || GetDeviceRows((GXDevice)e.Item).Count != 0)
             {
                 return;
             }
@@ -981,17 +987,34 @@ namespace Quarinix.DeviceUICtrls
         /// <inheritdoc/>
         private void OnDeviceRemoved(object sender, GXItemEventArgs e)
         {
-            if (e.Item is GXDevice)
+            if (e.Item is GXDevice || e.Item is GXDeviceGroup)
             {
-                // Only entries present in the table are removed, so a second remove event for the
-                // same device has no effect.
-                System.Windows.Forms.ListViewItem itm = (System.Windows.Forms.ListViewItem)m_PropItemHash[e.Item];
-                if (itm != null)
+                // The rows of the devices that are no longer in a device list are removed: the
+                // device, or the devices of the group. A second remove event has no effect.
+                foreach (System.Windows.Forms.ListViewItem itm in GetDeviceRows(null))
                 {
-                    m_PropItemHash.Remove(e.Item);
+                    m_PropItemHash.Remove(itm.Tag);
                     itm.Remove();
                 }
             }
+        }
+
+        /// <summary>
+        /// The rows of the properties of the device, or with null of the devices that are in no
+        /// device list; m_PropItemHash is keyed by property.
+        /// </summary>
+        private List<System.Windows.Forms.ListViewItem> GetDeviceRows(GXDevice device)
+        {
+            List<System.Windows.Forms.ListViewItem> rows = new List<System.Windows.Forms.ListViewItem>();
+            foreach (DictionaryEntry it in m_PropItemHash)
+            {
+                GXDevice dev = ((GXProperty)it.Key).Device;
+                if (device == null ? dev == null || dev.DeviceList == null : dev == device)
+                {
+                    rows.Add((System.Windows.Forms.ListViewItem)it.Value);
+                }
+            }
+            return rows;
         }
 
         /// <summary>
