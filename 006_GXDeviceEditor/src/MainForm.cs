@@ -196,6 +196,7 @@ namespace GXDeviceEditor
             // Required for Windows Form Designer support
             //
             InitializeComponent();
+            this.dockPanel.Theme = new WeifenLuo.WinFormsUI.Docking.DockTheme();
             
             // These panes must be created before the layout is loaded, because
             // GetContentFromPersistString returns these fields and would return null for any not
@@ -1248,7 +1249,6 @@ namespace GXDeviceEditor
             dockPaneStripToolWindowGradient1.InactiveTabGradient = tabGradient11;
             dockPaneStripSkin1.ToolWindowGradient = dockPaneStripToolWindowGradient1;
             dockPanelSkin1.DockPaneStripSkin = dockPaneStripSkin1;
-            this.dockPanel.Skin = dockPanelSkin1;
             this.dockPanel.TabIndex = 7;
             // 
             // MainForm
