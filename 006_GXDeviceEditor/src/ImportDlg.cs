@@ -543,7 +543,8 @@ namespace GXDeviceEditor
                 //Load the font for the device caption
                 HeaderTextFont = new System.Drawing.Font(Font, FontStyle.Bold);
                 MediasCB.Items.Clear();
-                foreach (GXMediaType it in m_GXDevice.AllowedMediaTypes)
+                // No allowed media types allows every media, as in the device properties.
+                foreach (GXMediaType it in m_GXDevice.AllowedMediaTypes.Count == 0 ? GXDeviceList.GetMediaTypes() : m_GXDevice.AllowedMediaTypes)
                 {
                     MediasCB.Items.Add(it.Name);
                 }

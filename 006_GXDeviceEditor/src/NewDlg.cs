@@ -52,6 +52,7 @@ namespace GXDeviceEditor
             AcceptButton = ok;
             CancelButton = cancel;
             Controls.AddRange(new Control[] { protocolLbl, ProtocolCb, nameLbl, NameTb, ok, cancel });
+            ActiveControl = NameTb;
         }
 
         /// <summary>
