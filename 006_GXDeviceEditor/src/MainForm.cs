@@ -1454,7 +1454,7 @@ namespace GXDeviceEditor
         private void PropertyListMnu_Click(object sender, EventArgs e)
         {
             //Show only one instance of property list window.
-            m_PropertyView.Show(dockPanel);
+            m_Properties.Show(dockPanel);
         }
 
         void OnChangeLanguage(object sender, EventArgs e)
@@ -1589,7 +1589,7 @@ namespace GXDeviceEditor
             IDataObject data = Clipboard.GetDataObject();
             // The pop-up enables Paste on the clipboard format alone, without the selected-dialog
             // check the Edit menu uses.
-            PastePopUpMnu.Enabled = data.GetDataPresent("GXDeviceEditor");
+            PastePopUpMnu.Enabled = data != null && data.GetDataPresent("GXDeviceEditor");
             LockPopUpMnu.Checked = m_DesignForm.DesignPanel.IsLocked;
             contextMenu1.Show(this, pt);
         }
@@ -1750,7 +1750,7 @@ namespace GXDeviceEditor
         private void PropertiesPopUpMnu_Click(object sender, System.EventArgs e)
         {
             //Show only one instance of property list window.
-            m_PropertyView.Show(dockPanel);
+            m_Properties.Show(dockPanel);
             //Set focus.
             m_Properties.propertyGrid.Focus();
         }
@@ -2098,7 +2098,10 @@ namespace GXDeviceEditor
                     this.SaveMnu_Click(null, null);
                 }
             }
-            Clear();
+            if (!e.Cancel)
+            {
+                Clear();
+            }
         }
 
         /// <summary>

@@ -526,7 +526,7 @@ using System.Collections.Generic;
                                 cat.Remove(val);
                             }
                             DesignPanel.RemoveGXObject(val);
-                            this.PropertyList.Nodes.Remove(node);
+                            node.Remove();
                         }
                         m_device.Dirty = true;
                     }
@@ -537,7 +537,7 @@ using System.Collections.Generic;
                 // The single-item cases all reach this point: first the object is removed from the
                 // design panel, then its node is removed from the tree.
                 DesignPanel.RemoveGXObject(target);
-                PropertyList.Nodes.Remove(PropertyList.SelectedNode);
+                PropertyList.SelectedNode.Remove();
             }
             catch (Exception ex)
             {
