@@ -34,7 +34,7 @@ namespace Quarinix.Common
                 if (it.Kind == "Application" && it.Name == app.Name && it.Version > app.Version)
                 {
                     MessageBox.Show(Control.FromHandle(owner), "Version " + it.Version + " of " + app.Name +
-                        " is available. Check for Updates in the Help menu downloads it.", app.Name,
+                        " is available.", app.Name,
                         MessageBoxButtons.OK, MessageBoxIcon.Information);
                     return;
                 }

@@ -84,8 +84,15 @@ namespace Quarinix.Common
             {
                 return list.ToArray();
             }
-            // A relative folder is relative to the application.
-            Uri root = new Uri(new Uri(AppDomain.CurrentDomain.BaseDirectory), source.EndsWith("/") ? source : source + "/");
+            // A relative folder is relative to the configuration file that names it. A program
+            // started by a path with backslashes gets them in the path of its file.
+            Uri root;
+            if (!Uri.TryCreate(source, UriKind.Absolute, out root))
+            {
+                string config = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile.Replace('\\', Path.DirectorySeparatorChar);
+                root = new Uri(Path.GetFullPath(Path.Combine(Path.GetDirectoryName(config), source)));
+            }
+            root = new Uri(root.AbsoluteUri.TrimEnd('/') + "/");
             using (WebClient client = new WebClient())
             {
                 foreach (string line in client.DownloadString(new Uri(root, "updates.txt")).Split('\n'))
