@@ -10,6 +10,7 @@ using Quarinix.Device;
 using Quarinix.DeviceUICtrls;
 using Quarinix.Stubs;
 using Xunit;
+using static Quarinix.Tests.UI;
 
 namespace Quarinix.Tests
 {
@@ -21,22 +22,13 @@ namespace Quarinix.Tests
         GXDevice m_Device;
         GXTransactionManager m_Manager = new GXTransactionManager();
         Form m_Form = new Form();
-        System.Windows.Forms.Timer m_Watchdog = new System.Windows.Forms.Timer();
+        System.Windows.Forms.Timer m_Watchdog;
         string m_Unexpected;
 
         public ViewsTests()
         {
             // A dialog that no test answers (an error box) is closed and fails the test.
-            m_Watchdog.Interval = 3000;
-            m_Watchdog.Tick += (s, e) =>
-            {
-                foreach (Form it in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
-                {
-                    m_Unexpected = it.GetType().Name;
-                    it.DialogResult = DialogResult.Cancel;
-                }
-            };
-            m_Watchdog.Start();
+            m_Watchdog = Watchdog(it => m_Unexpected = it);
             m_Meter.Start(0);
             m_List.Name = "Plant";
             m_Group.Name = "Group 1";
@@ -77,37 +69,6 @@ namespace Quarinix.Tests
             view.Dock = DockStyle.Fill;
             m_Form.Controls.Add(view);
             return view;
-        }
-
-        /// <summary>
-        /// Runs what the views have posted with BeginInvoke.
-        /// </summary>
-        static void Pump()
-        {
-            for (int pos = 0; pos != 10; ++pos)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-        }
-
-        /// <summary>
-        /// Acts on the next modal dialog (or message box) when it is shown.
-        /// </summary>
-        static void OnDialog(Action<Form> act)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
-            timer.Interval = 50;
-            timer.Tick += (s, e) =>
-            {
-                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(it => it.Modal);
-                if (dlg != null)
-                {
-                    timer.Stop();
-                    act(dlg);
-                }
-            };
-            timer.Start();
         }
 
         static void Click(Control view, string text)

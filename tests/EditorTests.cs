@@ -1,0 +1,179 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using GXDeviceEditor;
+using Microsoft.Win32;
+using Quarinix.Device;
+using Quarinix.DeviceUICtrls;
+using Quarinix.Stubs;
+using Xunit;
+using static Quarinix.Tests.UI;
+
+namespace Quarinix.Tests
+{
+    public class EditorTests : IDisposable
+    {
+        Meter m_Meter = new Meter(null);
+        MainForm m_Main;
+        System.Windows.Forms.Timer m_Watchdog;
+        string m_Unexpected;
+
+        public EditorTests()
+        {
+            m_Meter.Start(0);
+            // The media settings saved as the default of the meter add-in: the port of the meter.
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey("Software\\Quarinix\\GXDeviceEditor\\Meter\\Net"))
+            {
+                key.SetValue("Host", "localhost");
+                key.SetValue("Port", m_Meter.Port);
+            }
+            m_Watchdog = Watchdog(it => m_Unexpected = it);
+            m_Main = new MainForm();
+            m_Main.Show();
+        }
+
+        public void Dispose()
+        {
+            Panel.Dirty = false;
+            m_Main.Dispose();
+            m_Watchdog.Dispose();
+            m_Meter.Stop();
+            Assert.Null(m_Unexpected);
+        }
+
+        GXDesignPanel Panel
+        {
+            get
+            {
+                return ((GXDesignForm)Field(m_Main, "m_DesignForm")).DesignPanel;
+            }
+        }
+
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        static void Call(object target, string name)
+        {
+            target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(target, new object[] { null, null });
+        }
+
+        static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+        {
+            foreach (Control it in parent.Controls)
+            {
+                T found = it is T && match((T)it) ? (T)it : Find(it, match);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
+        void NewDevice(string name)
+        {
+            OnDialog(dlg =>
+            {
+                Find<TextBox>(dlg, it => true).Text = name;
+                dlg.AcceptButton.PerformClick();
+            });
+            m_Main.NewMnu_Click(null, null);
+        }
+
+        /// <summary>
+        /// Goes through the import wizard from the device, leaving out the tables.
+        /// </summary>
+        void ImportFromMeter()
+        {
+            OnDialog(dlg =>
+            {
+                Button next = Find<Button>(dlg, it => it.Text == "Next >");
+                Timer timer = new Timer();
+                timer.Interval = 100;
+                timer.Tick += (s, e) =>
+                {
+                    if (!dlg.Visible)
+                    {
+                        timer.Stop();
+                    }
+                    else if (next.Enabled)
+                    {
+                        if (next.Text == "Finish")
+                        {
+                            Find<ListView>(dlg, it => it.CheckBoxes).Items.Cast<ListViewItem>().First(it => it.Text.StartsWith("Tables")).Checked = false;
+                        }
+                        next.PerformClick();
+                    }
+                };
+                timer.Start();
+            });
+            m_Main.ImportMnu_Click(null, null);
+        }
+
+        [Fact]
+        public void NewImportSaveCloseAndOpenADeviceType()
+        {
+            NewDevice("EditorMeter");
+            GXDevice device = Panel.Device;
+            Assert.Equal("EditorMeter", device.DeviceType);
+            Assert.True(Panel.Dirty);
+            ImportFromMeter();
+            Assert.Equal(new string[] { "General", "Settings" }, device.Categories.Cast<GXCategory>().Select(it => it.Name));
+            Assert.Equal(0, device.Tables.Count);
+            TreeView tree = ((PropertyView)Field(m_Main, "m_PropertyView")).PropertyList;
+            Assert.Equal(3, tree.Nodes[0].Nodes[1].Nodes[0].Nodes.Count);
+
+            m_Main.SaveMnu_Click(null, null);
+            Assert.True(File.Exists(device.DeviceTemplatePath));
+            Assert.False(Panel.Dirty);
+            Call(m_Main, "CloseMnu_Click");
+            Assert.Equal(0, tree.Nodes.Count);
+
+            OnDialog(dlg =>
+            {
+                Find<ListView>(dlg, it => true).Items.Cast<ListViewItem>().First(it => it.Text == "EditorMeter").Selected = true;
+                dlg.AcceptButton.PerformClick();
+            });
+            m_Main.OpenMnu_Click(null, null);
+            Assert.NotSame(device, Panel.Device);
+            Assert.NotNull(Panel.Device.Categories.Find("Settings").Properties.Find("Relay", null));
+            Assert.Equal("EditorMeter", tree.Nodes[0].Text);
+        }
+
+        [Fact]
+        public void PropertyViewAddsAndRemovesItemsThroughTheAddIn()
+        {
+            NewDevice("Wizard");
+            ImportFromMeter();
+            PropertyView view = (PropertyView)Field(m_Main, "m_PropertyView");
+            GXCategory general = Panel.Device.Categories.Find("General");
+            view.PropertyList.SelectedNode = view.PropertyList.Nodes[0].Nodes[1].Nodes[0];
+            OnDialog(dlg => dlg.AcceptButton.PerformClick());
+            Call(view, "NewMnu_Click");
+            GXProperty added = general.Properties[3];
+            Assert.Equal("Property", added.Name);
+            Assert.Equal("MeterProperty", added.GetType().Name);
+
+            view.PropertyList.SelectedNode = view.PropertyList.Nodes[0].Nodes[1].Nodes[0].Nodes[3];
+            OnDialog(dlg => dlg.DialogResult = DialogResult.Yes);
+            view.RemoveMnu_Click(null, null);
+            Assert.Equal(3, general.Properties.Count);
+            Assert.Equal(3, view.PropertyList.Nodes[0].Nodes[1].Nodes[0].Nodes.Count);
+        }
+
+        [Fact]
+        public void CancelOnSaveQuestionKeepsTheDevice()
+        {
+            NewDevice("Unsaved");
+            GXDevice device = Panel.Device;
+            OnDialog(dlg => dlg.DialogResult = DialogResult.Cancel);
+            m_Main.NewMnu_Click(null, null);
+            Assert.Same(device, Panel.Device);
+            Assert.Equal("Unsaved", ((PropertyView)Field(m_Main, "m_PropertyView")).PropertyList.Nodes[0].Text);
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Quarinix.Tests
+{
+    /// <summary>
+    /// Helpers of the tests that run windows.
+    /// </summary>
+    static class UI
+    {
+        /// <summary>
+        /// Closes every modal dialog that is still open after 3 s (an error box that no test
+        /// answers) and tells its type.
+        /// </summary>
+        internal static System.Windows.Forms.Timer Watchdog(Action<string> unexpected)
+        {
+            System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer();
+            watchdog.Interval = 3000;
+            watchdog.Tick += (s, e) =>
+            {
+                foreach (Form it in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                {
+                    unexpected(it.GetType().Name + ": " + string.Join(" | ", it.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(it))));
+                    it.DialogResult = DialogResult.Cancel;
+                }
+            };
+            watchdog.Start();
+            return watchdog;
+        }
+
+        /// <summary>
+        /// Runs what the views have posted with BeginInvoke.
+        /// </summary>
+        internal static void Pump()
+        {
+            for (int pos = 0; pos != 10; ++pos)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>
+        /// Acts on the next modal dialog (or message box) when it is shown in the next 10 s.
+        /// </summary>
+        internal static void OnDialog(Action<Form> act)
+        {
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
+            DateTime end = DateTime.Now.AddSeconds(10);
+            timer.Interval = 50;
+            timer.Tick += (s, e) =>
+            {
+                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(it => it.Modal);
+                if (DateTime.Now > end)
+                {
+                    timer.Stop();
+                }
+                else if (dlg != null)
+                {
+                    timer.Stop();
+                    act(dlg);
+                }
+            };
+            timer.Start();
+        }
+    }
+}
