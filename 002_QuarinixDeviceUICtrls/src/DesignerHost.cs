@@ -159,8 +159,15 @@ namespace Quarinix.DeviceUICtrls
                 }
                 if (designer != null)
                 {
+                    // The designers of this platform give every control its name as text; a
+                    // control that has a text (a loaded or pasted one) keeps it.
+                    string text = component is Control ? ((Control)component).Text : null;
                     m_Designers[component] = designer;
                     designer.Initialize(component);
+                    if (!string.IsNullOrEmpty(text))
+                    {
+                        ((Control)component).Text = text;
+                    }
                 }
                 TypeDescriptor.Refresh(component);
             }

@@ -215,7 +215,7 @@ namespace Quarinix.DeviceUICtrls
             try
             {
                 IDataObject data = Clipboard.GetDataObject();
-                if (!data.GetDataPresent("GXDeviceEditor"))
+                if (data == null || !data.GetDataPresent("GXDeviceEditor"))
                 {
                     return;
                 }

@@ -588,7 +588,8 @@ namespace Quarinix.DeviceUICtrls
                         if (save)
                         {
                             object value = p.GetValue(item);
-                            save = value == null || value.GetType().IsSerializable || (value is string);
+                            // A stock cursor is marked serializable but cannot be written.
+                            save = value == null || (value.GetType().IsSerializable && !(value is Cursor)) || (value is string);
                             // An ImageList reference is stored by its site name and resolved
                             // against the loaded ImageLists on load.
                             if (!save && (value != null) && (p.PropertyType == typeof(System.Windows.Forms.ImageList)))

@@ -12,7 +12,7 @@ namespace Quarinix.DeviceUICtrls
     /// that the panel's own Cut, Copy and Paste stay. The order and lock commands, which the
     /// designers of this platform do not have, are its own.
     /// </summary>
-    public class MenuCommandService : IMenuCommandService
+    public class MenuCommandService : IMenuCommandService, IMessageFilter
     {
         GXDesignPanel m_Panel;
         Hashtable m_Commands = new Hashtable();
@@ -27,6 +27,24 @@ namespace Quarinix.DeviceUICtrls
             AddCommand(new MenuCommand(new EventHandler(OnOrder), StandardCommands.SendBackward));
             AddCommand(new MenuCommand(new EventHandler(OnSizeToGrid), StandardCommands.SizeToGrid));
             AddCommand(new MenuCommand(new EventHandler(OnLockControls), StandardCommands.LockControls));
+            Application.AddMessageFilter(this);
+        }
+
+        /// <summary>
+        /// The designers of this platform show no menu on a right click: a right click on the
+        /// designed dialog of this service shows it.
+        /// </summary>
+        public bool PreFilterMessage(ref Message m)
+        {
+            const int WM_RBUTTONUP = 0x205;
+            Control target = m.Msg == WM_RBUTTONUP ? Control.FromHandle(m.HWnd) : null;
+            Form form = m_Panel.SelectedDlg;
+            if (target != null && form != null && (target == form || form.Contains(target)) &&
+                m_Panel.GetSelectedContainer().GetService(typeof(IMenuCommandService)) == this)
+            {
+                ShowContextMenu(System.Windows.Forms.Design.MenuCommands.SelectionMenu, Control.MousePosition.X, Control.MousePosition.Y);
+            }
+            return false;
         }
 
         public DesignerVerbCollection Verbs

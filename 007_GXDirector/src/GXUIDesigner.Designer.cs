@@ -542,7 +542,7 @@ namespace GXDirector
             BrinToFronPopUpMnu.Enabled = SendToBackPopUpMnu.Enabled = CutPopUpMnu.Enabled =
                 CopyPopUpMnu.Enabled = DeletePopUpMnu.Enabled = (m_DesignForm.DesignPanel.SelectionCount > 0);
             System.Windows.Forms.IDataObject data = System.Windows.Forms.Clipboard.GetDataObject();
-            PastePopUpMnu.Enabled = data.GetDataPresent("GXDeviceEditor");
+            PastePopUpMnu.Enabled = data != null && data.GetDataPresent("GXDeviceEditor");
             LockPopUpMnu.Checked = m_DesignForm.DesignPanel.IsLocked;
             contextMenu1.Show(this, pt);
         }

@@ -1,0 +1,107 @@
+using System;
+using System.Collections;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.Drawing;
+using System.Windows.Forms;
+using Quarinix.Device;
+using Quarinix.DeviceUICtrls;
+using Xunit;
+
+namespace Quarinix.Tests
+{
+    public class DesignerTests : IDisposable
+    {
+        Form m_Window = new Form();
+        GXDesignPanel m_Panel = new GXDesignPanel();
+        GXDeviceList m_List = new GXDeviceList();
+
+        public DesignerTests()
+        {
+            m_Panel.Dock = DockStyle.Fill;
+            m_Window.Controls.Add(m_Panel);
+            m_Window.Show();
+            m_Panel.MainContainer.AddService(typeof(GXDeviceList), m_List);
+        }
+
+        public void Dispose()
+        {
+            m_Window.Dispose();
+        }
+
+        static DesignerHost Host(IComponent component)
+        {
+            return (DesignerHost)component.Site.GetService(typeof(IDesignerHost));
+        }
+
+        GXButton AddButton(Form form, string text)
+        {
+            GXButton button = (GXButton)Host(form).CreateComponent(typeof(GXButton));
+            button.Parent = form;
+            button.Location = new Point(40, 40);
+            button.Text = text;
+            return button;
+        }
+
+        [Fact]
+        public void SavedDesignLoadsBackTheSame()
+        {
+            GXForm form = (GXForm)m_Panel.CreateForm(typeof(GXForm));
+            form.Site.Name = "MainForm";
+            form.DataIOSource.Target = m_List;
+            Form dialog = m_Panel.AddDialog();
+            GXButton button = AddButton(form, "Settings");
+            button.Command.Target = dialog;
+            byte[] data = m_Panel.SaveUI(((DesignerHost)m_Panel.MainContainer.GetService(typeof(IDesignerHost))).Components);
+
+            GXDesignPanel panel = new GXDesignPanel();
+            m_Window.Controls.Add(panel);
+            panel.MainContainer.AddService(typeof(GXDeviceList), m_List);
+            ArrayList forms = new ArrayList();
+            panel.OnRefreshItems += delegate(ICollection items) { forms.AddRange(items); };
+            panel.LoadFile(data, m_List);
+            Assert.Equal(new string[] { "MainForm", dialog.Name }, new string[] { ((Form)forms[0]).Name, ((Form)forms[1]).Name });
+            GXButton loaded = (GXButton)((Form)forms[0]).Controls[0];
+            Assert.Equal("Settings", loaded.Text);
+            Assert.Equal(new Point(40, 40), loaded.Location);
+            Assert.Same(forms[1], loaded.Command.Target);
+            Assert.Same(m_List, ((GXForm)forms[0]).DataIOSource.Target);
+            Assert.False(panel.Dirty);
+        }
+
+        [Fact]
+        public void EditCommandsActOnTheSelectedControls()
+        {
+            Form form = m_Panel.AddForm();
+            GXButton first = AddButton(form, "First");
+            GXButton second = AddButton(form, "Second");
+            m_Panel.SelectItems(new object[] { first });
+            m_Panel.Copy();
+            m_Panel.Paste();
+            Assert.Equal(3, form.Controls.Count);
+            GXButton pasted = (GXButton)form.Controls[0];
+            Assert.Equal(new Point(48, 48), pasted.Location);
+            Assert.NotSame(first.Command, pasted.Command);
+            Assert.Equal(1, m_Panel.SelectionCount);
+
+            m_Panel.SelectItems(new object[] { second });
+            m_Panel.BringToFront();
+            Assert.Same(second, form.Controls[0]);
+            m_Panel.SendToBack();
+            Assert.Same(second, form.Controls[2]);
+            m_Panel.LockControls();
+            Assert.True(m_Panel.IsLocked);
+            Assert.Equal(true, TypeDescriptor.GetProperties(second)["Locked"].GetValue(second));
+
+            m_Panel.Cut();
+            Assert.Equal(2, form.Controls.Count);
+            Assert.True(second.IsDisposed);
+            m_Panel.SelectAll();
+            Assert.Equal(3, m_Panel.SelectionCount);
+            m_Panel.SelectItems(new object[] { first });
+            m_Panel.Delete();
+            Assert.Equal(1, form.Controls.Count);
+            Assert.True(m_Panel.Dirty);
+        }
+    }
+}
