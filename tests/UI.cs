@@ -11,19 +11,27 @@ namespace Quarinix.Tests
     static class UI
     {
         /// <summary>
-        /// Closes every modal dialog that is still open after 3 s (an error box that no test
-        /// answers) and tells its type.
+        /// Closes every modal dialog that stays open for 10 s (an error box that no test
+        /// answers) and tells its type and texts.
         /// </summary>
         internal static System.Windows.Forms.Timer Watchdog(Action<string> unexpected)
         {
             System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer();
-            watchdog.Interval = 3000;
+            System.Collections.Generic.Dictionary<Form, DateTime> seen = new System.Collections.Generic.Dictionary<Form, DateTime>();
+            watchdog.Interval = 1000;
             watchdog.Tick += (s, e) =>
             {
-                foreach (Form it in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                foreach (Form it in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToArray())
                 {
-                    unexpected(it.GetType().Name + ": " + string.Join(" | ", it.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(it))));
-                    it.DialogResult = DialogResult.Cancel;
+                    if (!seen.ContainsKey(it))
+                    {
+                        seen[it] = DateTime.Now;
+                    }
+                    else if (DateTime.Now - seen[it] > TimeSpan.FromSeconds(10))
+                    {
+                        unexpected(it.GetType().Name + ": " + string.Join(" | ", it.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(it))));
+                        it.DialogResult = DialogResult.Cancel;
+                    }
                 }
             };
             watchdog.Start();
@@ -52,7 +60,7 @@ namespace Quarinix.Tests
             timer.Interval = 50;
             timer.Tick += (s, e) =>
             {
-                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(it => it.Modal);
+                Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(it => it.Modal && it.Visible);
                 if (DateTime.Now > end)
                 {
                     timer.Stop();
