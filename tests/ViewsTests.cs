@@ -185,7 +185,7 @@ namespace Quarinix.Tests
         [Fact]
         public void DevicesAreAddedAndClonedThroughTheDevicePropertiesDialog()
         {
-            m_Device.Save(Path.Combine(Path.GetDirectoryName(m_Device.DeviceTemplatePath), "Added.gxt"), GXDeviceList.Protocols["Meter"]);
+            m_Device.Save(m_Device.DeviceTemplatePath, GXDeviceList.Protocols["Meter"]);
             GXDevicesListView list = Host(new GXDevicesListView());
             list.DeviceList = m_List;
             list.Items[0].Selected = true;
@@ -201,6 +201,7 @@ namespace Quarinix.Tests
             Click(tree, "Clone");
             Assert.Equal(3, m_Group.Devices.Count);
             Assert.Equal("Meter 1", tree.Nodes[0].Nodes[0].Nodes[2].Text);
+            File.Delete(m_Device.DeviceTemplatePath);
         }
 
         [Fact]

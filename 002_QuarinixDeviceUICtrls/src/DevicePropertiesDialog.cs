@@ -24,6 +24,7 @@ namespace Quarinix.DeviceUICtrls
         private GXDeviceCollection m_ActiveServers = null;
         private GXDeviceList m_DeviceList = null;
         private GXDevice m_Device = null;
+        private GXDevice m_ReplacedDevice = null;
         private IGXMedia2 m_NewMedia = null;
         private System.Windows.Forms.Button CancelBtn;
         private System.Windows.Forms.Button OKBtn;
@@ -100,8 +101,8 @@ namespace Quarinix.DeviceUICtrls
             try
             {
                 //Required for Windows Form Designer support
-                GetDeviceGroup(target);
                 InitializeComponent();
+                GetDeviceGroup(target);
                 //Setup language specific strings that cannot be localized with resx..
                 DeviceTypeCb.DrawMode = DrawMode.OwnerDrawFixed;
                 DeviceTypeCb.DrawItem += new DrawItemEventHandler(DeviceTypeCb_DrawItem);
@@ -151,9 +152,9 @@ namespace Quarinix.DeviceUICtrls
                     this.UpdateResendCnt(m_Device.ResendCount);
                     this.UpdateWaitTime(m_Device.WaitTime);
                 }
-                // The group picker is enabled only when the dialog was opened on the active device
+                // The group picker is enabled unless the dialog was opened on the active device
                 // collection.
-                DeviceGroupCb.Enabled = m_ActiveServers != null;
+                DeviceGroupCb.Enabled = m_ActiveServers == null;
                 m_DeviceList = list;
                 SetupDeviceTypesList();
 
@@ -187,7 +188,7 @@ namespace Quarinix.DeviceUICtrls
                 OKBtn.Enabled = false;
                 GXCommon.ShowError(ex);
                 this.DialogResult = DialogResult.Cancel;
-                this.Close();
+                this.Load += delegate { this.Close(); };
             }
         }
 
@@ -251,7 +252,7 @@ namespace Quarinix.DeviceUICtrls
             {
                 throw new Exception(Quarinix.DeviceUICtrls.Properties.Resources.NoDevicesInstalledTxt);
             }
-            else if (m_Device != null && m_DeviceList.SelectedItem == m_Device)
+            else if (m_Device != null)
             {
                 //Set selected device type if known.
                 foreach (GXDeviceType it in DeviceTypeCb.Items)
@@ -685,21 +686,20 @@ namespace Quarinix.DeviceUICtrls
             {
                 if (!init)
                 {
-                    // The parent is read before disposing so that the replacement device goes into
-                    // the same collection.
-                    GXDeviceCollection devs = m_Device.Parent;
                     GXDeviceType oldType = this.DeviceTypeCb.SelectedItem as GXDeviceType;
-                    if (m_Device != null)
+                    // A device that the dialog made is disposed; a device of a group is replaced
+                    // on OK, so that Cancel keeps it.
+                    if (m_Device.Parent == null)
                     {
                         m_Device.Dispose();
+                    }
+                    else
+                    {
+                        m_ReplacedDevice = m_Device;
                     }
                     // A new device is built for the selected type. It takes the name typed so far,
                     // not the old device's settings.
                     m_Device = GXDevice.Create(oldType.Protocol, oldType.Name, this.DeviceNameTb.Text);
-                    if (devs != null)
-                    {
-                        devs.Add(m_Device);
-                    }
                 }
                 this.MediaListCb.Items.Clear();
                 if (this.DeviceTypeCb.SelectedIndex == -1)
@@ -799,6 +799,11 @@ namespace Quarinix.DeviceUICtrls
                 // This is the inverse of the constructor's tick conversion. For example, 01:02:03
                 // gives 3 + 120 + 3600 = 3723 s. Any day part of the picker value is dropped.
                 m_Device.UpdateInterval = RefreshRateTp.Value.Second + RefreshRateTp.Value.Minute * 60 + RefreshRateTp.Value.Hour * 3600;
+                if (m_ReplacedDevice != null)
+                {
+                    m_ReplacedDevice.Parent.Remove(m_ReplacedDevice);
+                    m_ReplacedDevice.Dispose();
+                }
                 //Move group to another device group
                 if (group != null && !group.Devices.Contains(m_Device))
                 {
@@ -881,6 +886,7 @@ namespace Quarinix.DeviceUICtrls
         private void UpdateParameterGrids()
         {
             this.editParamPg.SelectedObject = m_Device;
+            this.ShowParamPg.SelectedObject = m_Device;
         }
 
         private void DefaultDeviceTypeBtn_Click(object sender, System.EventArgs e)

@@ -56,14 +56,17 @@ namespace Quarinix.DeviceUICtrls
 
         /// <summary>
         /// Relies on the popup disabling Reset when there is no selected item or descriptor.
-        /// Refresh shows the value after the reset.
+        /// Every selected object is reset. Refresh shows the value after the reset.
         /// </summary>
         private void OnResetMnu(object sender, System.EventArgs e)
         {
             try
             {
                 GridItem item = SelectedGridItem;
-                item.PropertyDescriptor.ResetValue(SelectedObject);                
+                foreach (object it in SelectedObjects)
+                {
+                    item.PropertyDescriptor.ResetValue(it);
+                }
                 this.Refresh();
             }
             catch (Exception ex)

@@ -309,8 +309,7 @@ namespace Quarinix.DeviceUICtrls
         }
 
         /// <summary>
-        /// Called from the search thread as well as from cancel, so its control updates can run off
-        /// the UI thread.
+        /// Called on the UI thread: by cancel, and posted by the search thread.
         /// </summary>
         public void FinishSearch(bool ret)
         {
@@ -470,6 +469,7 @@ namespace Quarinix.DeviceUICtrls
                             // Navigation stays disabled while the search thread runs; FinishSearch
                             // enables it again.
                             btnNext.Enabled = btnBack.Enabled = false;
+                            IsClosing = false;
                             GXThread th = new GXThread(this);
                             m_SearchThread = new Thread(new ThreadStart(th.SearchThread));
                             m_SearchThread.Start();
@@ -540,6 +540,7 @@ namespace Quarinix.DeviceUICtrls
                 {
                     IsClosing = true;
                     m_SearchThread.Abort();
+                    m_SearchThread.Join();
                     m_SearchThread = null;
                     this.DialogResult = DialogResult.None;
                     FinishSearch(true);
@@ -577,8 +578,8 @@ namespace Quarinix.DeviceUICtrls
 
 
         /// <summary>
-        /// Runs on a worker thread and reports back only through FinishSearch, including when
-        /// FindDevices throws.
+        /// Runs on a worker thread and reports back only through FinishSearch, posted to the
+        /// dialog's thread, including when FindDevices throws.
         /// </summary>
         public void SearchThread()
         {
@@ -586,11 +587,11 @@ namespace Quarinix.DeviceUICtrls
             {
                 GXProtocolSearchAddIn addin = (GXProtocolSearchAddIn)m_Parent.Protocols[m_Parent.ProtocolsCB.Text];
                 bool ret = addin.FindDevices(m_Parent.m_FindGroup);
-                m_Parent.FinishSearch(ret);
+                m_Parent.BeginInvoke(new Action<bool>(m_Parent.FinishSearch), ret);
             }
             catch (Exception Ex)
             {
-                m_Parent.FinishSearch(false);
+                m_Parent.BeginInvoke(new Action<bool>(m_Parent.FinishSearch), false);
                 if (!m_Parent.IsClosing)
                 {
                     GXCommon.ShowError(Ex);

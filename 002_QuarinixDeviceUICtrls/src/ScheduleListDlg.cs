@@ -96,6 +96,8 @@ namespace Quarinix.DeviceUICtrls
 		{
 			if( disposing && m_Components != null )
 				m_Components.Dispose();
+			if( disposing )
+				m_TotalCountTimer.Dispose();
 			base.Dispose( disposing );
 		}
 

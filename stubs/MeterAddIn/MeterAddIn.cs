@@ -78,26 +78,32 @@ namespace Quarinix.Stubs
         }
 
         /// <summary>
-        /// Adds a line to the trace, on the thread of the trace box.
+        /// Adds a line to the trace, on the thread of the trace box; without a box nothing.
         /// </summary>
         static void Trace(TextBox trace, string text)
         {
-            trace.Invoke(new MethodInvoker(delegate { trace.AppendText(text + Environment.NewLine); }));
+            if (trace != null)
+            {
+                trace.Invoke(new MethodInvoker(delegate { trace.AppendText(text + Environment.NewLine); }));
+            }
         }
 
-        static void Progress(ProgressBar progress, int value, int maximum)
+        internal static void Progress(ProgressBar progress, int value, int maximum)
         {
-            progress.Invoke(new MethodInvoker(delegate
+            if (progress != null)
             {
-                progress.Maximum = maximum;
-                progress.Value = value;
-            }));
+                progress.Invoke(new MethodInvoker(delegate
+                {
+                    progress.Maximum = maximum;
+                    progress.Value = value;
+                }));
+            }
         }
 
         /// <summary>
         /// Adds the registers to the device: a category or a table for each group.
         /// </summary>
-        static void AddRegisters(GXDevice device, string[] registers, TextBox trace, ProgressBar progress)
+        internal static void AddRegisters(GXDevice device, string[] registers, TextBox trace, ProgressBar progress)
         {
             for (int pos = 0; pos != registers.Length; ++pos)
             {
@@ -177,7 +183,7 @@ namespace Quarinix.Stubs
         /// <summary>
         /// Sends a request to the meter and returns its answer.
         /// </summary>
-        static string Request(IGXMedia2 media, string request, int waitTime)
+        internal static string Request(IGXMedia2 media, string request, int waitTime)
         {
             object reply;
             media.SendSync(request + "\r\n", VariantType.String, null, "\r\n", 0, waitTime, false, VariantType.String, out reply);

@@ -853,5 +853,179 @@ namespace Quarinix.DeviceUICtrls.Properties {
                 return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DatabaseItem", resourceCulture)));
             }
         }
+
+        internal static string AddTxt {
+            get {
+                return ResourceManager.GetString("AddTxt", resourceCulture);
+            }
+        }
+
+        internal static string EditTxt {
+            get {
+                return ResourceManager.GetString("EditTxt", resourceCulture);
+            }
+        }
+
+        internal static string ScheduledDatesTxt {
+            get {
+                return ResourceManager.GetString("ScheduledDatesTxt", resourceCulture);
+            }
+        }
+
+        internal static string TotalRunCountTxt {
+            get {
+                return ResourceManager.GetString("TotalRunCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string FailedRunCountTxt {
+            get {
+                return ResourceManager.GetString("FailedRunCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleTxt {
+            get {
+                return ResourceManager.GetString("ScheduleTxt", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleListHelp {
+            get {
+                return ResourceManager.GetString("ScheduleListHelp", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleDatesHelp {
+            get {
+                return ResourceManager.GetString("ScheduleDatesHelp", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleAddHelp {
+            get {
+                return ResourceManager.GetString("ScheduleAddHelp", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleEditHelp {
+            get {
+                return ResourceManager.GetString("ScheduleEditHelp", resourceCulture);
+            }
+        }
+
+        internal static string ScheduleDeleteHelp {
+            get {
+                return ResourceManager.GetString("ScheduleDeleteHelp", resourceCulture);
+            }
+        }
+
+        internal static string TargetTxt {
+            get {
+                return ResourceManager.GetString("TargetTxt", resourceCulture);
+            }
+        }
+
+        internal static string ActionTxt {
+            get {
+                return ResourceManager.GetString("ActionTxt", resourceCulture);
+            }
+        }
+
+        internal static string NextRunTxt {
+            get {
+                return ResourceManager.GetString("NextRunTxt", resourceCulture);
+            }
+        }
+
+        internal static string RunCountTxt {
+            get {
+                return ResourceManager.GetString("RunCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string RunFailCountTxt {
+            get {
+                return ResourceManager.GetString("RunFailCountTxt", resourceCulture);
+            }
+        }
+
+        internal static string StartTimeTxt {
+            get {
+                return ResourceManager.GetString("StartTimeTxt", resourceCulture);
+            }
+        }
+
+        internal static string IntervalTxt {
+            get {
+                return ResourceManager.GetString("IntervalTxt", resourceCulture);
+            }
+        }
+
+        internal static string EnabledTxt {
+            get {
+                return ResourceManager.GetString("EnabledTxt", resourceCulture);
+            }
+        }
+
+        internal static string FinishTxt {
+            get {
+                return ResourceManager.GetString("FinishTxt", resourceCulture);
+            }
+        }
+
+        internal static string NextTxt {
+            get {
+                return ResourceManager.GetString("NextTxt", resourceCulture);
+            }
+        }
+
+        internal static string BackTxt {
+            get {
+                return ResourceManager.GetString("BackTxt", resourceCulture);
+            }
+        }
+
+        internal static string DevicesTxt {
+            get {
+                return ResourceManager.GetString("DevicesTxt", resourceCulture);
+            }
+        }
+
+        internal static string ProtocolTxt {
+            get {
+                return ResourceManager.GetString("ProtocolTxt", resourceCulture);
+            }
+        }
+
+        internal static string DeviceSearchTxt {
+            get {
+                return ResourceManager.GetString("DeviceSearchTxt", resourceCulture);
+            }
+        }
+
+        internal static string SelectProtocolTxt {
+            get {
+                return ResourceManager.GetString("SelectProtocolTxt", resourceCulture);
+            }
+        }
+
+        internal static string ProtocolSettingsTxt {
+            get {
+                return ResourceManager.GetString("ProtocolSettingsTxt", resourceCulture);
+            }
+        }
+
+        internal static string FoundDevicesTxt {
+            get {
+                return ResourceManager.GetString("FoundDevicesTxt", resourceCulture);
+            }
+        }
+
+        internal static System.Drawing.Bitmap DeviceHeader {
+            get {
+                return ((System.Drawing.Bitmap)(ResourceManager.GetObject("DeviceHeader", resourceCulture)));
+            }
+        }
     }
 }
