@@ -24,10 +24,23 @@ namespace Quarinix.Tests
         GXDevice m_Device;
         Form m_Form = new Form();
         GXDialogManager m_Manager;
-        List<string> m_Errors = new List<string>();
+        List<string> m_Boxes = new List<string>();
+        System.Windows.Forms.Timer m_Watchdog = new System.Windows.Forms.Timer();
+        string m_Unexpected;
 
         public DialogsTests()
         {
+            // Dialogs that a test leaves open are closed, and the test fails.
+            m_Watchdog.Interval = 20000;
+            m_Watchdog.Tick += (s, e) =>
+            {
+                foreach (Form it in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                {
+                    m_Unexpected = it.GetType().Name;
+                    it.DialogResult = DialogResult.Cancel;
+                }
+            };
+            m_Watchdog.Start();
             m_Meter.Start(0);
             m_List.Name = "Plant";
             m_Group.Name = "Group 1";
@@ -48,9 +61,11 @@ namespace Quarinix.Tests
 
         public void Dispose()
         {
+            m_Watchdog.Dispose();
             m_Device.Dispose();
             m_Form.Dispose();
             m_Meter.Stop();
+            Assert.Null(m_Unexpected);
         }
 
         /// <summary>
@@ -74,11 +89,12 @@ namespace Quarinix.Tests
         }
 
         /// <summary>
-        /// Clicks the button of the dialog while the next error box is answered and counted.
+        /// Clicks the button of the dialog while the next message box is answered and its
+        /// caption kept.
         /// </summary>
-        void ClickExpectingError(Button button)
+        void ClickAndAnswer(Button button)
         {
-            OnDialog(box => { m_Errors.Add(box.Text); box.DialogResult = DialogResult.OK; });
+            OnDialog(box => { m_Boxes.Add(box.Text); box.DialogResult = DialogResult.OK; });
             button.PerformClick();
         }
 
@@ -117,7 +133,7 @@ namespace Quarinix.Tests
                 foreach (string name in new string[] { " ", "Line.1", "42" })
                 {
                     Find<TextBox>(dlg, "txtDeviceListName").Text = name;
-                    ClickExpectingError((Button)dlg.AcceptButton);
+                    ClickAndAnswer((Button)dlg.AcceptButton);
                     kept.Add(m_List.Name + dlg.DialogResult);
                 }
                 Find<TextBox>(dlg, "txtDeviceListName").Text = "Line 1";
@@ -125,7 +141,7 @@ namespace Quarinix.Tests
                 dlg.AcceptButton.PerformClick();
             });
             m_Manager.EditItem(m_List);
-            Assert.Equal(3, m_Errors.Count);
+            Assert.Equal(3, m_Boxes.Count);
             Assert.All(kept, it => Assert.Equal("PlantNone", it));
             Assert.Equal("Line 1", m_List.Name);
             Assert.Equal(DisabledActions.Read, m_List.DisabledActions);
@@ -148,7 +164,7 @@ namespace Quarinix.Tests
             {
                 Find<TextBox>(dlg, "DeviceNameTb").Text = "Meter X";
                 Find<TextBox>(dlg, "ResendCountTb").Text = "x";
-                ClickExpectingError((Button)dlg.AcceptButton);
+                ClickAndAnswer((Button)dlg.AcceptButton);
                 seen.Add(m_Device.Name);
                 Find<TextBox>(dlg, "ResendCountTb").Text = "5";
                 DeviceGroupView groups = Find<DeviceGroupView>(dlg, "DeviceGroupCb");
@@ -163,7 +179,7 @@ namespace Quarinix.Tests
             });
             m_Manager.EditItem(m_Device.Categories[0]);
             Assert.Equal(new object[] { "Meter 1", true, m_Device }, seen);
-            Assert.Single(m_Errors);
+            Assert.Single(m_Boxes);
             Assert.Same(m_Device, group.Devices[0]);
             Assert.Empty(m_Group.Devices);
             Assert.Equal("Meter X", m_Device.Name);
@@ -185,9 +201,9 @@ namespace Quarinix.Tests
             Assert.Same(m_Device, Assert.Single(group.Devices));
 
             // A target without a group is refused before the dialog is shown.
-            OnDialog(box => { m_Errors.Add(box.Text); box.DialogResult = DialogResult.OK; });
+            OnDialog(box => { m_Boxes.Add(box.Text); box.DialogResult = DialogResult.OK; });
             Assert.Equal(DialogResult.Cancel, m_Manager.NewDevice(null, m_List, m_List));
-            Assert.Equal(2, m_Errors.Count);
+            Assert.Equal(2, m_Boxes.Count);
             File.Delete(m_Device.DeviceTemplatePath);
             File.Delete(Path.Combine(dir, "Alpha.gxt"));
         }
@@ -195,8 +211,11 @@ namespace Quarinix.Tests
         [Fact]
         public void SchedulesAreAddedRunCountedEditedAndDeleted()
         {
-            List<ScheduleState> states = new List<ScheduleState>();
-            m_List.Schedules.OnUpdated += (s, e) => { lock (states) states.Add(((GXScheduleEventArgs)e).Status); };
+            GXEventLog log = new GXEventLog();
+            log.LogPath = string.Empty;
+            log.ShowInformationMessages = true;
+            log.DeviceList = m_List;
+            m_Form.Controls.Add(log);
             GXSchedule schedule = null;
             List<string> rows = new List<string>();
             OnDialog(dlg =>
@@ -205,7 +224,6 @@ namespace Quarinix.Tests
                 {
                     editor.Controls.OfType<ComboBox>().First().SelectedItem = m_Device;
                     editor.Controls.OfType<NumericUpDown>().First().Value = 1;
-                    editor.Controls.OfType<CheckBox>().First().Checked = true;
                     editor.AcceptButton.PerformClick();
                 });
                 Find<Button>(dlg, "AddBtn").PerformClick();
@@ -218,6 +236,7 @@ namespace Quarinix.Tests
                 Pump(() => list.Items[0].SubItems[5].Text != "0");
                 rows.Add(string.Join("|", list.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Take(2).Select(it => it.Text)));
                 list.Items[0].Selected = true;
+                ClickAndAnswer(Find<Button>(dlg, "ShowDatesBtn"));
                 OnDialog(editor => { editor.Controls.OfType<CheckBox>().First().Checked = false; editor.AcceptButton.PerformClick(); });
                 Find<Button>(dlg, "EditBtn").PerformClick();
                 OnDialog(box => box.DialogResult = DialogResult.Yes);
@@ -229,12 +248,15 @@ namespace Quarinix.Tests
                 dlg.ShowDialog(m_Form);
             }
             Assert.Equal(new string[] { "Meter 1|Read" }, rows);
+            Assert.Equal(new string[] { "Scheduled dates" }, m_Boxes);
             Assert.Empty(m_List.Schedules);
             int runs = schedule.RunCount;
             Assert.True(runs >= 3 && schedule.RunFailCount >= 1);
             Assert.Equal("230", m_Device.Categories.Find("General").Properties.Find("Voltage", null).GetValue(true).ToString());
-            Assert.Equal(new ScheduleState[] { ScheduleState.Start, ScheduleState.End }, states.Take(2).ToArray());
-            Assert.Equal(ScheduleState.Deactivated, states.Last());
+            Func<string[]> logged = () => log.Items.Cast<ListViewItem>().Select(it => it.SubItems[1].Text + "|" + it.SubItems[3].Text).ToArray();
+            Pump(() => logged().Contains("Schedule 1|Schedule deactivated"));
+            Assert.Equal(new string[] { "Schedule 1|Schedule started", "Schedule 1|Schedule ended" }, logged().Take(2));
+            Assert.Contains("Schedule 1|Schedule deactivated", logged());
             Thread.Sleep(1500);
             Assert.Equal(runs, schedule.RunCount);
         }

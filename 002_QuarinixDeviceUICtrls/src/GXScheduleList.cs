@@ -120,14 +120,15 @@ namespace Quarinix.DeviceUICtrls
         }
 
         /// <summary>
-        /// Adds a schedule that the user makes in the schedule dialog. It reads the whole list by
-        /// default.
+        /// Adds a schedule that the user makes in the schedule dialog. By default it runs and
+        /// reads the whole list.
         /// </summary>
         public void CreateNewSchedule()
         {
             GXSchedule schedule = new GXSchedule();
             schedule.Name = Resources.ScheduleTxt + " " + (m_List.Schedules.Count + 1);
             schedule.Target = m_List;
+            schedule.Enabled = true;
             using (GXScheduleDlg dlg = new GXScheduleDlg(schedule, m_List))
             {
                 if (dlg.ShowDialog(this) == DialogResult.OK)

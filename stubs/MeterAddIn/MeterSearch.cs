@@ -20,6 +20,7 @@ namespace Quarinix.Stubs
         public override Form GetWizardForm()
         {
             Form form = new Form();
+            form.FormBorderStyle = FormBorderStyle.None;
             m_Host = new TextBox();
             m_Host.Text = "localhost";
             m_FirstPort = new TextBox();
