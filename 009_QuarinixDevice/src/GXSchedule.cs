@@ -200,10 +200,10 @@ namespace Quarinix.Device
         }
 
         /// <summary>
-        /// Runs the action on the target now, telling Start and End. A failure is counted and
-        /// reported to the devices' views by the transaction.
+        /// Runs the action on the target, telling Start and End. A failure is counted; the
+        /// devices report their own errors.
         /// </summary>
-        public void Run()
+        void Run()
         {
             Notify(GXEventType.Updated, this, new GXScheduleEventArgs(this, ScheduleState.Start));
             GXTransactionManager manager = new GXTransactionManager();
