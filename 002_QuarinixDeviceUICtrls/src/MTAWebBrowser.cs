@@ -260,8 +260,10 @@ namespace Quarinix.DeviceUICtrls
                 Thread.Sleep(100);
             }
             // Disposal happens on the thread that created the control, once the loop has ended.
-            m_WebBrowser.Dispose();
+            // The field is cleared first, so calls made while the browser is disposed are dropped.
+            System.Windows.Forms.WebBrowser browser = m_WebBrowser;
             m_WebBrowser = null;            
+            browser.Dispose();
         }
 
         /// <summary>

@@ -124,6 +124,51 @@ namespace Quarinix.Win32
             }
         }
 
+        [DllImport("user32.dll", EntryPoint = "SetParent")]
+        static extern IntPtr NativeSetParent(IntPtr hWndChild, IntPtr hWndNewParent);
+
+        [DllImport("user32.dll", EntryPoint = "ShowWindow")]
+        static extern bool NativeShowWindow(IntPtr hWnd, int cmdShow);
+
+        /// <summary>
+        /// Makes the window a child of the new parent and returns the previous parent. Elsewhere the
+        /// control moves into the controls of the parent, whichever thread created either of them.
+        /// </summary>
+        public static int SetParent(int hWndChild, int hWndNewParent)
+        {
+            if (m_Native)
+            {
+                return NativeSetParent(new IntPtr(hWndChild), new IntPtr(hWndNewParent)).ToInt32();
+            }
+            Control child = Control.FromHandle(new IntPtr(hWndChild));
+            if (child == null)
+            {
+                return 0;
+            }
+            Control old = child.Parent;
+            child.Parent = Control.FromHandle(new IntPtr(hWndNewParent));
+            return old == null ? 0 : old.Handle.ToInt32();
+        }
+
+        /// <summary>
+        /// Shows (any command but SW_HIDE, 0) or hides the window and returns whether it was visible.
+        /// </summary>
+        public static bool ShowWindow(int hWnd, int cmdShow)
+        {
+            if (m_Native)
+            {
+                return NativeShowWindow(new IntPtr(hWnd), cmdShow);
+            }
+            Control c = Control.FromHandle(new IntPtr(hWnd));
+            if (c == null)
+            {
+                return false;
+            }
+            bool visible = c.Visible;
+            c.Visible = cmdShow != 0;
+            return visible;
+        }
+
         /// <summary>
         /// Calls the window procedure of the control that owns the handle. A handle of no control
         /// of this process returns 0.
