@@ -89,9 +89,27 @@ namespace Quarinix.Tests
         /// </summary>
         void ImportFromMeter()
         {
+            Import(null);
+        }
+
+        /// <summary>
+        /// Goes through the import wizard, from the device or from the register file, leaving
+        /// out the tables.
+        /// </summary>
+        void Import(string file)
+        {
             OnDialog(dlg =>
             {
                 Button next = Find<Button>(dlg, it => it.Text == "Next >");
+                if (file != null)
+                {
+                    Find<RadioButton>(dlg, it => it.Text == "Meter File").Checked = true;
+                    next.PerformClick();
+                    // The file as Add file... lists it: its name and its folder.
+                    ListView files = (ListView)Field(dlg, "MIBList");
+                    files.Items.Add(Path.GetFileName(file)).SubItems.Add(Path.GetDirectoryName(file) + Path.DirectorySeparatorChar);
+                    next.Enabled = true;
+                }
                 Timer timer = new Timer();
                 timer.Interval = 100;
                 timer.Tick += (s, e) =>
@@ -163,6 +181,86 @@ namespace Quarinix.Tests
             view.RemoveMnu_Click(null, null);
             Assert.Equal(3, general.Properties.Count);
             Assert.Equal(3, view.PropertyList.Nodes[0].Nodes[1].Nodes[0].Nodes.Count);
+        }
+
+        [Fact]
+        public void ImportFromAFileAndExportAndInstallThePackage()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllLines(file, new string[] { "C;Main;Energy;System.Double;kWh;R", "T;Profile;Power;System.Double;W;R" });
+            NewDevice("Exported");
+            Import(file);
+            GXDevice device = Panel.Device;
+            Assert.Equal("Energy", device.Categories.Find("Main").Properties[0].Name);
+            Assert.Equal(0, device.Tables.Count);
+            m_Main.SaveMnu_Click(null, null);
+
+            string package = Path.Combine(Path.GetTempPath(), "Exported.gxz");
+            GXZip.Export(device, package);
+            File.Delete(device.DeviceTemplatePath);
+            GXDeviceType type = GXZip.Import(m_Main, package);
+            Assert.Equal("Exported", type.Name);
+            Assert.Equal("Meter", type.Protocol);
+            Assert.NotNull(GXDevice.Load(type.Path, GXDeviceList.Protocols["Meter"]).Categories.Find("Main"));
+            // An installed type is kept unless the user overwrites it.
+            File.WriteAllText(type.Path, "kept");
+            OnDialog(dlg => dlg.DialogResult = DialogResult.No);
+            GXZip.Import(m_Main, package);
+            Assert.Equal("kept", File.ReadAllText(type.Path));
+        }
+
+        [Fact]
+        public void ProtocolsMenuInstallsAnOfferedUpdateForTheNextStart()
+        {
+            // The update source of the tests' configuration offers a newer Meter add-in.
+            string source = Directory.CreateDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpdateSource")).FullName;
+            File.Copy(Path.Combine(GXCommon.ProtocolAddInsPath, "MeterAddIn.dll"), Path.Combine(source, "MeterUpdate.dll"), true);
+            File.WriteAllText(Path.Combine(source, "updates.txt"), "AddIn;Meter;9.9.9.9;MeterUpdate.dll\n");
+            bool offered = false;
+            GXProtocolUpdater.CheckUpdates(new GXProtocolUpdater.CheckUpdatesEventHandler(() => offered = true));
+            Assert.True(offered);
+            string cached = Path.Combine(GXCommon.ProtocolAddInsPath, "cached");
+            try
+            {
+                string restart = null;
+                OnDialog(dlg =>
+                {
+                    Assert.Equal("Update", Find<ListView>(dlg, it => true).Items[1].SubItems[2].Text);
+                    OnDialog(box => { restart = ((Form)box).GetType().Name; box.DialogResult = DialogResult.OK; });
+                    dlg.AcceptButton.PerformClick();
+                });
+                Call(m_Main, "ProtocolsMnu_Click");
+                Assert.Equal("MessageBoxForm", restart);
+                Assert.True(File.Exists(Path.Combine(cached, "MeterUpdate.dll")));
+
+                // The program moves the cached add-in into the add-in folder when it starts.
+                Timer close = new Timer();
+                close.Interval = 500;
+                close.Tick += (s, e) =>
+                {
+                    Form main = Application.OpenForms.Cast<Form>().FirstOrDefault(it => it is MainForm && it != m_Main && it.Visible);
+                    if (main != null)
+                    {
+                        close.Dispose();
+                        main.Close();
+                    }
+                };
+                close.Start();
+                typeof(MainForm).GetMethod("Main", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+                Assert.False(Directory.Exists(cached));
+                Assert.True(File.Exists(Path.Combine(GXCommon.ProtocolAddInsPath, "MeterUpdate.dll")));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(source, "updates.txt"));
+                File.Delete(Path.Combine(GXCommon.ProtocolAddInsPath, "MeterUpdate.dll"));
+                if (Directory.Exists(cached))
+                {
+                    Directory.Delete(cached, true);
+                }
+            }
+            OnDialog(dlg => dlg.AcceptButton.PerformClick());
+            Assert.Equal(GXProtocolUpdater.ProtocolUpdateStatus.None, GXProtocolUpdater.ShowAddins(m_Main, true));
         }
 
         [Fact]

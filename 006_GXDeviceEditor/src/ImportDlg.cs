@@ -277,6 +277,7 @@ namespace GXDeviceEditor
             this.AddMIBBtn.Location = new System.Drawing.Point(392, 8);
             this.AddMIBBtn.Name = "AddMIBBtn";
             this.AddMIBBtn.Size = new System.Drawing.Size(96, 23);
+            this.AddMIBBtn.Click += new System.EventHandler(this.AddMIBBtn_Click);
             this.AddMIBBtn.TabIndex = 13;
             this.AddMIBBtn.Text = "Add file...";
             // 
@@ -1118,6 +1119,30 @@ namespace GXDeviceEditor
             {
                 GXCommon.ShowError(this, Ex);
                 DialogResult = DialogResult.None;
+            }
+        }
+
+        private void AddMIBBtn_Click(object sender, System.EventArgs e)
+        {
+            try
+            {
+                OpenFileDialog dlg = new OpenFileDialog();
+                dlg.Multiselect = true;
+                dlg.Filter = m_fileFilters;
+                if (dlg.ShowDialog(this) == DialogResult.OK)
+                {
+                    foreach (string it in dlg.FileNames)
+                    {
+                        // The folder ends with a separator: the name is appended to it when the
+                        // files are imported.
+                        MIBList.Items.Add(Path.GetFileName(it)).SubItems.Add(Path.GetDirectoryName(it) + Path.DirectorySeparatorChar);
+                    }
+                    btnNext.Enabled = (MIBList.Items.Count != 0);
+                }
+            }
+            catch (Exception Ex)
+            {
+                GXCommon.ShowError(this, Ex);
             }
         }
 

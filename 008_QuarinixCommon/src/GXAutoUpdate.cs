@@ -13,12 +13,13 @@ namespace Quarinix.Common
         System.Threading.Timer m_Timer;
 
         /// <summary>
-        /// Checks the update source now; an offered newer version is told in a message box that
-        /// the window owns.
+        /// Checks the update source now; an offered newer version of the application of the
+        /// window is told in a message box that the window owns.
         /// </summary>
         public void CheckUpdates(IntPtr owner)
         {
-            AssemblyName app = Assembly.GetEntryAssembly().GetName();
+            // The application is the one of the window.
+            AssemblyName app = Control.FromHandle(owner).GetType().Assembly.GetName();
             GXUpdate[] updates;
             try
             {
