@@ -9,6 +9,7 @@ using Quarinix.Device.Editor;
 using Quarinix.DeviceUICtrls;
 using Quarinix.Stubs;
 using Xunit;
+using static Quarinix.Tests.UI;
 
 namespace Quarinix.Tests
 {
@@ -148,17 +149,9 @@ namespace Quarinix.Tests
         {
             Meter meter = new Meter(null);
             meter.Start(0);
-            GXDevice device = GXDevice.Create("Meter", "Transactions", "Meter 1");
+            GXDevice device = MeterDevice("Transactions", "Meter 1", meter.Port);
             try
             {
-                IGXMedia2 media = (IGXMedia2)device.GXClient.SelectMedia("Net");
-                media.SetSettings("<Port>" + meter.Port + "</Port>");
-                TextBox trace = new TextBox();
-                ProgressBar progress = new ProgressBar();
-                trace.CreateControl();
-                progress.CreateControl();
-                GXDeviceList.Protocols["Meter"].ImportFromDevice(new Form[0], device, ref trace, media, ref progress);
-                device.GXClient.AssignMedia(media);
                 m_Device = device;
                 GXProperty voltage = device.Categories.Find("General").Properties.Find("Voltage", null);
                 voltage.Minimum = 0;

@@ -13,6 +13,7 @@ using Quarinix.Device;
 using Quarinix.DeviceUICtrls;
 using Quarinix.Stubs;
 using Xunit;
+using static Quarinix.Tests.UI;
 
 namespace Quarinix.Tests
 {
@@ -25,35 +26,18 @@ namespace Quarinix.Tests
         Form m_Form = new Form();
         GXDialogManager m_Manager;
         List<string> m_Boxes = new List<string>();
-        System.Windows.Forms.Timer m_Watchdog = new System.Windows.Forms.Timer();
+        System.Windows.Forms.Timer m_Watchdog;
         string m_Unexpected;
 
         public DialogsTests()
         {
             // Dialogs that a test leaves open are closed, and the test fails.
-            m_Watchdog.Interval = 20000;
-            m_Watchdog.Tick += (s, e) =>
-            {
-                foreach (Form it in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
-                {
-                    m_Unexpected = it.GetType().Name;
-                    it.DialogResult = DialogResult.Cancel;
-                }
-            };
-            m_Watchdog.Start();
+            m_Watchdog = Watchdog(it => m_Unexpected = it);
             m_Meter.Start(0);
             m_List.Name = "Plant";
             m_Group.Name = "Group 1";
             m_List.DeviceGroups.Add(m_Group);
-            m_Device = GXDevice.Create("Meter", "Dialogs", "Meter 1");
-            TextBox trace = new TextBox();
-            ProgressBar progress = new ProgressBar();
-            trace.CreateControl();
-            progress.CreateControl();
-            IGXMedia2 media = (IGXMedia2)m_Device.GXClient.SelectMedia("Net");
-            media.SetSettings("<Port>" + m_Meter.Port + "</Port>");
-            GXDeviceList.Protocols["Meter"].ImportFromDevice(new Form[0], m_Device, ref trace, media, ref progress);
-            m_Device.GXClient.AssignMedia(media);
+            m_Device = MeterDevice("Dialogs", "Meter 1", m_Meter.Port);
             m_Group.Devices.Add(m_Device);
             m_Form.Show();
             m_Manager = new GXDialogManager(m_Form);

@@ -8,6 +8,7 @@ using Quarinix.Communication.Internal;
 using Quarinix.Device;
 using Quarinix.Stubs;
 using Xunit;
+using static Quarinix.Tests.UI;
 
 namespace Quarinix.Tests
 {
@@ -21,15 +22,7 @@ namespace Quarinix.Tests
         public TransactionTests()
         {
             m_Meter.Start(0);
-            m_Device = GXDevice.Create("Meter", "Transactions", "Meter 1");
-            TextBox trace = new TextBox();
-            ProgressBar progress = new ProgressBar();
-            trace.CreateControl();
-            progress.CreateControl();
-            IGXMedia2 media = (IGXMedia2)m_Device.GXClient.SelectMedia("Net");
-            media.SetSettings("<Port>" + m_Meter.Port + "</Port>");
-            GXDeviceList.Protocols["Meter"].ImportFromDevice(new Form[0], m_Device, ref trace, media, ref progress);
-            m_Device.GXClient.AssignMedia(media);
+            m_Device = MeterDevice("Transactions", "Meter 1", m_Meter.Port);
             GXDeviceGroup group = new GXDeviceGroup();
             m_List.DeviceGroups.Add(group);
             group.Devices.Add(m_Device);

@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using Quarinix.Communication.Internal;
+using Quarinix.Device;
 
 namespace Quarinix.Tests
 {
@@ -10,6 +12,24 @@ namespace Quarinix.Tests
     /// </summary>
     static class UI
     {
+        /// <summary>
+        /// A device of the meter add-in's type, with the registers and the media of the meter
+        /// stand-in that answers on the port.
+        /// </summary>
+        internal static GXDevice MeterDevice(string type, string name, int port)
+        {
+            GXDevice device = GXDevice.Create("Meter", type, name);
+            TextBox trace = new TextBox();
+            ProgressBar progress = new ProgressBar();
+            trace.CreateControl();
+            progress.CreateControl();
+            IGXMedia2 media = (IGXMedia2)device.GXClient.SelectMedia("Net");
+            media.SetSettings("<Port>" + port + "</Port>");
+            GXDeviceList.Protocols["Meter"].ImportFromDevice(new Form[0], device, ref trace, media, ref progress);
+            device.GXClient.AssignMedia(media);
+            return device;
+        }
+
         /// <summary>
         /// Closes every modal dialog that stays open for 10 s (an error box that no test
         /// answers) and tells its type and texts.

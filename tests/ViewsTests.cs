@@ -52,16 +52,7 @@ namespace Quarinix.Tests
         /// </summary>
         GXDevice NewDevice(string name)
         {
-            GXDevice device = GXDevice.Create("Meter", "Views", name);
-            TextBox trace = new TextBox();
-            ProgressBar progress = new ProgressBar();
-            trace.CreateControl();
-            progress.CreateControl();
-            IGXMedia2 media = (IGXMedia2)device.GXClient.SelectMedia("Net");
-            media.SetSettings("<Port>" + m_Meter.Port + "</Port>");
-            GXDeviceList.Protocols["Meter"].ImportFromDevice(new Form[0], device, ref trace, media, ref progress);
-            device.GXClient.AssignMedia(media);
-            return device;
+            return MeterDevice("Views", name, m_Meter.Port);
         }
 
         T Host<T>(T view) where T : Control
