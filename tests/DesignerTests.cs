@@ -43,6 +43,38 @@ namespace Quarinix.Tests
             return button;
         }
 
+        /// <summary>
+        /// Hands a mouse message to the designer of the control, as the window of the control does.
+        /// </summary>
+        static void Mouse(Control target, int msg, Point point)
+        {
+            Message m = Message.Create(target.Handle, msg, IntPtr.Zero, (IntPtr)((point.Y << 16) | point.X));
+            target.WindowTarget.OnMessage(ref m);
+        }
+
+        [Fact]
+        public void DraggingAGrabHandleResizesTheControl()
+        {
+            Form form = m_Panel.AddForm();
+            GXButton button = AddButton(form, "Resize");
+            m_Panel.SelectItems(new object[] { button });
+            // The grab handles are placed where they are drawn.
+            UI.Pump();
+            int width = button.Width;
+            // The bottom right grab handle lies just outside the corner of the control.
+            Point handle = new Point(button.Right + 3, button.Bottom + 3);
+            Mouse(form, 0x201, handle);
+            // The designer lets the first move after the button goes down pass, and begins the
+            // drag at the second.
+            for (int pos = -10; pos <= 40; pos += 10)
+            {
+                Mouse(form, 0x200, new Point(handle.X + Math.Max(pos, 0), handle.Y));
+            }
+            Mouse(form, 0x202, new Point(handle.X + 40, handle.Y));
+            Assert.InRange(button.Width, width + 30, width + 50);
+            Assert.Equal(new Point(40, 40), button.Location);
+        }
+
         [Fact]
         public void SavedDesignLoadsBackTheSame()
         {

@@ -1,4 +1,6 @@
 using System;
+using System.ComponentModel;
+using System.ComponentModel.Design;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -84,6 +86,14 @@ namespace Quarinix.Tests
             m_Main.NewMnu_Click(null, null);
         }
 
+        GXButton AddButton()
+        {
+            Form form = Panel.SelectedDlg;
+            GXButton button = (GXButton)((IDesignerHost)form.Site.GetService(typeof(IDesignerHost))).CreateComponent(typeof(GXButton));
+            button.Parent = form;
+            return button;
+        }
+
         /// <summary>
         /// Goes through the import wizard from the device, leaving out the tables.
         /// </summary>
@@ -145,11 +155,26 @@ namespace Quarinix.Tests
             TreeView tree = ((PropertyView)Field(m_Main, "m_PropertyView")).PropertyList;
             Assert.Equal(3, tree.Nodes[0].Nodes[1].Nodes[0].Nodes.Count);
 
+            Panel.SelectItems(new object[] { AddButton() });
+            Call(m_Main, "CutMnu_Click");
+            Assert.Equal(0, Panel.SelectedDlg.Controls.Count);
+            Call(m_Main, "PasteMnu_Click");
+            Assert.IsType<GXButton>(Panel.SelectedDlg.Controls[0]);
+
+            // The first device type of the protocol: its folder is not there yet.
+            string folder = Path.GetDirectoryName(device.DeviceTemplatePath);
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
             m_Main.SaveMnu_Click(null, null);
             Assert.True(File.Exists(device.DeviceTemplatePath));
+            Assert.True(File.Exists(device.DeviceUIPath));
             Assert.False(Panel.Dirty);
             Call(m_Main, "CloseMnu_Click");
             Assert.Equal(0, tree.Nodes.Count);
+            m_Main.OnIdle(null, null);
+            Assert.Equal("GXDeviceEditor ", m_Main.Text);
 
             OnDialog(dlg =>
             {
@@ -160,6 +185,7 @@ namespace Quarinix.Tests
             Assert.NotSame(device, Panel.Device);
             Assert.NotNull(Panel.Device.Categories.Find("Settings").Properties.Find("Relay", null));
             Assert.Equal("EditorMeter", tree.Nodes[0].Text);
+            Assert.IsType<GXButton>(Panel.SelectedDlg.Controls[0]);
         }
 
         [Fact]
@@ -181,6 +207,21 @@ namespace Quarinix.Tests
             view.RemoveMnu_Click(null, null);
             Assert.Equal(3, general.Properties.Count);
             Assert.Equal(3, view.PropertyList.Nodes[0].Nodes[1].Nodes[0].Nodes.Count);
+
+            // A button reads Voltage, picked by its name as the property grid sets it: Voltage
+            // cannot be removed.
+            GXButton button = AddButton();
+            button.Command.Action = GXButtonCommand.GXAction.Read;
+            TypeDescriptor.GetProperties(button.Command)["Target"].SetValue(button.Command, "Voltage");
+            Assert.Same(general.Properties.Find("Voltage", null), button.Command.Target);
+            view.PropertyList.SelectedNode = view.PropertyList.Nodes[0].Nodes[1].Nodes[0].Nodes[1];
+            OnDialog(dlg =>
+            {
+                OnDialog(box => box.DialogResult = DialogResult.OK);
+                dlg.DialogResult = DialogResult.Yes;
+            });
+            view.RemoveMnu_Click(null, null);
+            Assert.Equal(3, general.Properties.Count);
         }
 
         [Fact]

@@ -65,6 +65,12 @@ namespace Quarinix.DeviceUICtrls
             }
             set
             {
+                // The property grid of this platform sets the name that is picked from the
+                // drop-down list.
+                if (value is string)
+                {
+                    value = TargetConverter.Find(this, (string)value);
+                }
                 m_Target = value;
                 m_DialogName = null;
                 m_Item = null;
@@ -143,10 +149,9 @@ namespace Quarinix.DeviceUICtrls
         /// </summary>
         class TargetConverter : TypeConverter
         {
-            static ArrayList GetTargets(ITypeDescriptorContext context)
+            static ArrayList GetTargets(GXButtonCommand cmd)
             {
                 ArrayList list = new ArrayList();
-                GXButtonCommand cmd = context == null ? null : context.Instance as GXButtonCommand;
                 if (cmd == null || cmd.m_Parent == null || cmd.m_Parent.Site == null)
                 {
                     return list;
@@ -178,6 +183,21 @@ namespace Quarinix.DeviceUICtrls
                 return list;
             }
 
+            /// <summary>
+            /// The target of the command with the name.
+            /// </summary>
+            internal static object Find(GXButtonCommand cmd, string name)
+            {
+                foreach (object it in GetTargets(cmd))
+                {
+                    if (GetName(it) == name)
+                    {
+                        return it;
+                    }
+                }
+                return null;
+            }
+
             static string GetName(object value)
             {
                 if (value == null)
@@ -199,7 +219,7 @@ namespace Quarinix.DeviceUICtrls
 
             public override StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
             {
-                return new StandardValuesCollection(GetTargets(context));
+                return new StandardValuesCollection(GetTargets(context == null ? null : context.Instance as GXButtonCommand));
             }
 
             public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
@@ -211,14 +231,7 @@ namespace Quarinix.DeviceUICtrls
             {
                 if (value is string)
                 {
-                    foreach (object it in GetTargets(context))
-                    {
-                        if (GetName(it) == (string)value)
-                        {
-                            return it;
-                        }
-                    }
-                    return null;
+                    return Find(context == null ? null : context.Instance as GXButtonCommand, (string)value);
                 }
                 return base.ConvertFrom(context, culture, value);
             }

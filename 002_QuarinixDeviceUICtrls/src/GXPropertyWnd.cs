@@ -129,7 +129,11 @@ namespace Quarinix.DeviceUICtrls
         /// <param name="sender">Item to remove.</param>
         public void Remove(object sender)
         {
+            // On this platform removing an item above the selected one selects the removed item
+            // for a moment: the handler is detached so that the designer does not select it.
+            PropertiesCB.SelectedIndexChanged -= new System.EventHandler(this.PropertiesCB_SelectedIndexChanged);
             PropertiesCB.Items.Remove(sender);
+            PropertiesCB.SelectedIndexChanged += new System.EventHandler(this.PropertiesCB_SelectedIndexChanged);
             propertyGrid.SelectedObject = null;
         }
 

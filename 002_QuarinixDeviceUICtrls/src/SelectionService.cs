@@ -8,16 +8,19 @@ namespace Quarinix.DeviceUICtrls
 {
     /// <summary>
     /// The selected components of a designed dialog; the first one is the primary selection.
-    /// A component removed from the host leaves the selection.
+    /// A component removed from the host leaves the selection; when nothing is left selected, the
+    /// root component (the dialog) is.
     /// </summary>
     public class SelectionService : ISelectionService
     {
         ArrayList m_Selected = new ArrayList();
+        DesignerHost m_Host;
 
         public event EventHandler SelectionChanged, SelectionChanging;
 
         public SelectionService(DesignerHost host)
         {
+            m_Host = host;
             host.ComponentRemoved += new ComponentEventHandler(OnComponentRemoved);
         }
 
@@ -142,6 +145,10 @@ namespace Quarinix.DeviceUICtrls
             {
                 ArrayList selected = new ArrayList(m_Selected);
                 selected.Remove(e.Component);
+                if (selected.Count == 0 && m_Host.RootComponent != null)
+                {
+                    selected.Add(m_Host.RootComponent);
+                }
                 Change(selected);
             }
         }

@@ -1724,6 +1724,7 @@ namespace GXDeviceEditor
             //Close all dialogs.            
             m_PropertyView.Clear();
             m_DesignForm.DesignPanel.Clear();
+            m_DesignForm.DesignPanel.Device = null;
             m_WindowList.Clear();
             m_Properties.Clear();
         }

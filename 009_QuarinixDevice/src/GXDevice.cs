@@ -468,13 +468,15 @@ namespace Quarinix.Device
         }
 
         /// <summary>
-        /// File of the designed user interface of the device type.
+        /// File of the designed user interface of the device type. The designer writes it before
+        /// the template is saved, so the folder of the protocol is made here.
         /// </summary>
         [Browsable(false)]
         public string DeviceUIPath
         {
             get
             {
+                Directory.CreateDirectory(Path.GetDirectoryName(DeviceTemplatePath));
                 return Path.ChangeExtension(DeviceTemplatePath, ".gxu");
             }
         }

@@ -16,7 +16,8 @@ namespace Quarinix.Device.Editor
 
     /// <summary>
     /// Designer of the controls of designed dialogs. A normal user is not shown the properties
-    /// that the framework marks as advanced; while a design is saved every property is seen.
+    /// that the framework marks as advanced; the hidden ones (Bounds, that the designer sizes the
+    /// controls with) stay, and while a design is saved every property is seen.
     /// </summary>
     public class GXDesigner : ControlDesigner
     {
@@ -64,7 +65,7 @@ namespace Quarinix.Device.Editor
             {
                 PropertyDescriptor p = it.Value as PropertyDescriptor;
                 EditorBrowsableAttribute att = p == null ? null : (EditorBrowsableAttribute)p.Attributes[typeof(EditorBrowsableAttribute)];
-                if (att != null && att.State == EditorBrowsableState.Advanced)
+                if (att != null && att.State == EditorBrowsableState.Advanced && p.IsBrowsable)
                 {
                     names.Add(it.Key);
                 }
