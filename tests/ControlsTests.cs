@@ -126,6 +126,11 @@ namespace Quarinix.Tests
             open.PerformClick();
             Assert.True(shown);
             Assert.False(dlg.Visible);
+            Assert.True(m_Form.Enabled);
+            // A dialog that is not modal is hidden.
+            dlg.Show();
+            close.PerformClick();
+            Assert.False(dlg.Visible);
         }
 
         [Fact]

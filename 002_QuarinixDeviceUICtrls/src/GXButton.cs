@@ -393,8 +393,17 @@ namespace Quarinix.DeviceUICtrls
                         Execute(false);
                         break;
                     case GXButtonCommand.GXAction.CloseDialog:
-                        // The parent is hidden, not closed, so it can be shown again.
-                        this.Parent.Hide();
+                        // The parent is hidden, not closed, so it can be shown again. A modal
+                        // dialog ends as it does on Windows, and its owner is enabled again.
+                        Form dialog = this.Parent as Form;
+                        if (dialog != null && dialog.Modal)
+                        {
+                            dialog.DialogResult = DialogResult.Cancel;
+                        }
+                        else
+                        {
+                            this.Parent.Hide();
+                        }
                         break;
                     default:
                         // Unknown actions throw. The catch below shows the error.
