@@ -329,6 +329,7 @@ namespace Quarinix.Tests
             grid.OnContextMenuPopup(grid, EventArgs.Empty);
             grid.ResetMnu.PerformClick();
             Assert.True(tree.ShowContextMenu);
+            Assert.Equal(8, grid.SelectedGridItem.Parent.GridItems.Count);
             bool help = grid.HelpVisible;
             grid.DescriptionMnu.PerformClick();
             Assert.NotEqual(help, grid.HelpVisible);

@@ -56,7 +56,9 @@ namespace Quarinix.DeviceUICtrls
 
         /// <summary>
         /// Relies on the popup disabling Reset when there is no selected item or descriptor.
-        /// Every selected object is reset. Refresh shows the value after the reset.
+        /// Every selected object is reset. Selecting the item again shows the value after the
+        /// reset; Refresh would select the objects again, which Mono has replaced with the owners
+        /// of their properties (a settings page with the object it shows).
         /// </summary>
         private void OnResetMnu(object sender, System.EventArgs e)
         {
@@ -67,7 +69,8 @@ namespace Quarinix.DeviceUICtrls
                 {
                     item.PropertyDescriptor.ResetValue(it);
                 }
-                this.Refresh();
+                SelectedGridItem = item.Parent;
+                SelectedGridItem = item;
             }
             catch (Exception ex)
             {
