@@ -100,6 +100,8 @@ namespace Quarinix.Tests
             // script are taken on the browser thread and lost there, without ending it.
             browser.SetDocumentText("<html><body onclick=\"window.external.OnMapClick(60.1, 24.9, true, false)\"></body></html>");
             browser.ExecuteScript("setCenter", 60.1, 24.9);
+            browser.SetSize(200, 100);
+            Wait(() => web.Width == 200 && web.Height == 100);
             browser.SetVisible(false);
             Wait(() => !web.Visible);
 

@@ -132,7 +132,8 @@ namespace Quarinix.Win32
 
         /// <summary>
         /// Makes the window a child of the new parent and returns the previous parent. Elsewhere the
-        /// control moves into the controls of the parent, whichever thread created either of them.
+        /// control moves into the controls of the parent, whichever thread created either of them,
+        /// undocked: the parent does not lay out a window that is made its child natively.
         /// </summary>
         public static int SetParent(int hWndChild, int hWndNewParent)
         {
@@ -146,6 +147,7 @@ namespace Quarinix.Win32
                 return 0;
             }
             Control old = child.Parent;
+            child.Dock = DockStyle.None;
             child.Parent = Control.FromHandle(new IntPtr(hWndNewParent));
             return old == null ? 0 : old.Handle.ToInt32();
         }
