@@ -103,6 +103,9 @@ namespace Quarinix.Tests
                 Button next = Find<Button>(dlg, it => it.Text == "Next >");
                 if (file != null)
                 {
+                    // To the media page of the device import and back first.
+                    next.PerformClick();
+                    Find<Button>(dlg, it => it.Text == "< Back").PerformClick();
                     Find<RadioButton>(dlg, it => it.Text == "Meter File").Checked = true;
                     next.PerformClick();
                     // The file as Add file... lists it: its name and its folder.
@@ -189,6 +192,8 @@ namespace Quarinix.Tests
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, new string[] { "C;Main;Energy;System.Double;kWh;R", "T;Profile;Power;System.Double;W;R" });
             NewDevice("Exported");
+            // A file import opens no media, so it needs no meter.
+            m_Meter.Stop();
             Import(file);
             GXDevice device = Panel.Device;
             Assert.Equal("Energy", device.Categories.Find("Main").Properties[0].Name);

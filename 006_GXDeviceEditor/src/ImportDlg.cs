@@ -885,8 +885,9 @@ namespace GXDeviceEditor
 
                         // The media is closed before its property pages apply, so new settings
                         // take effect on the OpenMedia call that follows. If OpenMedia throws, the
-                        // catch below closes the media again and the wizard stays on page 1.
-                        if (SelectedMedia != null)
+                        // catch below closes the media again and the wizard stays on page 1. A
+                        // file import leaves the media that an earlier pass selected alone.
+                        if (DeviceRB.Checked && SelectedMedia != null)
                         {
                             SelectedMedia.Close();                           
                             foreach (IPropertyPage page in m_MediaPropertyPages)
