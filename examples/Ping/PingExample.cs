@@ -18,7 +18,17 @@ class PingExample
         int lostCount = 0, total = 0, min = int.MaxValue, max = 0;
         for (int sent = 1; sent <= count; ++sent)
         {
-            PingReply reply = new Ping().Send(host, 1000);
+            PingReply reply;
+            try
+            {
+                reply = new Ping().Send(host, 1000);
+            }
+            catch (Exception ex)
+            {
+                // An unknown host, for example: no ping is sent.
+                Console.WriteLine("{0}: {1}", host, ex.Message);
+                return;
+            }
             // The codes of PingState are the ICMP status codes that IPStatus gives.
             PingState state = reply.Status == IPStatus.Success ? PingState.Ok : (PingState)(int)reply.Status;
             int time = (int)reply.RoundtripTime;
