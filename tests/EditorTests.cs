@@ -215,8 +215,11 @@ namespace Quarinix.Tests
             // cannot be removed.
             GXButton button = AddButton();
             button.Command.Action = GXButtonCommand.GXAction.Read;
+            Assert.Equal("Command target is unknown.", Panel.Tasks[0].Description);
             TypeDescriptor.GetProperties(button.Command)["Target"].SetValue(button.Command, "Voltage");
             Assert.Same(general.Properties.Find("Voltage", null), button.Command.Target);
+            // The task leaves the list as soon as the target is picked.
+            Assert.Equal(0, Panel.Tasks.Count);
             view.PropertyList.SelectedNode = view.PropertyList.Nodes[0].Nodes[1].Nodes[0].Nodes[1];
             OnDialog(dlg =>
             {

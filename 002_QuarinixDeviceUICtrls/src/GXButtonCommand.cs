@@ -66,11 +66,14 @@ namespace Quarinix.DeviceUICtrls
             set
             {
                 // The property grid of this platform sets the name that is picked from the
-                // drop-down list.
+                // drop-down list. It compares the item it reads back with the name and raises no
+                // PropertyValueChanged, so the change is reported to the designer here.
                 if (value is string)
                 {
                     value = TargetConverter.Find(this, (string)value);
                 }
+                GXSite site = new GXSite(this, "Target", m_Parent);
+                site.IsChange(m_Target, value);
                 m_Target = value;
                 m_DialogName = null;
                 m_Item = null;
@@ -82,6 +85,10 @@ namespace Quarinix.DeviceUICtrls
                 {
                     m_Item = new GXDataIOSource(null);
                     m_Item.Target = value;
+                }
+                if (site.Changed)
+                {
+                    site.NotifyChange();
                 }
             }
         }
