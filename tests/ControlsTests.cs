@@ -88,12 +88,25 @@ namespace Quarinix.Tests
             Assert.Equal("Volts", button.Text);
             Assert.False(button.Enabled);
 
+            bool scrolled = false;
+            bar.Scroll += delegate { scrolled = true; };
             ((TrackBar)bar).Value = 7;
             typeof(TrackBar).GetMethod("OnScroll", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(bar, new object[] { EventArgs.Empty });
             Assert.Equal(7.0, m_Property.GetValue(true));
+            Assert.True(scrolled);
 
             m_Device.NotifyError(this, new Exception("No answer."));
             Assert.Same(picture.ErrorImage, picture.Image);
+        }
+
+        [Fact]
+        public void AGaugeWithAnUpdateFrequencyStartsItsTimerWhenBound()
+        {
+            // The frequency is restored by a load before the device is set.
+            GXGauge gauge = new GXGauge();
+            gauge.UpdateFrequency = 100;
+            Bind(gauge, m_Property, null);
+            Assert.True(((System.Windows.Forms.Timer)typeof(GXGauge).GetField("m_UpdateTimer", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gauge)).Enabled);
         }
 
         [Fact]

@@ -3,6 +3,7 @@ using System.Collections;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using Quarinix.Device;
 using Quarinix.DeviceUICtrls;
@@ -84,6 +85,8 @@ namespace Quarinix.Tests
             Form dialog = m_Panel.AddDialog();
             GXButton button = AddButton(form, "Settings");
             button.Command.Target = dialog;
+            GXButton ok = AddButton(dialog, "OK");
+            ((GXDialog)dialog).AcceptButton = ok;
             byte[] data = m_Panel.SaveUI(((DesignerHost)m_Panel.MainContainer.GetService(typeof(IDesignerHost))).Components);
 
             GXDesignPanel panel = new GXDesignPanel();
@@ -99,6 +102,37 @@ namespace Quarinix.Tests
             Assert.Same(forms[1], loaded.Command.Target);
             Assert.Same(m_List, ((GXForm)forms[0]).DataIOSource.Target);
             Assert.False(panel.Dirty);
+            Assert.Equal("OK", ((Button)((GXDialog)forms[1]).AcceptButton).Text);
+            Assert.Same(((Form)forms[1]).Controls[0], ((GXDialog)forms[1]).AcceptButton);
+        }
+
+        [Fact]
+        public void RemovedDialogTakesItsOwnControlsAlong()
+        {
+            Form form = m_Panel.AddForm();
+            GXButton kept = AddButton(form, "Kept");
+            Form dialog = m_Panel.AddDialog();
+            GXButton removed = AddButton(dialog, "Removed");
+            m_Panel.SelectedDlg = form;
+            System.Collections.Generic.List<object> items = new System.Collections.Generic.List<object>();
+            m_Panel.OnItemRemoved += delegate(object it) { items.Add(it); };
+            m_Panel.RemoveDialog(dialog);
+            Assert.Contains(removed, items);
+            Assert.DoesNotContain(kept, items);
+        }
+
+        [Fact]
+        public void WindowsViewListsTheFormsInTheirSavedOrder()
+        {
+            GXForm[] forms = new GXForm[3];
+            for (int pos = 0; pos != 3; ++pos)
+            {
+                forms[pos] = (GXForm)m_Panel.AddForm();
+                forms[pos].Index = pos;
+            }
+            WindowsView view = new WindowsView();
+            view.ShowItems(new object[] { forms[2], forms[0], forms[1] });
+            Assert.Equal(forms, view.List.Items.Cast<ListViewItem>().Select(it => it.Tag));
         }
 
         [Fact]

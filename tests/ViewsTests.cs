@@ -170,6 +170,16 @@ namespace Quarinix.Tests
             Assert.Equal("33 %", status[0]);
             Assert.Equal("OK", list.Items[0].SubItems[3].Text);
             Assert.Equal(6, list.Items[0].ImageIndex);
+
+            // The menu of a connected device offers Disconnect; that of several devices both.
+            MenuItem connect = list.ContextMenu.MenuItems.Cast<MenuItem>().First(it => it.Text == "Connect");
+            list.Items[0].Selected = true;
+            list.OnContextMenuPopup(list, EventArgs.Empty);
+            Assert.False(connect.Visible);
+            m_Group.Devices.Add(NewDevice("Meter 2"));
+            list.Items[1].Selected = true;
+            list.OnContextMenuPopup(list, EventArgs.Empty);
+            Assert.True(connect.Visible);
             m_List.DeviceGroups.Remove(m_Group);
             Assert.Empty(list.Items);
         }

@@ -46,16 +46,27 @@ namespace Quarinix.DeviceUICtrls
                 }
             }
 
-            // The stored assembly name is replaced by the full name of the assembly that actually
-            // holds the type, so the final lookup binds to the loaded version and not the recorded
-            // one.
-            if (typeToDeserialize != null && assemblyName != typeToDeserialize.Assembly.FullName)
+            // The type found is returned as it is: a lookup by its qualified name finds nothing
+            // when its assembly was loaded from a path or by the designer. Only the types that a
+            // design holds are made, as making any other type that a file names can run code.
+            if (typeToDeserialize != null && !IsDesignType(typeToDeserialize))
             {
-                assemblyName = typeToDeserialize.Assembly.FullName;
+                throw new SerializationException("Type " + typeName + " is not a part of a design.");
             }
+            return typeToDeserialize;
+        }
 
-            // the following line of code returns the type.
-            return Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+        /// <summary>
+        /// A design holds its own types, the collections that keep them, and the drawing types,
+        /// enums and structures of the controls' properties.
+        /// </summary>
+        static bool IsDesignType(Type type)
+        {
+            return !typeof(Delegate).IsAssignableFrom(type) &&
+                (type.IsEnum || type.IsPrimitive || type == typeof(System.Collections.ArrayList) ||
+                type == typeof(System.Collections.Hashtable) || type.Namespace == "System.Drawing" ||
+                type.FullName.StartsWith("Quarinix.") || (type.Assembly == typeof(Control).Assembly &&
+                (type.IsValueType || type == typeof(ImageListStreamer))));
         }
     }
 
@@ -122,10 +133,10 @@ namespace Quarinix.DeviceUICtrls
             // DropDownControl blocks until the drop-down closes, so the selection is read only
             // after the user picks or dismisses.
             m_EdSvc.DropDownControl(m_List);
-            // Nothing selected clears the property to null; a selection returns the host's device.
+            // Nothing selected keeps the value; a selection returns the host's device.
             if (m_List.SelectedItem == null)
             {
-                return null;
+                return value;
             }
             else
             {

@@ -470,8 +470,8 @@ namespace Quarinix.DeviceUICtrls
         /// <param name="dlg">Dialog to remove.</param>
         public void RemoveDialog(Form dlg)
         {
-            //Get selected sub dialog.
-            ServiceContainer container = GetSelectedContainer();
+            //Get the container of the removed dialog.
+            ServiceContainer container = (ServiceContainer)DlgList[dlg];
             if (container != null)
             {
                 DesignerHost subHost = (DesignerHost)container.GetService(typeof(IDesignerHost));

@@ -485,9 +485,8 @@ namespace Quarinix.DeviceUICtrls
             if (this.SelectedItems.Count == 0)
             {
                 DeleteMnu.Enabled = false;
-                // Connect, Disconnect and the monitor items are shown or hidden only in the
-                // single-device branch below. Once hidden, they keep that visibility on later
-                // popups until that branch runs again.
+                // Connect, Disconnect and the monitor items are shown or hidden when devices are
+                // selected. Connect and Disconnect keep the visibility of the last popup here.
                 SeparatorMnu3.Visible = StartMonitorMnu.Visible = StopMonitorMnu.Visible = false;
             }
             else
@@ -515,9 +514,9 @@ namespace Quarinix.DeviceUICtrls
                 }
                 else
                 {
-                    // With several rows selected the device states may differ, so both monitor
-                    // commands are offered.
-                    StopMonitorMnu.Visible = StartMonitorMnu.Visible = true;
+                    // With several rows selected the device states may differ, so both connect
+                    // and both monitor commands are offered.
+                    ConnectMnu.Visible = DisconnectMnu.Visible = StopMonitorMnu.Visible = StartMonitorMnu.Visible = true;
                     StopMonitorMnu.Enabled = StartMonitorMnu.Enabled = m_List != null;
                 }
             }

@@ -64,11 +64,10 @@ namespace Quarinix.DeviceUICtrls
         }
 
         /// <summary>
-        /// Content serialization writes the accept button's own properties, not just a reference to
-        /// it.
+        /// The accept button is saved as a reference to the button, not as its own properties.
         /// </summary>
         [Browsable(true)]
-        [DesignerSerializationVisibility(System.ComponentModel.DesignerSerializationVisibility.Content)]
+        [DesignerSerializationVisibility(System.ComponentModel.DesignerSerializationVisibility.Visible)]
         public new IButtonControl AcceptButton
         {
             get { return base.AcceptButton; }
@@ -140,17 +139,14 @@ namespace Quarinix.DeviceUICtrls
         /// <returns>Is component data dirty.</returns>
         public bool IsDirty()
         {
-            // A hidden dialog always reports clean data, whatever its controls hold.
-            if (Visible)
+            // A closed dialog is hidden, and its controls still hold what the user changed. Only
+            // direct children are checked; controls inside containers are not visited.
+            foreach (Control p in Controls)
             {
-                // Only direct children are checked; controls inside containers are not visited.
-                foreach (Control p in Controls)
+                IGXComponent tmp = p as IGXComponent;
+                if (tmp != null && tmp.IsDirty())
                 {
-                    IGXComponent tmp = p as IGXComponent;
-                    if (tmp != null && tmp.IsDirty())
-                    {
-                        return true;
-                    }
+                    return true;
                 }
             }
             return false;

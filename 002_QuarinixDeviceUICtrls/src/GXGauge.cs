@@ -118,10 +118,11 @@ namespace Quarinix.DeviceUICtrls
             {
                 m_UpdateTimer = new System.Windows.Forms.Timer();
                 m_UpdateTimer.Tick += new EventHandler(m_UpdateTimer_Tick);
+                UpdateFrequency = m_UpdateFrequency;
             }
 
             // Timer setup is done lazily here. UpdateFrequency only starts it if it already
-            // exists, so a frequency set before SetDevice is stored but the timer is not started.
+            // exists, so a frequency set before SetDevice starts it above.
             if(Convert.ToInt64(DataIOSource.Action) == (long)GXProperty.AvailableTargets.All)
             {
                 m_Property = DataIOSource.Target as GXProperty;

@@ -51,23 +51,20 @@ namespace Quarinix.DeviceUICtrls
         {
         }
         /// <summary>
-        /// Dirty only while visible and only when a direct child component reports dirty. Deeper
+        /// Dirty when a direct child component reports dirty, also in a hidden dialog. Deeper
         /// children count only through their own IsDirty.
         /// </summary>
         public bool IsDirty()
         {
-            if (Visible)
+            foreach (Control it in Controls)
             {
-                foreach (Control it in Controls)
+                //It's a composite control.
+                if (it is IGXComponent)
                 {
-                    //It's a composite control.
-                    if (it is IGXComponent)
+                    IGXComponent comp = (IGXComponent)it;
+                    if (comp != null && comp.IsDirty())
                     {
-                        IGXComponent comp = (IGXComponent)it;
-                        if (comp != null && comp.IsDirty())
-                        {
-                            return true;
-                        }
+                        return true;
                     }
                 }
             }

@@ -230,8 +230,8 @@ namespace Quarinix.DeviceUICtrls
             //Select Parent.
             propertyGrid.SelectedObject = item;
             GridItem item2 = FindRootGridItem();
-            //Find Item.
-            if ((item2 = FindGridItem(item2, label)) != null)
+            //Find Item. The grid has no items while it has no window.
+            if (item2 != null && (item2 = FindGridItem(item2, label)) != null)
             {
                 propertyGrid.SelectedGridItem = item2;
                 // Only expandable items are opened, so a plain value is just selected.

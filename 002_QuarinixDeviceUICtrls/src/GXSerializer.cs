@@ -700,7 +700,7 @@ namespace Quarinix.DeviceUICtrls
                         }
                         continue;
                     }
-                    if (t == typeof(GXDialog))
+                    if (comp is GXDialog)
                     {
                         if (en.Key.ToString() == "AcceptButton" ||
                             en.Key.ToString() == "CancelButton")

@@ -207,6 +207,7 @@ namespace Quarinix.DeviceUICtrls
         /// </summary>
         protected override void OnScroll(EventArgs e)
         {
+            base.OnScroll(e);
             try
             {
                 if (m_Property != null)
@@ -536,7 +537,6 @@ namespace Quarinix.DeviceUICtrls
                 case User32.CDDS_PREPAINT | User32.CDDS_ITEM:
                     if (nmcd.dwItemSpec == User32.TBCD_CHANNEL)
                     {
-                        Invalidate(rc);
                         if (m_ShowChannel)
                         {
                             if (m_BackgroundAreas.Count == 0)

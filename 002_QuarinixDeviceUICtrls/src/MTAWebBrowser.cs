@@ -207,8 +207,12 @@ namespace Quarinix.DeviceUICtrls
         /// <param name="parameters">An array containing the method parameters.</param>
         private void OnExecuteScript(string scriptName, params object[] parameters)
         {
-            // Runs on the browser thread; Document is only there once a page has been loaded.
-            m_WebBrowser.Document.InvokeScript(scriptName, parameters);
+            // Runs on the browser thread; Document is only there once a page has been loaded, and
+            // a script called before that is dropped.
+            if (m_WebBrowser.Document != null)
+            {
+                m_WebBrowser.Document.InvokeScript(scriptName, parameters);
+            }
         }
 
         /// <summary>

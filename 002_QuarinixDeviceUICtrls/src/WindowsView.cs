@@ -366,8 +366,9 @@ namespace Quarinix.DeviceUICtrls
                         else
                         {
                             // A form is put at its saved position, so forms appear in their saved
-                            // order whatever order the collection has.
-                            item = List.Items.Insert(((GXForm)frm).Index, frm.Site.Name);
+                            // order whatever order the collection has; a position beyond the forms
+                            // listed so far puts it at the end.
+                            item = List.Items.Insert(Math.Min(((GXForm)frm).Index, List.Items.Count), frm.Site.Name);
                         }
                     }
                     else
