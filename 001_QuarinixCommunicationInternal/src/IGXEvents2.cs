@@ -94,7 +94,7 @@ namespace Quarinix.Communication.Internal
         /// When client (for example modem) is connected to the server, server decides if connection is accepted.
         /// </remarks>
         [MethodImpl(MethodImplOptions.InternalCall)]
-        void OnAcceptClient([In] MediaType mediaType, [In, MarshalAs(UnmanagedType.Struct)] object info, [Out] bool accept);
+        void OnAcceptClient([In] MediaType mediaType, [In, MarshalAs(UnmanagedType.Struct)] object info, [Out] out bool accept);
 
         /// <summary>
         /// If API object state is changed. 

@@ -365,10 +365,10 @@ namespace Quarinix.Communication.Internal
             [MethodImpl(MethodImplOptions.InternalCall)]
             [return: MarshalAs(UnmanagedType.IUnknown)]
             get;
-            // The setter has no marshalling attribute, so a managed object passed here goes out as
-            // a default COM variant or interface.
+            // The setter marshals the owner as a raw IUnknown too, as the getter returns it.
             [DispId(26)]
             [MethodImpl(MethodImplOptions.InternalCall)]
+            [param: MarshalAs(UnmanagedType.IUnknown)]
             set;
         }
 
