@@ -103,10 +103,10 @@ namespace Quarinix.Tests
         }
 
         /// <summary>
-        /// Goes through the import wizard, from the device or from the register file, leaving
-        /// out the tables.
+        /// Goes through the import wizard, from the device or from the file of the option,
+        /// leaving out the tables.
         /// </summary>
-        void Import(string file)
+        void Import(string file, string option = "Meter File")
         {
             OnDialog(dlg =>
             {
@@ -116,7 +116,7 @@ namespace Quarinix.Tests
                     // To the media page of the device import and back first.
                     next.PerformClick();
                     Find<Button>(dlg, it => it.Text == "< Back").PerformClick();
-                    Find<RadioButton>(dlg, it => it.Text == "Meter File").Checked = true;
+                    Find<RadioButton>(dlg, it => it.Text == option).Checked = true;
                     next.PerformClick();
                     // The file as Add file... lists it: its name and its folder.
                     ListView files = (ListView)Field(dlg, "MIBList");
@@ -135,7 +135,10 @@ namespace Quarinix.Tests
                     {
                         if (next.Text == "Finish")
                         {
-                            Find<ListView>(dlg, it => it.CheckBoxes).Items.Cast<ListViewItem>().First(it => it.Text.StartsWith("Tables")).Checked = false;
+                            foreach (ListViewItem it in Find<ListView>(dlg, it => it.CheckBoxes).Items.Cast<ListViewItem>().Where(it => it.Text.StartsWith("Tables")))
+                            {
+                                it.Checked = false;
+                            }
                         }
                         next.PerformClick();
                     }
@@ -228,6 +231,18 @@ namespace Quarinix.Tests
             });
             view.RemoveMnu_Click(null, null);
             Assert.Equal(3, general.Properties.Count);
+            // Nor can the categories all be removed; Delete on the device asks nothing.
+            view.PropertyList.SelectedNode = view.PropertyList.Nodes[0].Nodes[1];
+            OnDialog(dlg =>
+            {
+                OnDialog(box => box.DialogResult = DialogResult.OK);
+                dlg.DialogResult = DialogResult.Yes;
+            });
+            view.RemoveMnu_Click(null, null);
+            Assert.Same(general, Panel.Device.Categories.Find("General"));
+            view.PropertyList.SelectedNode = view.PropertyList.Nodes[0];
+            view.RemoveMnu_Click(null, null);
+            Assert.Equal(2, view.PropertyList.Nodes[0].Nodes.Count);
         }
 
         [Fact]
@@ -243,6 +258,10 @@ namespace Quarinix.Tests
             Assert.Equal("Energy", device.Categories.Find("Main").Properties[0].Name);
             Assert.Equal(0, device.Tables.Count);
             m_Main.SaveMnu_Click(null, null);
+            // The saved type, imported as a published device, gives its items to a new type.
+            NewDevice("Importer");
+            Import(device.DeviceTemplatePath, "From Published Device");
+            Assert.Equal("Energy", Panel.Device.Categories.Find("Main").Properties[0].Name);
 
             string package = Path.Combine(Path.GetTempPath(), "Exported.gxz");
             GXZip.Export(device, package);

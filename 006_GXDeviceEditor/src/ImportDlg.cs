@@ -139,9 +139,9 @@ namespace GXDeviceEditor
         {
             if (disposing) 
             {
-                if (m_Components != null) 
+                if (components != null) 
                 {
-                    m_Components.Dispose();
+                    components.Dispose();
                 }
             }
             base.Dispose(disposing);
@@ -679,7 +679,7 @@ namespace GXDeviceEditor
                     pt.X = lef;
                     top = 10;
                     pt.Y = top;
-                    e.Graphics.DrawString(text, HeaderTextFont, new SolidBrush(Color.Black), pt);
+                    e.Graphics.DrawString(text, HeaderTextFont, Brushes.Black, pt);
                 }
             }
             catch (Exception Ex)
@@ -726,6 +726,7 @@ namespace GXDeviceEditor
                         if (key != null)
                         {
                             selectedMedia = key.GetValue("DefaultMedia");
+                            key.Close();
                             if (selectedMedia != null)
                             {
                                 // FindStringExact returns -1 if the saved name is no longer in the
@@ -845,7 +846,7 @@ namespace GXDeviceEditor
                 {
                     // The "published device" choice sets m_UseCustomProtocol to true. Page 1 then
                     // skips the protocol's custom pages and media handling, and the import merges
-                    // items from clones of the current device instead of calling the add-in.
+                    // items from the listed device files instead of calling the add-in.
                     m_UseCustomProtocol = RegistyDeviceRb.Checked;                                     
                     ++m_CurrentPage;                    
                     UpdateButtons();
@@ -952,10 +953,10 @@ namespace GXDeviceEditor
                     {
                         foreach (string it2 in it)
                         {
-                            // Only this copy is looked up, so its name check and merge run once
+                            // Each listed file is read, so its protocol check and merge run once
                             // per listed file. A protocol mismatch throws, ends the loop and lands
                             // in the catch below.
-                            GXDevice device = m_GXDevice.Clone();
+                            GXDevice device = GXDevice.Load(it2, m_GXAddIn);
                             if (device.ProtocolName != m_GXAddIn.Name)
                             {
                                 throw new Exception("Device \"" + device.DeviceType + "\" uses different protocol than the current device.");
@@ -1040,9 +1041,8 @@ namespace GXDeviceEditor
                 }
                 else if (m_CurrentPage == 3)
                 {
-                    // A name lookup in the main collections decides where an unchecked object is
-                    // removed from. If a notification item shares a name with a main item, the
-                    // removal targets the main collection.
+                    // The collection that holds an unchecked object decides where it is removed
+                    // from: the main ones or those of the notifications.
                     foreach (ListViewItem it in listView1.Items)
                     {
                         if (!it.Checked)
@@ -1050,7 +1050,7 @@ namespace GXDeviceEditor
                             if (it.Tag is GXCategory)
                             {
                                 GXCategory cat = (GXCategory)it.Tag;
-                                if (m_GXDevice.Categories.Find(cat.Name) != null)
+                                if (cat.Parent == m_GXDevice.Categories)
                                 {
                                     m_GXDevice.Categories.Remove(cat);
                                 }
@@ -1062,7 +1062,7 @@ namespace GXDeviceEditor
                             else if (it.Tag is GXTable)
                             {
                                 GXTable tb = (GXTable)it.Tag;
-                                if (m_GXDevice.Tables.Find(tb.Name) != null)
+                                if (tb.Parent == m_GXDevice.Tables)
                                 {
                                     m_GXDevice.Tables.Remove(tb);
                                 }
@@ -1245,6 +1245,7 @@ namespace GXDeviceEditor
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(path, true);
                 if (key != null)
                 {
+                    key.Close();
                     SelectedMedia.LoadSettings(path, false);
                 }
                 else
@@ -1335,6 +1336,7 @@ namespace GXDeviceEditor
                     String path = "Software\\Quarinix\\GXDeviceEditor\\" + m_GXAddIn.Name;
                     RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
                     key.SetValue("DefaultMedia", SelectedMedia.MediaTypeAsString);
+                    key.Close();
                     foreach (IPropertyPage it in m_MediaPropertyPages)
                     {
                         // Pending edits on the pages are applied first so they are included in the

@@ -432,7 +432,7 @@ using System.Collections.Generic;
                                 target.ToString(), form.Name, comp.Site.Name));
                         }
                     }
-                    m_device.Categories.Remove(cat);
+                    cat.Parent.Remove(cat);
                     m_device.Dirty = true;
                 }
                 else if (target is GXTable)
@@ -451,7 +451,7 @@ using System.Collections.Generic;
                             string.Format(GXDeviceEditor.Properties.Resources.FailedToRemoveItemTxt,
                             target.ToString(), form.Name, comp.Site.Name));
                     }
-                    m_device.Tables.Remove(it);
+                    it.Parent.Remove(it);
                     m_device.Dirty = true;
                 }
                 else if (target is GXProperty)
@@ -480,8 +480,9 @@ using System.Collections.Generic;
                 }
                 else
                 {
-                    // Group nodes: every child is removed in turn. Any other Tag type with no
-                    // children falls through to the return and nothing happens.
+                    // Group nodes: every child is removed in turn. The device and the notifies
+                    // nodes, and any other Tag type, fall through to the return and nothing
+                    // happens.
                     if (PropertyList.SelectedNode.Nodes.Count > 0)
                     {
                         DialogResult ret = DialogResult.None;
@@ -492,7 +493,7 @@ using System.Collections.Generic;
                             ret = GXCommon.ShowExclamation(this, GXDeviceEditor.Properties.Resources.RemoveAllCategoriesTxt);
                             cat = target as GXCategoryCollection;
                         }
-                        else
+                        else if (target is GXTableCollection)
                         {
                             ret = GXCommon.ShowExclamation(this, GXDeviceEditor.Properties.Resources.RemoveAllTablesTxt);
                             it = target as GXTableCollection;
@@ -514,6 +515,19 @@ using System.Collections.Generic;
                                 throw new Exception(
                                     string.Format(GXDeviceEditor.Properties.Resources.FailedToRemoveItemTxt,
                                     val.ToString(), form.Name, comp.Site.Name));
+                            }
+                            //Check if category's properties are in use.
+                            if (val is GXCategory)
+                            {
+                                foreach (GXProperty prop in ((GXCategory)val).Properties)
+                                {
+                                    if (DesignPanel.IsInUse(prop, ref form, ref comp))
+                                    {
+                                        throw new Exception(
+                                            string.Format(GXDeviceEditor.Properties.Resources.FailedToRemoveItemTxt,
+                                            val.ToString(), form.Name, comp.Site.Name));
+                                    }
+                                }
                             }
                             if (it != null)
                             {
@@ -713,12 +727,13 @@ using System.Collections.Generic;
             RemoveMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Remove) != 0;
             ShowWizardMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Properties) != 0;
             NewMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Add) != 0;
-            // This replaces the Remove flag set from the add-in. type holds a Type object, so none
-            // of these checks match and Remove ends up enabled for every node.
-            this.RemoveMnu.Enabled = !(type is GXTableCollection) && 
-                                     !(type is GXCategoryCollection) && 
-                                     !(type is GXDevice) &&
-                                     !(type is GXEvents);
+            // The add-in's Remove flag holds only for an item: the groups, the device and the
+            // notifies are not removed from the menu.
+            this.RemoveMnu.Enabled = RemoveMnu.Enabled &&
+                                     !(target is GXTableCollection) && 
+                                     !(target is GXCategoryCollection) && 
+                                     !(target is GXDevice) &&
+                                     !(target is GXEvents);
             CollapseMnu.Enabled = PropertyList.SelectedNode.IsExpanded;
             // Expand and Collapse cannot both be enabled at once. Expand is also disabled for leaf
             // nodes.

@@ -542,14 +542,18 @@ namespace Quarinix.Device
         }
 
         /// <summary>
-        /// Loads a device from a template of the add-in.
+        /// Loads a device from a template of the add-in. A template keeps the protocol that it
+        /// was saved with.
         /// </summary>
         public static GXDevice Load(string path, GXProtocolAddIn addIn)
         {
             using (FileStream fs = File.OpenRead(path))
             {
                 GXDevice device = Deserialize(fs);
-                device.m_ProtocolName = addIn.Name;
+                if (device.m_ProtocolName == null)
+                {
+                    device.m_ProtocolName = addIn.Name;
+                }
                 return device;
             }
         }
