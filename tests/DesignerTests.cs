@@ -136,6 +136,18 @@ namespace Quarinix.Tests
         }
 
         [Fact]
+        public void TrackBarInTheDesignerShowsTheMiddleOfItsRange()
+        {
+            Form form = m_Panel.AddForm();
+            GXTrackBar bar = (GXTrackBar)Host(form).CreateComponent(typeof(GXTrackBar));
+            bar.Parent = form;
+            // The range comes from the bound property, which has no default value.
+            bar.DataIOSource.Target = new GXProperty() { Minimum = 4, Maximum = 20 };
+            bar.Invalidate();
+            Assert.Equal(12, bar.Value);
+        }
+
+        [Fact]
         public void EditCommandsActOnTheSelectedControls()
         {
             Form form = m_Panel.AddForm();

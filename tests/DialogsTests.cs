@@ -340,6 +340,12 @@ namespace Quarinix.Tests
             Select(grid, "ShowDevices");
             grid.ResetMnu.PerformClick();
             Assert.True(other.ShowDevices && tree.ShowDevices);
+            // A tree starts without its properties, which a reset gives back.
+            Assert.False(other.ShowProperties);
+            other.ShowProperties = tree.ShowProperties = true;
+            Select(grid, "ShowProperties");
+            grid.ResetMnu.PerformClick();
+            Assert.False(other.ShowProperties || tree.ShowProperties);
         }
     }
 }

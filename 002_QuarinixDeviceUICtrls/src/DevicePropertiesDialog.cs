@@ -227,6 +227,10 @@ namespace Quarinix.DeviceUICtrls
         {
             RegistryKey key = Registry.CurrentUser.OpenSubKey("Software\\Quarinix\\GXDirector");
             string name = key == null ? null : Convert.ToString(key.GetValue("DefaultDeviceType"));
+            if (key != null)
+            {
+                key.Close();
+            }
             string proName = string.Empty;
             bool defaultSet = false;
             // The stored default is "path;protocol". Any other number of parts is ignored and the
@@ -899,6 +903,7 @@ namespace Quarinix.DeviceUICtrls
                 GXDeviceType type = (GXDeviceType)DeviceTypeCb.SelectedItem;
                 key.SetValue("DefaultDeviceType", type.Path + ";" + type.Protocol);
             }
+            key.Close();
         }
 
         void UpdateResendCnt(int resendCnt)
@@ -957,7 +962,9 @@ namespace Quarinix.DeviceUICtrls
             {
                 return;
             }
-            e.Graphics.FillRectangle(new SolidBrush(e.BackColor), e.Bounds);
+            SolidBrush backBrush = new SolidBrush(e.BackColor);
+            e.Graphics.FillRectangle(backBrush, e.Bounds);
+            backBrush.Dispose();
             SolidBrush labelBrush = new SolidBrush(e.ForeColor);
             if (DeviceTypeCb.Items[e.Index] is GXDeviceType)
             {
@@ -966,6 +973,7 @@ namespace Quarinix.DeviceUICtrls
                 string value = dt.Name + " (" + dt.Protocol + ")";
                 e.Graphics.DrawString(value, e.Font, labelBrush, e.Bounds);
             }
+            labelBrush.Dispose();
         }
     }
 }

@@ -133,8 +133,10 @@ namespace Quarinix.DeviceUICtrls
             // DropDownControl blocks until the drop-down closes, so the selection is read only
             // after the user picks or dismisses.
             m_EdSvc.DropDownControl(m_List);
+            object selected = m_List.SelectedItem;
+            m_List.Dispose();
             // Nothing selected keeps the value; a selection returns the host's device.
-            if (m_List.SelectedItem == null)
+            if (selected == null)
             {
                 return value;
             }

@@ -55,9 +55,8 @@ namespace Quarinix.DeviceUICtrls
                 if ((selectionRules & SelectionRules.Locked) == 0
                     && pictureBoxSizeMode == PictureBoxSizeMode.AutoSize)
                 {
-                    // XOR clears the sizeable bits only if base.SelectionRules had all of them
-                    // set; any bit that was clear would be turned on instead.
-                    selectionRules = (selectionRules ^ SelectionRules.AllSizeable);
+                    // Every sizeable bit is cleared, whichever of them base.SelectionRules set.
+                    selectionRules = (selectionRules & ~SelectionRules.AllSizeable);
                 }
                 return selectionRules;
             }

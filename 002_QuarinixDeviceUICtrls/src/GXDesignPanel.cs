@@ -394,7 +394,12 @@ namespace Quarinix.DeviceUICtrls
             ar.AddRange(form.Controls);
             if (ar.Count > 0)
             {
-                CopyObjects(ar, true);
+                // The controls were added to the main host above, so they are destroyed there.
+                CopyObjects(ar, false);
+                foreach (IComponent comp in ar)
+                {
+                    host.DestroyComponent(comp);
+                }
                 form.Controls.Clear();
             }
             host = (DesignerHost)container.GetService(typeof(IDesignerHost));
@@ -1129,7 +1134,16 @@ namespace Quarinix.DeviceUICtrls
             Loading = host.Loading = true;
             if (File.Exists(device.DeviceUIPath))
             {
-                LoadFile(device);
+                try
+                {
+                    LoadFile(device);
+                }
+                catch
+                {
+                    // A file that cannot be read leaves the designer loading no longer.
+                    Loading = host.Loading = false;
+                    throw;
+                }
             }
             else
             {

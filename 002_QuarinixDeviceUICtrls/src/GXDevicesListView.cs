@@ -1458,6 +1458,7 @@ namespace Quarinix.DeviceUICtrls
                     ControlPaint.DrawBorder3D(gr, rc);
                 }
                 gr.DrawString(txt, Font, selected ? SystemBrushes.HighlightText : SystemBrushes.WindowText, rc, format);
+                format.Dispose();
             }
             //Do not paint anything.
             return (int)Quarinix.Win32.ListViewAPI.CDRF.CDRF_SKIPDEFAULT;

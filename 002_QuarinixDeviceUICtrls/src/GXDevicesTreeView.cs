@@ -1465,7 +1465,7 @@ namespace Quarinix.DeviceUICtrls
         [GXLocalizedName("ShowPropertiesTxt")]
         [GXLocalizedDescription("ShowPropertiesTxt")]
         [GXSettingItem(GXSettingItemAttribute.VisibleType.General, true)]
-        [DefaultValue(true)]
+        [DefaultValue(false)]
         public bool ShowProperties
         {
             get

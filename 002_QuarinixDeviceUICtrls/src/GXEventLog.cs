@@ -561,6 +561,7 @@ namespace Quarinix.DeviceUICtrls
         /// </summary>
         private void ReadLog()
         {
+            XmlTextReader reader = null;
             try
             {
                 // The list is cleared first, so a missing or empty path leaves an empty view
@@ -573,7 +574,7 @@ namespace Quarinix.DeviceUICtrls
                 XmlParserContext context = new XmlParserContext(new NameTable(), null, null, XmlSpace.Default);
                 // Parsing as an element fragment lets the file hold many sibling LogItem elements
                 // with no single root, which is how WriteLogEntry appends them.
-                XmlTextReader reader = new XmlTextReader(File.OpenRead(m_LogPath), XmlNodeType.Element, context);
+                reader = new XmlTextReader(File.OpenRead(m_LogPath), XmlNodeType.Element, context);
                 // DTDs are ignored and no resolver is set, so reading the log file fetches no
                 // external content.
                 reader.DtdProcessing = DtdProcessing.Ignore;
@@ -607,11 +608,18 @@ namespace Quarinix.DeviceUICtrls
                 {
                     Items.AddRange(rows.ToArray());
                 }
-                reader.Close();
             }
             catch (Exception ex)
             {
                 GXCommon.ShowError(ex);
+            }
+            finally
+            {
+                // The file is closed also when it holds a broken entry.
+                if (reader != null)
+                {
+                    reader.Close();
+                }
             }
         }
 

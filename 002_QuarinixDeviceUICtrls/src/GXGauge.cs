@@ -195,9 +195,9 @@ namespace Quarinix.DeviceUICtrls
                 {
                     return;
                 }
-                // A visible control is updated on the UI thread asynchronously. A hidden one is
-                // set directly on the calling thread.
-                if (this.Visible)
+                // A visible control, or a change raised on another thread, is updated on the UI
+                // thread asynchronously. A hidden one is set directly on its own thread.
+                if (this.Visible || InvokeRequired)
                 {
                     BeginInvoke(new ItemUpdatedEventHandler(PropertyChanged), new object[] { sender, e });
                 }

@@ -238,7 +238,10 @@ namespace Quarinix.DeviceUICtrls
                 // A control that fails to bind is disabled and the error is passed to the device,
                 // so a bad binding does not stop the other controls loading.
                 this.Enabled = false;
-                m_Device.NotifyError(dev, ex);
+                if (m_Device != null)
+                {
+                    m_Device.NotifyError(dev, ex);
+                }
             }
         }
 

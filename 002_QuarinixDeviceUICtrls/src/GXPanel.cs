@@ -120,7 +120,10 @@ namespace Quarinix.DeviceUICtrls
             catch (Exception ex)
             {
                 Enabled = false;
-                m_Device.NotifyError(dev, ex);
+                if (m_Device != null)
+                {
+                    m_Device.NotifyError(dev, ex);
+                }
             }
         }
 

@@ -378,8 +378,6 @@ namespace Quarinix.DeviceUICtrls
             {
                 e.DrawFocusRectangle();
             }
-            Font boldFont = new Font(e.Font, FontStyle.Bold);
-            Brush forBrush = new SolidBrush(e.ForeColor);
             // Every combo item must implement IComponent here or the cast throws. Items without a
             // site get only a background.
             System.ComponentModel.IComponent comp = (System.ComponentModel.IComponent)PropertiesCB.Items[e.Index];
@@ -388,6 +386,8 @@ namespace Quarinix.DeviceUICtrls
             {
                 return;
             }
+            Font boldFont = new Font(e.Font, FontStyle.Bold);
+            Brush forBrush = new SolidBrush(e.ForeColor);
             // The type name starts right after the bold name plus two spaces. For example, if the
             // name measures 60 px, the type starts at Bounds.X + 60.
             SizeF nameS = e.Graphics.MeasureString(site.Name + "  ", boldFont);
@@ -395,6 +395,8 @@ namespace Quarinix.DeviceUICtrls
             Rectangle rec = e.Bounds;
             rec.X += (int)nameS.Width;
             e.Graphics.DrawString(comp.GetType().ToString(), e.Font, forBrush, rec);
+            boldFont.Dispose();
+            forBrush.Dispose();
         }
 
         private void ResetMnu_Click(object sender, System.EventArgs e)

@@ -314,8 +314,11 @@ namespace Quarinix.DeviceUICtrls
                 catch (System.Exception ex)
                 {
                     // Undoes the host registration so a failed add leaves no orphan component in
-                    // the designer.
-                    host.Remove(it.Component);
+                    // the designer. A load at run time has no host.
+                    if (host != null)
+                    {
+                        host.Remove(it.Component);
+                    }
                     throw new System.Exception(ex.Message);
                 }
             }

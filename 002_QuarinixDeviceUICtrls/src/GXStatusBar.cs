@@ -41,6 +41,11 @@ namespace Quarinix.DeviceUICtrls
         /// </summary>
         private void Reposition(object sender, StatusBarDrawItemEventArgs sbdevent)
         {   
+            // Another owner drawn panel does not take the bar.
+            if (Panels.IndexOf(sbdevent.Panel) != m_ProgressBarPanel)
+            {
+                return;
+            }
             progressBar.Location = new System.Drawing.Point(sbdevent.Bounds.X, sbdevent.Bounds.Y);
             progressBar.Size = new System.Drawing.Size(sbdevent.Bounds.Width, sbdevent.Bounds.Height);
             progressBar.Show();

@@ -100,9 +100,9 @@ namespace Quarinix.DeviceUICtrls
                         }
                         else
                         {
-                            // Without a default value, half the range is shown. With Minimum 0 and
-                            // Maximum 10 this is 5.
-                            base.Value = (Maximum - Minimum) / 2;
+                            // Without a default value, the middle of the range is shown. With
+                            // Minimum 4 and Maximum 10 this is 7.
+                            base.Value = Minimum + (Maximum - Minimum) / 2;
                         }
                     }
                 }                
@@ -157,7 +157,10 @@ namespace Quarinix.DeviceUICtrls
             catch (Exception ex)
             {
                 Enabled = false;
-                m_Device.NotifyError(dev, ex);
+                if (m_Device != null)
+                {
+                    m_Device.NotifyError(dev, ex);
+                }
             }
         }
 
@@ -464,7 +467,7 @@ namespace Quarinix.DeviceUICtrls
                                             height = (int)Math.Floor((double)width / it.Image.Width);
                                             itemRc.Width = it.Image.Width;
                                         }
-                                        for (int pos = left1; pos <= height; ++pos)
+                                        for (int pos = 0; pos <= height; ++pos)
                                         {
                                             g.DrawImage(it.Image, itemRc);
                                             if (vertical)
@@ -604,6 +607,7 @@ namespace Quarinix.DeviceUICtrls
                 default:
                     break;
             }
+            g.Dispose();
             return result;
         }
     }

@@ -318,9 +318,11 @@ namespace Quarinix.DeviceUICtrls
                 btnNext.Enabled = btnBack.Enabled = true;
                 m_Timer1.Stop();
                 btnNext.Select();
-                // On failure the wizard stays on the current page with the buttons enabled again.
+                // On failure the wizard stays on the current page with the buttons enabled again,
+                // and what the failed search found is dropped.
                 if (!ret)
                 {
+                    m_FindGroup.Devices.Clear();
                     ShowPages();
                     return;
                 }

@@ -233,7 +233,7 @@ namespace Quarinix.DeviceUICtrls
         {
             try
             {
-                if (List.Items.Count < 0)
+                if (List.SelectedItems.Count == 0)
                 {
                     return;
                 }
@@ -317,7 +317,7 @@ namespace Quarinix.DeviceUICtrls
 					}
 					// Dialogs that are visible get the visible image (0 to 1 and 2 to 3). Anything
 					// else goes back to the normal image.
-					if (sender.GetType().GetInterface(typeof(GXDialog).ToString()) != null && ((GXDialog)sender).Visible)
+					if (sender is GXDialog && ((GXDialog)sender).Visible)
 					{
 						if (it.StateImageIndex == 0)
 						{
