@@ -23,7 +23,7 @@ namespace Quarinix.Ping {
     /// the only negative one.
     /// </summary>
     public enum PingState : int {
-        OptionTooBig = 0x2B22,
+        OptionTooBig = 0x2B09,
         SourceQuench = 0x2B08,
         ParameterProblem = 0x2B07,
         ReassemblyExpired = 0x2B06,
