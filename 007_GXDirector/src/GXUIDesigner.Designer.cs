@@ -497,8 +497,10 @@ namespace GXDirector
                     Quarinix.DeviceUICtrls.DesignerHost ddd = (Quarinix.DeviceUICtrls.DesignerHost)m_DesignForm.DesignPanel.MainContainer.GetService(typeof(System.ComponentModel.Design.IDesignerHost));
                     m_DesignForm.DesignPanel.LoadFile(ui, List);
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    // The user is told that the stored design is replaced by a new one.
+                    Quarinix.Device.GXCommon.ShowError(ex);
                     ui = null;
                 }
             }
