@@ -133,6 +133,7 @@ namespace Quarinix.DeviceUICtrls
 
         public void OnMenuCut(object sender, EventArgs e)
         {
+            DesignerTransaction transaction = null;
             try
             {
                 ServiceContainer container = GetSelectedContainer();
@@ -146,7 +147,7 @@ namespace Quarinix.DeviceUICtrls
                     return;
                 }
                 DesignerHost srv = (DesignerHost)container.GetService(typeof(IDesignerHost));
-                DesignerTransaction transaction = srv.CreateTransaction("Cut " + selSvc.SelectionCount.ToString());
+                transaction = srv.CreateTransaction("Cut " + selSvc.SelectionCount.ToString());
                 System.Collections.ICollection components = CopyObjects();
                 foreach (IComponent comp in components)
                 {
@@ -156,6 +157,11 @@ namespace Quarinix.DeviceUICtrls
             }
             catch (Exception ex)
             {
+                // A cut that fails leaves no transaction open on the host.
+                if (transaction != null)
+                {
+                    transaction.Cancel();
+                }
                 Quarinix.Device.GXCommon.ShowError(ex);
             }
         }

@@ -2195,7 +2195,11 @@ namespace Quarinix.DeviceUICtrls
                 // table has no properties under it in the tree, so for a table property the parent
                 // node may not exist.
                 TreeNode parent = (TreeNode)m_ObjectSwapNode[prop.Parent.Parent];
-                ShowAvailableProperty(prop, parent);
+                // Properties are shown only when the tree shows them, as a rebuild does.
+                if (m_ShowProperties)
+                {
+                    ShowAvailableProperty(prop, parent);
+                }
             }
             catch (Exception ex)
             {

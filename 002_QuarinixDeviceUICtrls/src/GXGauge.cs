@@ -1560,7 +1560,10 @@ namespace Quarinix.DeviceUICtrls
                 int textWidth = 0;
                 if (m_TickTextPosition == TickTextType.Outside)
                 {
-                    textWidth = Convert.ToInt32(this.CreateGraphics().MeasureString(tmp, this.Font).Width);
+                    using (Graphics g = this.CreateGraphics())
+                    {
+                        textWidth = Convert.ToInt32(g.MeasureString(tmp, this.Font).Width);
+                    }
                 }                
                 int tickDist = 0;
                 if (m_TickImage == null && TickImagePosition != TickImageType.Off)
@@ -1768,6 +1771,7 @@ namespace Quarinix.DeviceUICtrls
                         g.DrawArc(mPen, rect, (float)aStart, (float)aSweep);
                     }
                 }
+                mPen.Dispose();
             }
             catch (Exception ex)
             {
@@ -1815,6 +1819,7 @@ namespace Quarinix.DeviceUICtrls
                         g.DrawArc(mPen, rect, (float)aStart, (float)aSweep);
                     }
                 }
+                mPen.Dispose();
             }
             catch (Exception ex)
             {
@@ -1939,6 +1944,8 @@ namespace Quarinix.DeviceUICtrls
                 PaintEventArgs e = new PaintEventArgs(g, new Rectangle(0, 0, image.Width, image.Height));
                 OnPaintBackground(e);
                 OnPaint(e);
+                g.Dispose();
+                image.Dispose();
             }
             catch
             {
@@ -2071,6 +2078,10 @@ namespace Quarinix.DeviceUICtrls
                 if (m_Components != null)
                 {
                     m_Components.Dispose();
+                }
+                if (m_UpdateTimer != null)
+                {
+                    m_UpdateTimer.Dispose();
                 }
             }
             base.Dispose(disposing);

@@ -137,6 +137,11 @@ namespace Quarinix.DeviceUICtrls
         {
             try
             {
+                // The property of an earlier device is no longer followed.
+                if (m_Property != null)
+                {
+                    m_Property.OnUpdated -= new ItemUpdatedEventHandler(OnPropertyChanged);
+                }
 				m_Device = (GXDevice)dev;
 				m_Property = m_Device.FindItemByID(m_Device.ID + DataIOSource.TargetID) as GXProperty;
                 // The control only follows device updates when the action is Actions (read and
@@ -266,7 +271,7 @@ namespace Quarinix.DeviceUICtrls
             set
             {
                 m_ShowChannel = value;
-                Select();
+                Invalidate();
             }
         }
 
@@ -491,7 +496,10 @@ namespace Quarinix.DeviceUICtrls
                                 }
                                 else
                                 {
-                                    g.FillRectangle(new SolidBrush(it.Color), itemRc);
+                                    using (SolidBrush brush = new SolidBrush(it.Color))
+                                    {
+                                        g.FillRectangle(brush, itemRc);
+                                    }
                                 }
                             }
                         }

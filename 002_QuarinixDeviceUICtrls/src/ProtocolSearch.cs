@@ -382,7 +382,7 @@ namespace Quarinix.DeviceUICtrls
                 if (str != null)
                 {
                     System.Drawing.PointF location = new System.Drawing.PointF(40.0f, 10.0f);
-                    e.Graphics.DrawString(str, HeaderTextFont, new SolidBrush(System.Drawing.Color.Black), location);
+                    e.Graphics.DrawString(str, HeaderTextFont, System.Drawing.Brushes.Black, location);
                 }
             }
             catch

@@ -473,7 +473,10 @@ namespace Quarinix.DeviceUICtrls
                 Bitmap image2 = (Bitmap)image.Clone();
                 // The copy is drawn over with a disabled look, and this greyed picture is used as
                 // the image for a visible item.
-                ControlPaint.DrawImageDisabled(Graphics.FromImage(image2), image, 0, 0, Color.Transparent);
+                using (Graphics g = Graphics.FromImage(image2))
+                {
+                    ControlPaint.DrawImageDisabled(g, image, 0, 0, Color.Transparent);
+                }
                 List.SmallImageList.Images.Add(image2);
 
                 attribute = new ToolboxBitmapAttribute(typeof(GXDialog));
@@ -481,7 +484,10 @@ namespace Quarinix.DeviceUICtrls
                 image.MakeTransparent();
                 List.SmallImageList.Images.Add(image);
                 image2 = (Bitmap)image.Clone();
-                ControlPaint.DrawImageDisabled(Graphics.FromImage(image2), image, 0, 0, Color.Transparent);
+                using (Graphics g = Graphics.FromImage(image2))
+                {
+                    ControlPaint.DrawImageDisabled(g, image, 0, 0, Color.Transparent);
+                }
                 List.SmallImageList.Images.Add(image2);
             }
             catch (Exception ex)
