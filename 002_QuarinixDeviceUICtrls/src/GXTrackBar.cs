@@ -271,7 +271,7 @@ namespace Quarinix.DeviceUICtrls
             set
             {
                 m_ShowChannel = value;
-                Invalidate();
+                base.Invalidate();
             }
         }
 
