@@ -7,7 +7,7 @@ namespace Quarinix.SMS
     /// <summary>
     /// The native COM object of the hosted control, as the wrapper holds it.
     /// </summary>
-    internal struct at
+    internal struct NativeControl
     {
         public IntPtr lpVtbl;
     }
@@ -25,7 +25,7 @@ namespace Quarinix.SMS
         /// <summary>
         /// The managed object of a COM IUnknown.
         /// </summary>
-        internal static unsafe object afr(IUnknown* unknown)
+        internal static unsafe object ObjectForIUnknown(IUnknown* unknown)
         {
             return Marshal.GetObjectForIUnknown((IntPtr)unknown);
         }
@@ -38,7 +38,7 @@ namespace Quarinix.SMS
     {
         public unsafe GXSMSMessage()
         {
-            m_base = (at*)Marshal.GetIUnknownForObject(new SMSControl());
+            m_base = (NativeControl*)Marshal.GetIUnknownForObject(new SMSControl());
         }
 
         ~GXSMSMessage()
@@ -46,7 +46,7 @@ namespace Quarinix.SMS
             Dispose(false);
         }
 
-        private unsafe at* GetBase()
+        private unsafe NativeControl* GetBase()
         {
             if (m_base == null)
             {
@@ -58,7 +58,7 @@ namespace Quarinix.SMS
         /// <summary>
         /// Releases the control once.
         /// </summary>
-        private unsafe void aod()
+        private unsafe void Release()
         {
             if (m_base != null)
             {

@@ -2,12 +2,11 @@ namespace Quarinix.SMS
 {
     public sealed partial class GXSMSMessage : System.IDisposable, Quarinix.Common.IGXComponentHost
     {
-        private unsafe at* m_base;
+        private unsafe NativeControl* m_base;
         [System.ComponentModel.Description("Retrieves a reference to the underlying ActiveX control.")]
         internal unsafe object GetOcx()
         {
-            object e = Module1.afr((IUnknown*)GetBase());
-            return e;
+            return Module1.ObjectForIUnknown((IUnknown*)GetBase());
         }
         object Quarinix.Common.IGXComponentHost.GetOcx()
         {
@@ -15,19 +14,19 @@ namespace Quarinix.SMS
         }
         private void Destroy()
         {
-            aod();
+            Release();
         }
-        protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool e)
+        protected void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
-            // Both branches end in aod(), so the native resources are released whether the caller
+            // Both branches end in Release(), so the native resources are released whether the caller
             // passes true or false.
-            if (e)
+            if (disposing)
             {
                 Destroy();
             }
             else
             {
-                aod();
+                Release();
             }
         }
         public void Dispose()
