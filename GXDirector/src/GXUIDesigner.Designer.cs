@@ -51,7 +51,7 @@ namespace GXDirector
         private System.Windows.Forms.MenuItem UserModeExperiencedMnu;
         private System.Windows.Forms.MenuItem UpdateMnu;
         private System.Windows.Forms.ContextMenu contextMenu1;
-        private System.Windows.Forms.MenuItem BrinToFronPopUpMnu;
+        private System.Windows.Forms.MenuItem BringToFrontPopUpMnu;
         private System.Windows.Forms.MenuItem SendToBackPopUpMnu;
         private System.Windows.Forms.MenuItem menuItem5;
         private System.Windows.Forms.MenuItem LockPopUpMnu;
@@ -115,7 +115,7 @@ namespace GXDirector
             this.UserModeNormalMnu = new System.Windows.Forms.MenuItem();
             this.UserModeExperiencedMnu = new System.Windows.Forms.MenuItem();
             this.contextMenu1 = new System.Windows.Forms.ContextMenu();
-            this.BrinToFronPopUpMnu = new System.Windows.Forms.MenuItem();
+            this.BringToFrontPopUpMnu = new System.Windows.Forms.MenuItem();
             this.SendToBackPopUpMnu = new System.Windows.Forms.MenuItem();
             this.menuItem5 = new System.Windows.Forms.MenuItem();
             this.LockPopUpMnu = new System.Windows.Forms.MenuItem();
@@ -374,7 +374,7 @@ namespace GXDirector
             // contextMenu1
             //
             this.contextMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-            this.BrinToFronPopUpMnu,
+            this.BringToFrontPopUpMnu,
             this.SendToBackPopUpMnu,
             this.menuItem5,
             this.LockPopUpMnu,
@@ -386,11 +386,11 @@ namespace GXDirector
             this.menuItem10,
             this.PropertiesPopUpMnu});
             //
-            // BrinToFronPopUpMnu
+            // BringToFrontPopUpMnu
             //
-            this.BrinToFronPopUpMnu.Index = 0;
-            this.BrinToFronPopUpMnu.Text = "Bring to Front";
-            this.BrinToFronPopUpMnu.Click += new System.EventHandler(this.BrinToFronPopUpMnu_Click);
+            this.BringToFrontPopUpMnu.Index = 0;
+            this.BringToFrontPopUpMnu.Text = "Bring to Front";
+            this.BringToFrontPopUpMnu.Click += new System.EventHandler(this.BringToFrontPopUpMnu_Click);
             //
             // SendToBackPopUpMnu
             //
@@ -494,7 +494,6 @@ namespace GXDirector
                 try
                 {
                     //Load UI to design form.
-                    Quarinix.DeviceUICtrls.DesignerHost ddd = (Quarinix.DeviceUICtrls.DesignerHost)m_DesignForm.DesignPanel.MainContainer.GetService(typeof(System.ComponentModel.Design.IDesignerHost));
                     m_DesignForm.DesignPanel.LoadFile(ui, List);
                 }
                 catch (System.Exception ex)
@@ -541,7 +540,7 @@ namespace GXDirector
         {
             pt = ((System.Windows.Forms.Control)sender).PointToScreen(pt);
             pt = this.PointToClient(pt);
-            BrinToFronPopUpMnu.Enabled = SendToBackPopUpMnu.Enabled = CutPopUpMnu.Enabled =
+            BringToFrontPopUpMnu.Enabled = SendToBackPopUpMnu.Enabled = CutPopUpMnu.Enabled =
                 CopyPopUpMnu.Enabled = DeletePopUpMnu.Enabled = (m_DesignForm.DesignPanel.SelectionCount > 0);
             System.Windows.Forms.IDataObject data = System.Windows.Forms.Clipboard.GetDataObject();
             PastePopUpMnu.Enabled = data != null && data.GetDataPresent("GXDeviceEditor");
@@ -556,11 +555,8 @@ namespace GXDirector
 
         private void UpdateMnu_Click(object sender, System.EventArgs e)
         {
-            byte[] bytes;
             Quarinix.DeviceUICtrls.DesignerHost host = (Quarinix.DeviceUICtrls.DesignerHost)m_DesignForm.DesignPanel.MainContainer.GetService(typeof(System.ComponentModel.Design.IDesignerHost));
-            System.Collections.ICollection col = host.Components;
-            bytes = m_DesignForm.DesignPanel.SaveUI(host.Components);
-            List.CustomUI = bytes;
+            List.CustomUI = m_DesignForm.DesignPanel.SaveUI(host.Components);
         }
 
         private void CloseMnu_Click(object sender, System.EventArgs e)
@@ -593,7 +589,7 @@ namespace GXDirector
             m_DesignForm.DesignPanel.SelectAll();
         }
 
-        private void BrinToFronPopUpMnu_Click(object sender, System.EventArgs e)
+        private void BringToFrontPopUpMnu_Click(object sender, System.EventArgs e)
         {
             m_DesignForm.DesignPanel.BringToFront();
         }
