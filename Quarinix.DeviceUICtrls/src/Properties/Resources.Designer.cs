@@ -180,7 +180,7 @@ namespace Quarinix.DeviceUICtrls.Properties {
             }
         }
 
-        // Device views (issue 10)
+        // Device views
 
         internal static string AddDeviceGroupTxt {
             get {
