@@ -172,7 +172,6 @@ namespace Quarinix.DeviceUICtrls
             {
                 return;
             }
-            Type type = source.GetType();
             if (source is Quarinix.Device.GXDevice)
             {
                 Quarinix.Device.GXDevice device = (Quarinix.Device.GXDevice)source;
@@ -711,7 +710,6 @@ namespace Quarinix.DeviceUICtrls
         /// </summary>
         private void UpdateComponentBySource(object source)
         {
-            Quarinix.Device.GXProperty target = (Quarinix.Device.GXProperty)source;
             DesignerHost host = (DesignerHost)MainContainer.GetService(typeof(IDesignerHost));
             foreach (IComponent c in host.Components)
             {

@@ -376,10 +376,6 @@ namespace Quarinix.DeviceUICtrls
             ArrayList list, GXDesignPanel panel,
             Control parent, object target, bool paste)
         {
-            if (panel != null)
-            {
-                DesignerHost host = (DesignerHost)panel.MainContainer.GetService(typeof(IDesignerHost));
-            }
             bool selectedisDlg = false;
             if (parent != null)
             {
