@@ -636,7 +636,7 @@ namespace Quarinix.DeviceUICtrls
                 {
                     if (((IGXComponent)e.Component).DataIOSource.Parent == null)
                     {
-                        ((IGXComponent)e.Component).DataIOSource.Parent = (System.ComponentModel.IComponent)e.Component;
+                        ((IGXComponent)e.Component).DataIOSource.Parent = e.Component;
                     }
                     if (!Loading)
                     {
