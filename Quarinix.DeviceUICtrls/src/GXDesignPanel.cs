@@ -52,9 +52,7 @@ namespace Quarinix.DeviceUICtrls
             set
             {
                 GXDesigner.Visibility = value;
-                Assembly asm = Assembly.GetExecutingAssembly();
-                Type[] types = asm.GetExportedTypes();
-                foreach (Type type in types)
+                foreach (Type type in Assembly.GetExecutingAssembly().GetExportedTypes())
                 {
                     TypeDescriptor.Refresh(type);
                 }

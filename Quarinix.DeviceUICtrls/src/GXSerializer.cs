@@ -397,8 +397,7 @@ namespace Quarinix.DeviceUICtrls
             // the order does not need to be a strict tree order.
             foreach (SerializerHelper it in list)
             {
-                SerializerHelper p = null;
-                p = FindParent(list, it.ParentID);
+                SerializerHelper p = FindParent(list, it.ParentID);
                 AddComponent(it, p, list, panel, parent, paste);
             }            
             //Update controls with target.
@@ -610,8 +609,7 @@ namespace Quarinix.DeviceUICtrls
                     }
                     if (save)
                     {
-                        object value2 = p.GetValue(item);
-                        m_Properties[propName] = value2;
+                        m_Properties[propName] = p.GetValue(item);
                     }
                 }
             }

@@ -308,8 +308,7 @@ namespace Quarinix.DeviceUICtrls
 				{
 					if (((System.ComponentModel.IComponent)sender).Site != null)
 					{
-                        System.ComponentModel.ISite site = ((System.ComponentModel.IComponent)sender).Site;
-                        it.Text = site.Name;
+                        it.Text = ((System.ComponentModel.IComponent)sender).Site.Name;
 					}
 					else
 					{

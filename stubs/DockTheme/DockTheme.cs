@@ -296,8 +296,7 @@ namespace WeifenLuo.WinFormsUI.Docking
             public PaneIndicator()
             {
                 Size = new Size(3 * Cell, 3 * Cell);
-                GraphicsPath path = DisplayingGraphicsPath;
-                Region = new Region(path);
+                Region = new Region(DisplayingGraphicsPath);
             }
 
             public DockStyle Status
