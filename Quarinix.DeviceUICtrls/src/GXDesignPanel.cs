@@ -430,8 +430,8 @@ namespace Quarinix.DeviceUICtrls
                     {
                         if (subC is IGXComponent)
                         {
-                            Quarinix.Device.Editor.IGXComponent target2 = (Quarinix.Device.Editor.IGXComponent)subC;
-                            if (target2.DataIOSource != null && target2.DataIOSource.IsInUse(target))
+                            Quarinix.Device.Editor.IGXComponent gxComponent = (Quarinix.Device.Editor.IGXComponent)subC;
+                            if (gxComponent.DataIOSource != null && gxComponent.DataIOSource.IsInUse(target))
                             {
                                 form = (Form)c;
                                 comp = subC;
@@ -716,8 +716,8 @@ namespace Quarinix.DeviceUICtrls
                     DesignerHost subHost = (DesignerHost)((Form)c).Site.GetService(typeof(IDesignerHost));
                     foreach (IComponent subC in subHost.Components)
                     {
-                        IGXComponent target2 = subC as IGXComponent;
-                        if (target2 != null && target2.DataIOSource != null && subC is Control && target2.DataIOSource.IsInUse(source))
+                        IGXComponent gxComponent = subC as IGXComponent;
+                        if (gxComponent != null && gxComponent.DataIOSource != null && subC is Control && gxComponent.DataIOSource.IsInUse(source))
                         {
                             ((Control)subC).Invalidate();
                         }
@@ -957,7 +957,7 @@ namespace Quarinix.DeviceUICtrls
         /// Save device configuration.
         /// </summary>
         ///The stream to write data to.
-        public void SaveDevice(ComponentCollection TempComps, System.IO.Stream stream)
+        public void SaveDevice(ComponentCollection components, System.IO.Stream stream)
         {
             try
             {
@@ -969,7 +969,7 @@ namespace Quarinix.DeviceUICtrls
                 ArrayList extraforms = new ArrayList();
                 ArrayList dlgs = new ArrayList();
                 ArrayList comps = new ArrayList();
-                foreach (IComponent component in TempComps)
+                foreach (IComponent component in components)
                 {
                     if (component is GXForm)
                     {
@@ -1360,8 +1360,8 @@ namespace Quarinix.DeviceUICtrls
                 {
                     return false;
                 }
-                MenuCommand command2 = m_MenuService.FindCommand(StandardCommands.LockControls);
-                return (command2 != null && command2.Checked);
+                MenuCommand command = m_MenuService.FindCommand(StandardCommands.LockControls);
+                return (command != null && command.Checked);
             }
         }
     }
