@@ -303,8 +303,8 @@ namespace Quarinix.DeviceUICtrls
                                 // The parent has not been placed yet, so it is placed first,
                                 // recursively up its own chain, before the child goes into its
                                 // Controls.
-                                SerializerHelper p2 = FindParent(list, parentIt.ParentID);
-                                AddComponent(parentIt, p2, list, panel, parent, paste);
+                                SerializerHelper grandParentIt = FindParent(list, parentIt.ParentID);
+                                AddComponent(parentIt, grandParentIt, list, panel, parent, paste);
                                 parentIt.Control.Controls.Add(it.Control);
                             }
                         }
@@ -376,7 +376,7 @@ namespace Quarinix.DeviceUICtrls
             ArrayList list, GXDesignPanel panel,
             Control parent, object target, bool paste)
         {
-            bool selectedisDlg = false;
+            bool selectedIsDlg = false;
             if (parent != null)
             {
                 //Find selected dialog and add's components to it.
@@ -387,7 +387,7 @@ namespace Quarinix.DeviceUICtrls
                     if (it.Component.GetType() == typeof(GXDialog) ||
                         (it.Component.GetType().IsSubclassOf(typeof(GXDialog))))
                     {
-                        selectedisDlg = true;
+                        selectedIsDlg = true;
                         parent = it.Control;                        
                         break;
                     }
@@ -401,24 +401,24 @@ namespace Quarinix.DeviceUICtrls
                 AddComponent(it, p, list, panel, parent, paste);
             }            
             //Update controls with target.
-            long tmp;
+            long buttonID;
             foreach (SerializerHelper it in list)
             {
                 if (it.Component is GXDialog)
                 {                                     
                     // The stored value is the old handle of the button; it is turned back into the
                     // new Button through the id map. An id of 0 means no button was set.
-                    if ((tmp = ((GXDialog)it.Component).AcceptButtonID) != 0)
+                    if ((buttonID = ((GXDialog)it.Component).AcceptButtonID) != 0)
                     {
-                        ((GXDialog)it.Component).AcceptButton = (Button)FindParent(list, (int)tmp).Component;
+                        ((GXDialog)it.Component).AcceptButton = (Button)FindParent(list, (int)buttonID).Component;
                     }
-                    if ((tmp = ((GXDialog)it.Component).CancelButtonID) != 0)
+                    if ((buttonID = ((GXDialog)it.Component).CancelButtonID) != 0)
                     {
-                        ((GXDialog)it.Component).CancelButton = (Button)FindParent(list, (int)tmp).Component;
+                        ((GXDialog)it.Component).CancelButton = (Button)FindParent(list, (int)buttonID).Component;
                     }
                 }
             }
-            ArrayList tmp2 = new ArrayList();
+            ArrayList result = new ArrayList();
             foreach (SerializerHelper it in list)
             {
                 // Plain components and controls need no device binding; only the controls are
@@ -427,10 +427,10 @@ namespace Quarinix.DeviceUICtrls
                 {
                     //Activex controls are removed from the list if it is added to the form.
                     if ((it.Source is Control) &&
-                        (!selectedisDlg || (it.Component is GXDialog) ||
+                        (!selectedIsDlg || (it.Component is GXDialog) ||
                         (it.Component.GetType().IsSubclassOf(typeof(GXDialog)))))
                     {
-                        tmp2.Add(it.Control);
+                        result.Add(it.Control);
                     }
                     continue;
                 }
@@ -483,25 +483,25 @@ namespace Quarinix.DeviceUICtrls
                         }
                     }
                     //Hide shown dialogs.
-                    if (!selectedisDlg || (it.Component is GXDialog) ||
+                    if (!selectedIsDlg || (it.Component is GXDialog) ||
                         (it.Component.GetType().IsSubclassOf(typeof(GXDialog))))
                     {
                         if (it.Component is Control)
                         {
-                            tmp2.Add(it.Control);
+                            result.Add(it.Control);
                         }
                         else
                         {
-                            tmp2.Add(it.Component);
+                            result.Add(it.Component);
                         }
                     }                    
                 }
                 else
                 {
-                    tmp2.Add(it.Source);
+                    result.Add(it.Source);
                 }
             }
-            return tmp2;
+            return result;
         }
     }
 
@@ -613,9 +613,9 @@ namespace Quarinix.DeviceUICtrls
                     }
                 }
             }
-            catch (Exception errorVal2)
+            catch (Exception ex)
             {
-                throw new Exception(string.Format("Failed to save item '{0}', Property '{1}'. ", m_Type, propName), errorVal2);                
+                throw new Exception(string.Format("Failed to save item '{0}', Property '{1}'. ", m_Type, propName), ex);                
             }
         }
 
@@ -746,15 +746,15 @@ namespace Quarinix.DeviceUICtrls
                     propertyInfoBase.SetValue(comp, location, null);                    
                 }
             }
-            SerializerHelper it2 = new SerializerHelper(m_Name, m_ID, m_Parent, comp);
+            SerializerHelper helper = new SerializerHelper(m_Name, m_ID, m_Parent, comp);
             bool found = false;
             // An item whose id is already in list is left out, so an object stored twice gives
             // only one entry.
             if (m_ID != 0)
             {
-                foreach (SerializerHelper it3 in list)
+                foreach (SerializerHelper it in list)
                 {
-                    if (it3.ID == m_ID)
+                    if (it.ID == m_ID)
                     {
                         found = true;
                         break;
@@ -763,7 +763,7 @@ namespace Quarinix.DeviceUICtrls
             }
             if (!found)
             {
-                list.Add(it2);
+                list.Add(helper);
             }
         }
     }
