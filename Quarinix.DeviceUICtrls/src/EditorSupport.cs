@@ -44,10 +44,10 @@ namespace Quarinix.DeviceUICtrls
         {
             // The attribute is read once from the edited collection type. Without it the editor
             // allows an empty list.
-            CollectionEmptyAttribute tmp = (CollectionEmptyAttribute)TypeDescriptor.GetAttributes(type)[typeof(CollectionEmptyAttribute)];
-            if (tmp != null)
+            CollectionEmptyAttribute emptyAttribute = (CollectionEmptyAttribute)TypeDescriptor.GetAttributes(type)[typeof(CollectionEmptyAttribute)];
+            if (emptyAttribute != null)
             {
-                m_CanBeEmpty = tmp.Empty;
+                m_CanBeEmpty = emptyAttribute.Empty;
             }
         }
 
@@ -59,20 +59,20 @@ namespace Quarinix.DeviceUICtrls
             {
                 throw new Exception("Items collection can't be empty.");
             }
-            object tmp = base.SetItems(editValue, value);
+            object result = base.SetItems(editValue, value);
             Control ctrl = (Control)this.Context.Instance;
             if (ctrl != null)
             {
-                DesignerHost designer = (DesignerHost)ctrl.Site.GetService(typeof(IDesignerHost));
-                if (designer != null)
+                DesignerHost host = (DesignerHost)ctrl.Site.GetService(typeof(IDesignerHost));
+                if (host != null)
                 {
                     // Passing no member or values reports that the control as a whole changed.
-                    designer.OnComponentChanged(ctrl, null, null, null);
+                    host.OnComponentChanged(ctrl, null, null, null);
                 }
                 // Refresh repaints the control so the new items show at once.
                 ctrl.Refresh();
             }
-            return tmp;
+            return result;
         }
     }
 
@@ -91,15 +91,15 @@ namespace Quarinix.DeviceUICtrls
         public string CreateName(IContainer container, Type dataType)
         {
             int index = 0;
-            string tmp = dataType.Name;
+            string typeName = dataType.Name;
             do
             {
                 // Numbering starts at 1 and takes the first free number. With "Label1" and
                 // "Label2" taken, a Label gets "Label3". With only "Label2" taken, it gets
                 // "Label1".
                 ++index;
-            }while (container.Components[tmp + index.ToString()] != null);
-            return tmp + index.ToString();
+            }while (container.Components[typeName + index.ToString()] != null);
+            return typeName + index.ToString();
         }
 
         /// <summary>
@@ -193,11 +193,11 @@ namespace Quarinix.DeviceUICtrls
         [Browsable(false)]
         public object NewValue;
 
-        public GXSite(object comp, string name, System.ComponentModel.Component prnt)
+        public GXSite(object comp, string name, System.ComponentModel.Component parent)
         {
             m_Comp = comp;
             Name = name;
-            m_Parent = prnt;
+            m_Parent = parent;
         }
 
         /// <summary>
