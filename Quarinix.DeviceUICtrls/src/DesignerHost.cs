@@ -272,14 +272,14 @@ namespace Quarinix.DeviceUICtrls
             {
                 RemoveComponentOnly(component);
             }
-            string tmp = name;
-            for (int pos = 1; IsObjectName(tmp) || Components[tmp] != null; ++pos)
+            string newName = name;
+            for (int pos = 1; IsObjectName(newName) || Components[newName] != null; ++pos)
             {
-                tmp = name + pos.ToString();
+                newName = name + pos.ToString();
             }
-            component.Site = new Site(this, component, tmp);
+            component.Site = new Site(this, component, newName);
             m_Objects.Add(component);
-            return tmp;
+            return newName;
         }
 
         bool IsObjectName(string name)
