@@ -69,37 +69,37 @@ namespace Quarinix.DeviceUICtrls
         {
             // The sort key is the site name for sited components, otherwise ToString(). A null key
             // means the item is not added.
-            string tmp = null;
+            string key = null;
             if (sender is System.ComponentModel.Component && ((System.ComponentModel.Component)sender).Site != null)
             {
-                tmp = ((System.ComponentModel.Component)sender).Site.Name;
+                key = ((System.ComponentModel.Component)sender).Site.Name;
             }
             else
             {
-                tmp = sender.ToString();
+                key = sender.ToString();
             }
-            if (tmp == null)
+            if (key == null)
             {
                 return;
             }
             //Sort combo box.
-            string tmp2;
-            // Inserts before the first item whose key sorts after tmp. For example, with "A" and
+            string itemKey;
+            // Inserts before the first item whose key sorts after the new key. For example, with "A" and
             // "C" present, "B" goes to index 1.
-            foreach (object ComponentIndex in PropertiesCB.Items)
+            foreach (object it in PropertiesCB.Items)
             {
-                tmp2 = null;
-                if (ComponentIndex is System.ComponentModel.Component && ((System.ComponentModel.Component)ComponentIndex).Site != null)
+                itemKey = null;
+                if (it is System.ComponentModel.Component && ((System.ComponentModel.Component)it).Site != null)
                 {
-                    tmp2 = ((System.ComponentModel.Component)ComponentIndex).Site.Name;
+                    itemKey = ((System.ComponentModel.Component)it).Site.Name;
                 }
                 else
                 {
-                    tmp2 = ComponentIndex.ToString();
+                    itemKey = it.ToString();
                 }
-                if (tmp.CompareTo(tmp2) < 0)
+                if (key.CompareTo(itemKey) < 0)
                 {
-                    int index = PropertiesCB.Items.IndexOf(ComponentIndex);
+                    int index = PropertiesCB.Items.IndexOf(it);
                     // Items is changed during the foreach. Only the immediate return below keeps
                     // the enumeration from continuing.
                     PropertiesCB.Items.Insert(index, sender);
@@ -229,15 +229,15 @@ namespace Quarinix.DeviceUICtrls
             }
             //Select Parent.
             propertyGrid.SelectedObject = item;
-            GridItem item2 = FindRootGridItem();
+            GridItem gridItem = FindRootGridItem();
             //Find Item. The grid has no items while it has no window.
-            if (item2 != null && (item2 = FindGridItem(item2, label)) != null)
+            if (gridItem != null && (gridItem = FindGridItem(gridItem, label)) != null)
             {
-                propertyGrid.SelectedGridItem = item2;
+                propertyGrid.SelectedGridItem = gridItem;
                 // Only expandable items are opened, so a plain value is just selected.
-                if (item2.Expandable)
+                if (gridItem.Expandable)
                 {
-                    item2.Expanded = true;
+                    gridItem.Expanded = true;
                 }
             }
             //Select Item from the combo box.
@@ -387,16 +387,16 @@ namespace Quarinix.DeviceUICtrls
                 return;
             }
             Font boldFont = new Font(e.Font, FontStyle.Bold);
-            Brush forBrush = new SolidBrush(e.ForeColor);
+            Brush foreBrush = new SolidBrush(e.ForeColor);
             // The type name starts right after the bold name plus two spaces. For example, if the
             // name measures 60 px, the type starts at Bounds.X + 60.
-            SizeF nameS = e.Graphics.MeasureString(site.Name + "  ", boldFont);
-            e.Graphics.DrawString(site.Name + "  ", boldFont, forBrush, e.Bounds);
+            SizeF nameSize = e.Graphics.MeasureString(site.Name + "  ", boldFont);
+            e.Graphics.DrawString(site.Name + "  ", boldFont, foreBrush, e.Bounds);
             Rectangle rec = e.Bounds;
-            rec.X += (int)nameS.Width;
-            e.Graphics.DrawString(comp.GetType().ToString(), e.Font, forBrush, rec);
+            rec.X += (int)nameSize.Width;
+            e.Graphics.DrawString(comp.GetType().ToString(), e.Font, foreBrush, rec);
             boldFont.Dispose();
-            forBrush.Dispose();
+            foreBrush.Dispose();
         }
 
         private void ResetMnu_Click(object sender, System.EventArgs e)
