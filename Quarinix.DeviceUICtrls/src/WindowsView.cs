@@ -243,17 +243,17 @@ namespace Quarinix.DeviceUICtrls
 				}
                 int index = 0;
                 Form parent = null;
-				System.ComponentModel.IComponent from = null;
+				System.ComponentModel.IComponent component = null;
 
                 //Check that there are forms left when form is removed.
-                int RemovedForms = 0;
+                int remainingForms = 0;
                 // Counts all forms and then subtracts the selected ones, so at least one form must
                 // remain. With 2 forms and 1 of them selected, 1 remains.
                 foreach (ListViewItem it in List.Items)
                 {
                     if (it.Tag is GXForm)
                     {
-                        ++RemovedForms; 
+                        ++remainingForms; 
                     }                    
                 }
                 //Find how many forms are seleceted to remove.
@@ -261,10 +261,10 @@ namespace Quarinix.DeviceUICtrls
                 {
                     if (sel.Tag is GXForm)
                     {
-                        --RemovedForms;
+                        --remainingForms;
                     }
                 }
-                if (RemovedForms < 1)
+                if (remainingForms < 1)
                 {
                     throw new Exception(Quarinix.DeviceUICtrls.Properties.Resources.CannotRemoveAllFormsTxt);
                 }
@@ -273,10 +273,10 @@ namespace Quarinix.DeviceUICtrls
 				{
 					// An item that another component still uses stops the removal and shows an
 					// error. Items removed before it in this loop stay removed.
-					if (DesignPanel.IsInUse(sel.Tag, ref parent, ref from))
+					if (DesignPanel.IsInUse(sel.Tag, ref parent, ref component))
 					{
 						throw new Exception(string.Format(Quarinix.DeviceUICtrls.Properties.Resources.FailedToRemoveItemTxt, sel.Tag.ToString(), 
-							parent.Name, from.Site.Name));
+							parent.Name, component.Site.Name));
 					}
 					index = List.Items.IndexOf(sel);
 					DesignPanel.RemoveDialog((Form)sel.Tag);
@@ -469,25 +469,25 @@ namespace Quarinix.DeviceUICtrls
                 Bitmap image = (Bitmap)attribute.GetImage(null);
                 image.MakeTransparent();
                 List.SmallImageList.Images.Add(image);
-                Bitmap image2 = (Bitmap)image.Clone();
+                Bitmap disabledImage = (Bitmap)image.Clone();
                 // The copy is drawn over with a disabled look, and this greyed picture is used as
                 // the image for a visible item.
-                using (Graphics g = Graphics.FromImage(image2))
+                using (Graphics g = Graphics.FromImage(disabledImage))
                 {
                     ControlPaint.DrawImageDisabled(g, image, 0, 0, Color.Transparent);
                 }
-                List.SmallImageList.Images.Add(image2);
+                List.SmallImageList.Images.Add(disabledImage);
 
                 attribute = new ToolboxBitmapAttribute(typeof(GXDialog));
                 image = (Bitmap)attribute.GetImage(null);
                 image.MakeTransparent();
                 List.SmallImageList.Images.Add(image);
-                image2 = (Bitmap)image.Clone();
-                using (Graphics g = Graphics.FromImage(image2))
+                disabledImage = (Bitmap)image.Clone();
+                using (Graphics g = Graphics.FromImage(disabledImage))
                 {
                     ControlPaint.DrawImageDisabled(g, image, 0, 0, Color.Transparent);
                 }
-                List.SmallImageList.Images.Add(image2);
+                List.SmallImageList.Images.Add(disabledImage);
             }
             catch (Exception ex)
             {
