@@ -628,7 +628,7 @@ namespace Quarinix.DeviceUICtrls
             {
                 if (e.Component is IGXComponent && ((IGXComponent)e.Component).DataIOSource == null)
                 {
-                    ((IGXComponent)e.Component).DataIOSource = new GXDataIOSource((System.ComponentModel.Component)e.Component);
+                    ((IGXComponent)e.Component).DataIOSource = new GXDataIOSource(e.Component);
                 }
                 if (e.Component is System.Windows.Forms.Control && e.Component is IGXComponent)
                 {
@@ -873,7 +873,7 @@ namespace Quarinix.DeviceUICtrls
                 = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 binaryFormatter.Binder = new VersionDeserializationBinder();
                 GXSerializer ser = (GXSerializer)binaryFormatter.Deserialize(stream);
-                ser.Deserialize(this, (Control)null, target, false);
+                ser.Deserialize(this, null, target, false);
                 DesignerHost host = (DesignerHost)MainContainer.GetService(typeof(IDesignerHost));
                 SerializationService ss = (SerializationService)MainContainer.GetService(typeof(IDesignerSerializationService));
                 if (ss == null || host == null)

@@ -274,7 +274,7 @@ namespace Quarinix.DeviceUICtrls
                     //Get designer.
                     host = (DesignerHost)container.GetService(typeof(IDesignerHost));
                     //Add item.                
-                    host.Add((IComponent)it.Component, it.Name);
+                    host.Add(it.Component, it.Name);
                     UpdateText(it.Component, copy);
                     if (!(it.Source is Control))
                     {
@@ -353,7 +353,7 @@ namespace Quarinix.DeviceUICtrls
                 //Get designer.
                 host = (DesignerHost)container.GetService(typeof(IDesignerHost));
                 //Add item.                
-                host.Add((IComponent)it.Component, it.Name);
+                host.Add(it.Component, it.Name);
                 UpdateText(it.Component, copy);
                 if (it.Component is Control)
                 {
