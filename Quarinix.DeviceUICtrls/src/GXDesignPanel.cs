@@ -493,22 +493,20 @@ namespace Quarinix.DeviceUICtrls
                     }
                 }
             }
+            DesignerHost host = (DesignerHost)MainContainer.GetService(typeof(IDesignerHost));
+            host.RemoveComponentOnly(dlg);
+            //Remove Sub dialog from List.
+            DlgList.Remove(dlg);
+            if (m_SelectedDlg == dlg)
             {
-                DesignerHost host = (DesignerHost)MainContainer.GetService(typeof(IDesignerHost));
-                host.RemoveComponentOnly(dlg);
-                //Remove Sub dialog from List.
-                DlgList.Remove(dlg);
-                if (m_SelectedDlg == dlg)
-                {
-                    Controls.Clear();
-                }
-                if (dlg is IGXComponent)
-                {
-                    ((IGXComponent)dlg).ClearComponentData();
-                }
-                dlg.Dispose();
-                PanelDirty = true;
+                Controls.Clear();
             }
+            if (dlg is IGXComponent)
+            {
+                ((IGXComponent)dlg).ClearComponentData();
+            }
+            dlg.Dispose();
+            PanelDirty = true;
         }
 
         //Selected Dialog.
