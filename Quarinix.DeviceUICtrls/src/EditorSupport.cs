@@ -759,10 +759,10 @@ namespace Quarinix.DeviceUICtrls
         {
             get
             {
-                GXLocalizedDescriptionAttribute lna = (GXLocalizedDescriptionAttribute)basePropertyDescriptor.Attributes[typeof(GXLocalizedDescriptionAttribute)];
-                if (lna != null && m_Resources != null)
+                GXLocalizedDescriptionAttribute lda = (GXLocalizedDescriptionAttribute)basePropertyDescriptor.Attributes[typeof(GXLocalizedDescriptionAttribute)];
+                if (lda != null && m_Resources != null)
                 {
-                    String result = m_Resources.GetString(lna.ResourceStr);
+                    String result = m_Resources.GetString(lda.ResourceStr);
                     if (result == null)
                     {
                         return "Unknown";
