@@ -52,9 +52,7 @@ namespace Quarinix.DeviceUICtrls
             set
             {
                 GXDesigner.Visibility = value;
-                Assembly asm = Assembly.GetExecutingAssembly();
-                Type[] types = asm.GetExportedTypes();
-                foreach (Type type in types)
+                foreach (Type type in Assembly.GetExecutingAssembly().GetExportedTypes())
                 {
                     TypeDescriptor.Refresh(type);
                 }
@@ -172,7 +170,6 @@ namespace Quarinix.DeviceUICtrls
             {
                 return;
             }
-            Type type = source.GetType();
             if (source is Quarinix.Device.GXDevice)
             {
                 Quarinix.Device.GXDevice device = (Quarinix.Device.GXDevice)source;
@@ -433,8 +430,8 @@ namespace Quarinix.DeviceUICtrls
                     {
                         if (subC is IGXComponent)
                         {
-                            Quarinix.Device.Editor.IGXComponent target2 = (Quarinix.Device.Editor.IGXComponent)subC;
-                            if (target2.DataIOSource != null && target2.DataIOSource.IsInUse(target))
+                            Quarinix.Device.Editor.IGXComponent gxComponent = (Quarinix.Device.Editor.IGXComponent)subC;
+                            if (gxComponent.DataIOSource != null && gxComponent.DataIOSource.IsInUse(target))
                             {
                                 form = (Form)c;
                                 comp = subC;
@@ -496,22 +493,20 @@ namespace Quarinix.DeviceUICtrls
                     }
                 }
             }
+            DesignerHost host = (DesignerHost)MainContainer.GetService(typeof(IDesignerHost));
+            host.RemoveComponentOnly(dlg);
+            //Remove Sub dialog from List.
+            DlgList.Remove(dlg);
+            if (m_SelectedDlg == dlg)
             {
-                DesignerHost host = (DesignerHost)MainContainer.GetService(typeof(IDesignerHost));
-                host.RemoveComponentOnly(dlg);
-                //Remove Sub dialog from List.
-                DlgList.Remove(dlg);
-                if (m_SelectedDlg == dlg)
-                {
-                    Controls.Clear();
-                }
-                if (dlg is IGXComponent)
-                {
-                    ((IGXComponent)dlg).ClearComponentData();
-                }
-                dlg.Dispose();
-                PanelDirty = true;
+                Controls.Clear();
             }
+            if (dlg is IGXComponent)
+            {
+                ((IGXComponent)dlg).ClearComponentData();
+            }
+            dlg.Dispose();
+            PanelDirty = true;
         }
 
         //Selected Dialog.
@@ -631,13 +626,13 @@ namespace Quarinix.DeviceUICtrls
             {
                 if (e.Component is IGXComponent && ((IGXComponent)e.Component).DataIOSource == null)
                 {
-                    ((IGXComponent)e.Component).DataIOSource = new GXDataIOSource((System.ComponentModel.Component)e.Component);
+                    ((IGXComponent)e.Component).DataIOSource = new GXDataIOSource(e.Component);
                 }
                 if (e.Component is System.Windows.Forms.Control && e.Component is IGXComponent)
                 {
                     if (((IGXComponent)e.Component).DataIOSource.Parent == null)
                     {
-                        ((IGXComponent)e.Component).DataIOSource.Parent = (System.ComponentModel.IComponent)e.Component;
+                        ((IGXComponent)e.Component).DataIOSource.Parent = e.Component;
                     }
                     if (!Loading)
                     {
@@ -711,7 +706,6 @@ namespace Quarinix.DeviceUICtrls
         /// </summary>
         private void UpdateComponentBySource(object source)
         {
-            Quarinix.Device.GXProperty target = (Quarinix.Device.GXProperty)source;
             DesignerHost host = (DesignerHost)MainContainer.GetService(typeof(IDesignerHost));
             foreach (IComponent c in host.Components)
             {
@@ -720,8 +714,8 @@ namespace Quarinix.DeviceUICtrls
                     DesignerHost subHost = (DesignerHost)((Form)c).Site.GetService(typeof(IDesignerHost));
                     foreach (IComponent subC in subHost.Components)
                     {
-                        IGXComponent target2 = subC as IGXComponent;
-                        if (target2 != null && target2.DataIOSource != null && subC is Control && target2.DataIOSource.IsInUse(source))
+                        IGXComponent gxComponent = subC as IGXComponent;
+                        if (gxComponent != null && gxComponent.DataIOSource != null && subC is Control && gxComponent.DataIOSource.IsInUse(source))
                         {
                             ((Control)subC).Invalidate();
                         }
@@ -877,7 +871,7 @@ namespace Quarinix.DeviceUICtrls
                 = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
                 binaryFormatter.Binder = new VersionDeserializationBinder();
                 GXSerializer ser = (GXSerializer)binaryFormatter.Deserialize(stream);
-                ser.Deserialize(this, (Control)null, target, false);
+                ser.Deserialize(this, null, target, false);
                 DesignerHost host = (DesignerHost)MainContainer.GetService(typeof(IDesignerHost));
                 SerializationService ss = (SerializationService)MainContainer.GetService(typeof(IDesignerSerializationService));
                 if (ss == null || host == null)
@@ -961,7 +955,7 @@ namespace Quarinix.DeviceUICtrls
         /// Save device configuration.
         /// </summary>
         ///The stream to write data to.
-        public void SaveDevice(ComponentCollection TempComps, System.IO.Stream stream)
+        public void SaveDevice(ComponentCollection components, System.IO.Stream stream)
         {
             try
             {
@@ -973,7 +967,7 @@ namespace Quarinix.DeviceUICtrls
                 ArrayList extraforms = new ArrayList();
                 ArrayList dlgs = new ArrayList();
                 ArrayList comps = new ArrayList();
-                foreach (IComponent component in TempComps)
+                foreach (IComponent component in components)
                 {
                     if (component is GXForm)
                     {
@@ -1364,8 +1358,8 @@ namespace Quarinix.DeviceUICtrls
                 {
                     return false;
                 }
-                MenuCommand command2 = m_MenuService.FindCommand(StandardCommands.LockControls);
-                return (command2 != null && command2.Checked);
+                MenuCommand command = m_MenuService.FindCommand(StandardCommands.LockControls);
+                return (command != null && command.Checked);
             }
         }
     }
