@@ -1311,7 +1311,7 @@ namespace Quarinix.DeviceUICtrls
             double turnAngle = 0;
             // Degrees per radian; dividing an angle in degrees by this gives radians for Math.Sin
             // and Math.Cos in WriteTextByAngle.
-            double angleToRad = 57.29577951308232;
+            double degreesPerRadian = 57.29577951308232;
             double tmpValue = m_TickFrequency;
             // Tick labels are placed at TickFrequency, 2*TickFrequency, ... measured from Minimum,
             // strictly below the span; Minimum and Maximum themselves are written separately
@@ -1321,7 +1321,7 @@ namespace Quarinix.DeviceUICtrls
                 if (m_CounterClockwise)
                 {
                     turnAngle = ((-m_SweepAngle / (Maximum - Minimum)) * tmpValue
-                        - (m_StartAngle - m_SweepAngle)) / angleToRad;
+                        - (m_StartAngle - m_SweepAngle)) / degreesPerRadian;
                 }
                 else
                 {
@@ -1330,7 +1330,7 @@ namespace Quarinix.DeviceUICtrls
                     // 10, the value offset 5 gives (22.5*5 - 202.5) degrees, which is -90 degrees,
                     // or straight up.
                     turnAngle = ((m_SweepAngle / (Maximum - Minimum)) * tmpValue
-                        - m_StartAngle) / angleToRad;
+                        - m_StartAngle) / degreesPerRadian;
                 }
                 double bTmp = Minimum + tmpValue;
                 string valueText = bTmp.ToString("f", m_TickDecimalProvider);                                
@@ -1347,22 +1347,22 @@ namespace Quarinix.DeviceUICtrls
                 angle = 0;
                 if (m_CounterClockwise)
                 {
-                    angle = (m_SweepAngle - m_StartAngle) / angleToRad;
+                    angle = (m_SweepAngle - m_StartAngle) / degreesPerRadian;
                 }
                 else
                 {
-                    angle = -m_StartAngle / angleToRad;
+                    angle = -m_StartAngle / degreesPerRadian;
                 }                
                 WriteTextByAngle(valueText, angle, additDistTxt, g);
 
                 valueText = Maximum.ToString("f", m_TickDecimalProvider);
                 if (m_CounterClockwise)
                 {
-                    angle = -m_StartAngle / angleToRad;
+                    angle = -m_StartAngle / degreesPerRadian;
                 }
                 else
                 {
-                    angle = (m_SweepAngle - m_StartAngle) / angleToRad;
+                    angle = (m_SweepAngle - m_StartAngle) / degreesPerRadian;
                 }
                 // At a full 360 degree sweep the maximum label lands on the minimum label, so it
                 // is only written for sweeps below 360.
@@ -1623,7 +1623,7 @@ namespace Quarinix.DeviceUICtrls
                 {
                     angle += 360;
                 }
-                double angleToRad = 57.29577951308232;
+                double degreesPerRadian = 57.29577951308232;
                 int relativeWidth = 0;
                 int relativeHeight = 0;
                 bool oppositeY = false;
@@ -1652,7 +1652,7 @@ namespace Quarinix.DeviceUICtrls
                     default:
                         throw new Exception("Unknown angle in CalculateDistanceByAngle()");
                 }
-                double angleInRad = angle / angleToRad;
+                double angleInRad = angle / degreesPerRadian;
                 // Reference line slope
                 double lineSlope = Math.Abs(Math.Sin(angleInRad) / Math.Cos(angleInRad));
                 double relativeAngle = 0;
@@ -1660,11 +1660,11 @@ namespace Quarinix.DeviceUICtrls
                 {
                     // In quadrants 1 and 3 the angle is measured from the Y side, so it is
                     // complemented within the quadrant.
-                    relativeAngle = ((90 - (angle % 90)) / angleToRad);
+                    relativeAngle = ((90 - (angle % 90)) / degreesPerRadian);
                 }
                 else
                 {
-                    relativeAngle = ((angle % 90) / angleToRad);
+                    relativeAngle = ((angle % 90) / degreesPerRadian);
                 }
                 double distance = 0;
                 if (relativeWidth * lineSlope > relativeHeight)
