@@ -782,8 +782,7 @@ namespace Quarinix.DeviceUICtrls
             }
             set
             {
-                Pen newPen = new Pen(value, m_ArcPen.Width);
-                m_ArcPen = newPen;
+                m_ArcPen = new Pen(value, m_ArcPen.Width);
                 UpdateView();
             }
         }
@@ -816,12 +815,10 @@ namespace Quarinix.DeviceUICtrls
                     }
                 }
                 double oldValue = m_ArcPen.Width;
-                Pen tmpPen = new Pen(m_ArcPen.Color, (float)value);
-                m_ArcPen = tmpPen;
+                m_ArcPen = new Pen(m_ArcPen.Color, (float)value);
                 if (!TestDraw())
                 {
-                    tmpPen = new Pen(m_ArcPen.Color, (float)oldValue);
-                    m_ArcPen = tmpPen;
+                    m_ArcPen = new Pen(m_ArcPen.Color, (float)oldValue);
                     throw new Exception("Invalid arc width.");
                 }
                 UpdateView();
@@ -1332,8 +1329,7 @@ namespace Quarinix.DeviceUICtrls
                     turnAngle = ((m_SweepAngle / (Maximum - Minimum)) * tmpValue
                         - m_StartAngle) / degreesPerRadian;
                 }
-                double bTmp = Minimum + tmpValue;
-                string valueText = bTmp.ToString("f", m_TickDecimalProvider);                                
+                string valueText = (Minimum + tmpValue).ToString("f", m_TickDecimalProvider);                                
                 WriteTextByAngle(valueText, turnAngle, additDistTxt, g);
 
                 tmpValue += m_TickFrequency;
@@ -1342,8 +1338,7 @@ namespace Quarinix.DeviceUICtrls
             {
                 string valueText;
                 double angle;
-                double min = Minimum;
-                valueText = min.ToString("f", m_TickDecimalProvider);
+                valueText = Minimum.ToString("f", m_TickDecimalProvider);
                 angle = 0;
                 if (m_CounterClockwise)
                 {
