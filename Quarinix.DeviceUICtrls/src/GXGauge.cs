@@ -1883,7 +1883,7 @@ namespace Quarinix.DeviceUICtrls
                 // 180 degrees the label is shifted by its full width to the left.
                 aW = ((Math.Cos(turnAngle) - 1) * -0.5);
                 aH = -Math.Sin(turnAngle);
-                aX = aX = -(Math.Sin(turnAngle) - 1) / 2;
+                aX = -(Math.Sin(turnAngle) - 1) / 2;
                 posX = Convert.ToInt32(Math.Cos(turnAngle) * dist
                     - aW * tmpSize.Width);
                 posY = Convert.ToInt32(Math.Sin(turnAngle) * dist
