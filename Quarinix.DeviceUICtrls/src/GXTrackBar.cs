@@ -406,11 +406,11 @@ namespace Quarinix.DeviceUICtrls
                 // - 1, because TBM_GETTICPOS does not count the first tic.
                 if (left1 > 0)
                 {
-                    left = (int)User32.SendMessage(Handle, User32.TBM_GETTICPOS, (uint)(left1 - 1), 0);
+                    left = User32.SendMessage(Handle, User32.TBM_GETTICPOS, (uint)(left1 - 1), 0);
                 }
                 if (right1 < Maximum)
                 {
-                    right = (int)User32.SendMessage(Handle, User32.TBM_GETTICPOS, (uint)(right1 - 1), 0);
+                    right = User32.SendMessage(Handle, User32.TBM_GETTICPOS, (uint)(right1 - 1), 0);
                 }
                 // TBM_GETTICPOS returns -1 for a tic index that does not exist, and such areas are
                 // skipped.
@@ -570,7 +570,7 @@ namespace Quarinix.DeviceUICtrls
                             if (m_ValueBackgroundAreas.Count > 0)
                             {
                                 Rectangle rcThumb = new Rectangle();
-								User32.SendMessage(Handle, User32.TBM_GETTHUMBRECT, (uint)0, ref rcThumb);
+								User32.SendMessage(Handle, User32.TBM_GETTHUMBRECT, 0, ref rcThumb);
 								if (Orientation == Orientation.Vertical)
 								{
 									int tmp = rc.Y;
