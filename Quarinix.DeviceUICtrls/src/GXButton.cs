@@ -317,7 +317,6 @@ namespace Quarinix.DeviceUICtrls
         /// <param name="e">Device event arguments.</param>
         private void DeviceStateChanged(object sender, EventArgs e)
         {
-            GXDeviceEventArgs it = e as GXDeviceEventArgs;
             // The button is enabled only while the device is connected. Any update of the device
             // (a property's too) checks its state again.
             this.Enabled = (m_Device.Status & States.Connected) != 0;

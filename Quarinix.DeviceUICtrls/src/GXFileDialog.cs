@@ -15,8 +15,7 @@ namespace Quarinix.DeviceUICtrls
             // The shared dialog objects are passed on, so settings made on OpenFileDlg or
             // SaveFileDlg, and the chosen file name, are used on both sides.
             ThreadClass tc = new ThreadClass(this.OpenFileDlg, this.SaveFileDlg, this.ParentForm);
-            ThreadStart ts = new ThreadStart(tc.STAOpenDlg);
-            Thread t = new Thread(ts);
+            Thread t = new Thread(new ThreadStart(tc.STAOpenDlg));
             // The file dialogs need a single threaded apartment, so they run on a new STA thread
             // instead of the caller's thread.
             t.SetApartmentState(ApartmentState.STA);
@@ -35,8 +34,7 @@ namespace Quarinix.DeviceUICtrls
         public DialogResult ShowSaveFileDialog()
         {
             ThreadClass tc = new ThreadClass(this.OpenFileDlg, this.SaveFileDlg, this.ParentForm);
-            ThreadStart ts = new ThreadStart(tc.STASaveDlg);
-            Thread t = new Thread(ts);
+            Thread t = new Thread(new ThreadStart(tc.STASaveDlg));
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
             while (t.IsAlive == true)

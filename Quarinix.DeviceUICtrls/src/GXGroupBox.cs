@@ -249,8 +249,7 @@ namespace Quarinix.DeviceUICtrls
         {
             GXPropertyEventArgs arg = e as GXPropertyEventArgs;
             // The status of the message selects which value of the property the text shows.
-            string text = this.DataIOSource.GetDefaultText((int)arg.Status);
-            this.Text = text;
+            this.Text = this.DataIOSource.GetDefaultText((int)arg.Status);
         }
         
         void OnPropertyChanged(object sender, EventArgs e)

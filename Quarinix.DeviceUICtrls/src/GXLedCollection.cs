@@ -75,10 +75,9 @@ namespace Quarinix.DeviceUICtrls
         public void Copy(GXLedCollection col)
         {
             List.Clear();
-            ArrayList tmpList = col.InnerList;
             // col must not be this same collection, because List.Clear above would leave nothing
             // to copy.
-            foreach (GXLedStateStage item in tmpList)
+            foreach (GXLedStateStage item in col.InnerList)
             {
                 Add(item);
             }

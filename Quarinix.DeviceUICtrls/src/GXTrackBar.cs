@@ -248,8 +248,7 @@ namespace Quarinix.DeviceUICtrls
                 if (m_SliderImage != null)
                 {
                     int nStyle = User32.GetWindowLong(Handle, User32.GWL_STYLE);
-                    int lResult = nStyle | TBS_FIXEDLENGTH;
-                    User32.SetWindowLong(Handle, User32.GWL_STYLE, lResult);
+                    User32.SetWindowLong(Handle, User32.GWL_STYLE, nStyle | TBS_FIXEDLENGTH);
                     // Changes the bitmap passed in, not a copy.
                     m_SliderImage.MakeTransparent();
                     // The thumb length follows the image size along the track, e.g. a

@@ -202,8 +202,7 @@ namespace Quarinix.DeviceUICtrls
             List.Clear();
             if (col != null)
             {
-                System.Collections.ArrayList tmp = col.InnerList;
-                foreach (GXTrackBarAreaItem it in tmp)
+                foreach (GXTrackBarAreaItem it in col.InnerList)
                 {
                     Add(it);
                 }

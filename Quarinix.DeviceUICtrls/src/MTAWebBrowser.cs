@@ -96,8 +96,7 @@ namespace Quarinix.DeviceUICtrls
             // The parent handle is read here on the calling thread, because the browser thread
             // later uses it to reparent its own window.
             m_ParentHandle = parent.Handle.ToInt32();
-            ThreadStart threadStart = new ThreadStart(Show);
-            Thread newWindowThread = new Thread(threadStart);
+            Thread newWindowThread = new Thread(new ThreadStart(Show));
             // The browser is a COM control that must live on a single threaded apartment, so it
             // gets its own STA thread whatever the caller's apartment is.
             newWindowThread.SetApartmentState(ApartmentState.STA);
