@@ -380,14 +380,14 @@ namespace Quarinix.DeviceUICtrls
             bool vertical = Orientation == Orientation.Vertical;
             foreach (GXTrackBarAreaItem it in items)
             {
-                int left1 = it.Minimum;
-                int right1 = it.Maximum;
+                int leftValue = it.Minimum;
+                int rightValue = it.Maximum;
                 int left = rc.Left;
                 int right = rc.Right;
                 if (rightToLeft || vertical)
                 {
-                    left1 = Maximum - it.Maximum;
-                    right1 = Maximum - it.Minimum;
+                    leftValue = Maximum - it.Maximum;
+                    rightValue = Maximum - it.Minimum;
                     if (!vertical)
                     {
                         if (rightToLeft)
@@ -403,13 +403,13 @@ namespace Quarinix.DeviceUICtrls
                 }
                 // An end at 0 or at Maximum uses the channel edge. Other ends use the tic at value
                 // - 1, because TBM_GETTICPOS does not count the first tic.
-                if (left1 > 0)
+                if (leftValue > 0)
                 {
-                    left = User32.SendMessage(Handle, User32.TBM_GETTICPOS, (uint)(left1 - 1), 0);
+                    left = User32.SendMessage(Handle, User32.TBM_GETTICPOS, (uint)(leftValue - 1), 0);
                 }
-                if (right1 < Maximum)
+                if (rightValue < Maximum)
                 {
-                    right = User32.SendMessage(Handle, User32.TBM_GETTICPOS, (uint)(right1 - 1), 0);
+                    right = User32.SendMessage(Handle, User32.TBM_GETTICPOS, (uint)(rightValue - 1), 0);
                 }
                 // TBM_GETTICPOS returns -1 for a tic index that does not exist, and such areas are
                 // skipped.
@@ -456,22 +456,22 @@ namespace Quarinix.DeviceUICtrls
                                     else
                                     {
                                         // Without stretching, the image is repeated at its own
-                                        // size. The height variable then holds the tile count,
+                                        // size. tileCount is the band length over the image size,
                                         // e.g. a 100-pixel band with a 16-pixel image gives 6.
-                                        int width = itemRc.Width;
-                                        int height = itemRc.Height;
+                                        int length = itemRc.Width;
+                                        int tileCount = itemRc.Height;
                                         if (vertical)
                                         {
-                                            width = itemRc.Height;
-                                            height = (int)Math.Floor((double)width / it.Image.Height);
+                                            length = itemRc.Height;
+                                            tileCount = (int)Math.Floor((double)length / it.Image.Height);
                                             itemRc.Height = it.Image.Height;
                                         }
                                         else
                                         {
-                                            height = (int)Math.Floor((double)width / it.Image.Width);
+                                            tileCount = (int)Math.Floor((double)length / it.Image.Width);
                                             itemRc.Width = it.Image.Width;
                                         }
-                                        for (int pos = 0; pos <= height; ++pos)
+                                        for (int pos = 0; pos <= tileCount; ++pos)
                                         {
                                             g.DrawImage(it.Image, itemRc);
                                             if (vertical)
@@ -485,9 +485,9 @@ namespace Quarinix.DeviceUICtrls
                                             else
                                             {
                                                 itemRc.X += it.Image.Width;
-                                                if (itemRc.X > width)
+                                                if (itemRc.X > length)
                                                 {
-                                                    itemRc.Width = width - itemRc.X;
+                                                    itemRc.Width = length - itemRc.X;
                                                 }
                                             }
                                         }
@@ -572,17 +572,17 @@ namespace Quarinix.DeviceUICtrls
 								User32.SendMessage(Handle, User32.TBM_GETTHUMBRECT, 0, ref rcThumb);
 								if (Orientation == Orientation.Vertical)
 								{
-									int tmp = rc.Y;
+									int top = rc.Y;
 									rc.Y = rcThumb.Height;
-									rc.Height = (rc.Height - rc.Y) + tmp;
+									rc.Height = (rc.Height - rc.Y) + top;
 								}
 								else
 								{
 									if (RightToLeft == RightToLeft.Yes)
 									{											
-										int right = rc.X;
+										int left = rc.X;
 										rc.X = rcThumb.Width;
-										rc.Width = Width - rcThumb.Width - right;                                        
+										rc.Width = Width - rcThumb.Width - left;                                        
 									}
 									else
 									{
