@@ -108,8 +108,8 @@ namespace Quarinix.DeviceUICtrls
                 {
                     // Holds the free space, not the centre. In a 200x100 box with a 50x40 picture
                     // it is (150,60), and halving it draws the picture at (75,30).
-                    Point center = new Point(this.Width - m_Image.Width, this.Height - m_Image.Height);
-                    e.Graphics.DrawImage(m_Image, new Rectangle(center.X / 2, center.Y / 2, m_Image.Width, m_Image.Height),
+                    Point freeSpace = new Point(this.Width - m_Image.Width, this.Height - m_Image.Height);
+                    e.Graphics.DrawImage(m_Image, new Rectangle(freeSpace.X / 2, freeSpace.Y / 2, m_Image.Width, m_Image.Height),
                        0, 0, m_Image.Width, m_Image.Height, GraphicsUnit.Pixel);
                 }
                 else if (m_SizeMode == PictureBoxSizeMode.StretchImage)
