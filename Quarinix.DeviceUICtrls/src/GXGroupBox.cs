@@ -108,8 +108,8 @@ namespace Quarinix.DeviceUICtrls
                 {
                     // Holds the free space, not the centre. In a 200x100 box with a 50x40 picture
                     // it is (150,60), and halving it draws the picture at (75,30).
-                    Point center = new Point(this.Width - m_Image.Width, this.Height - m_Image.Height);
-                    e.Graphics.DrawImage(m_Image, new Rectangle(center.X / 2, center.Y / 2, m_Image.Width, m_Image.Height),
+                    Point freeSpace = new Point(this.Width - m_Image.Width, this.Height - m_Image.Height);
+                    e.Graphics.DrawImage(m_Image, new Rectangle(freeSpace.X / 2, freeSpace.Y / 2, m_Image.Width, m_Image.Height),
                        0, 0, m_Image.Width, m_Image.Height, GraphicsUnit.Pixel);
                 }
                 else if (m_SizeMode == PictureBoxSizeMode.StretchImage)
@@ -249,8 +249,7 @@ namespace Quarinix.DeviceUICtrls
         {
             GXPropertyEventArgs arg = e as GXPropertyEventArgs;
             // The status of the message selects which value of the property the text shows.
-            string text = this.DataIOSource.GetDefaultText((int)arg.Status);
-            this.Text = text;
+            this.Text = this.DataIOSource.GetDefaultText((int)arg.Status);
         }
         
         void OnPropertyChanged(object sender, EventArgs e)
