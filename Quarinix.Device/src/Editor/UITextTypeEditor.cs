@@ -48,11 +48,11 @@ namespace Quarinix.Device.Editor
             };
             svc.DropDownControl(list);
             // A new data source, so that the designer sees the change.
-            GXDataIOSource target = new GXDataIOSource(source.Parent);
-            target.Action = source.Action;
-            target.UseUIValue = source.UseUIValue;
-            target.Target = list.SelectedItem is string ? null : list.SelectedItem;
-            return target;
+            GXDataIOSource copy = new GXDataIOSource(source.Parent);
+            copy.Action = source.Action;
+            copy.UseUIValue = source.UseUIValue;
+            copy.Target = list.SelectedItem is string ? null : list.SelectedItem;
+            return copy;
         }
     }
 }
