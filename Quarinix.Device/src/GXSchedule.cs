@@ -182,7 +182,7 @@ namespace Quarinix.Device
                     m_Timer = new Timer(OnTime);
                 }
                 m_Next = next[0];
-                m_Timer.Change(next[0] > now ? next[0] - now : TimeSpan.Zero, TimeSpan.FromMilliseconds(-1));
+                m_Timer.Change(next[0] > now ? next[0] - now : TimeSpan.Zero, Timeout.InfiniteTimeSpan);
             }
         }
 
