@@ -170,10 +170,10 @@ namespace Quarinix.DeviceUICtrls
                 // at 10,000,000 ticks per second. For example, 90 s becomes MinDate plus
                 // 900,000,000 ticks and shows as 00:01:30. Only hours, minutes and seconds are
                 // read back, so the value round-trips only below 86400 s.
-                RefreshRateTp.Value = new DateTime(m_Device.UpdateInterval * 10000000L + RefreshRateTp.MinDate.Ticks);
+                RefreshRateTp.Value = new DateTime(m_Device.UpdateInterval * TimeSpan.TicksPerSecond + RefreshRateTp.MinDate.Ticks);
                 // If either of these two status bits is set, media, type and OK are disabled, so
                 // the device cannot be changed from this dialog.
-                this.MediaListCb.Enabled = this.DeviceTypeCb.Enabled = OKBtn.Enabled = ((int)m_Device.Status & 0x102) == 0;
+                this.MediaListCb.Enabled = this.DeviceTypeCb.Enabled = OKBtn.Enabled = (m_Device.Status & (States.Connected | States.Monitoring)) == 0;
                 m_DisActions = new DisabledAction(m_Device, m_Device.DisabledActions);
                 tabControl1.TabPages.Add(m_DisActions.DisabledActionsTB);
                 // The refresh rate is editable only when the device is not being added to the
