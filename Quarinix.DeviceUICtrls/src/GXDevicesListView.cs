@@ -319,7 +319,7 @@ namespace Quarinix.DeviceUICtrls
             if (this.Visible)
             {
                 //Reflected WM_NOTIFY.
-                if (msg.Msg == 0x204E)
+                if (msg.Msg == Quarinix.Win32.User32.WM_REFLECT_NOTIFY)
                 {
                     Quarinix.Win32.NMLISTVIEW nm = (Quarinix.Win32.NMLISTVIEW)msg.GetLParam(typeof(Quarinix.Win32.NMLISTVIEW));
                     //LVN_ITEMCHANGING with LVIF_STATE.
