@@ -165,7 +165,6 @@ namespace Quarinix.DeviceUICtrls
                 SetupMediaList();
                 this.MediaListCb.SelectedIndexChanged += new EventHandler(this.OnSelectedMediaChanged);
 
-                string devType = m_Device.DeviceType;
                 // UpdateInterval is in seconds and the picker holds it as an offset from MinDate,
                 // at 10,000,000 ticks per second. For example, 90 s becomes MinDate plus
                 // 900,000,000 ticks and shows as 00:01:30. Only hours, minutes and seconds are
@@ -211,9 +210,8 @@ namespace Quarinix.DeviceUICtrls
                 // caller sets up the media list itself.
                 DeviceTypeCb.SelectedIndex = defaultIndex;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string tmp = ex.Message;
                 m_Device = null;
                 DeviceTypeCb.Items.RemoveAt(defaultIndex);
                 SelectDefaultDevice(0);
