@@ -112,10 +112,9 @@ namespace Quarinix.DeviceUICtrls
                     ToolTip1.Active = false;
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Exceptions are swallowed here so that a mouse move never shows an error dialog.
-                string str = ex.Message;
             }
             base.OnMouseMove(e);
         }
