@@ -329,7 +329,6 @@ namespace Quarinix.DeviceUICtrls
         {
             if (e.Item is GXProperty)
             {
-                GXPropertyEventArgs p = e as GXPropertyEventArgs;
                 if (!IsHandleCreated)
                 {
                     return;
