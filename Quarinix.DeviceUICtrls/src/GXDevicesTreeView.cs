@@ -257,9 +257,7 @@ namespace Quarinix.DeviceUICtrls
                 return null;
             }
             object value = node.Tag;
-            Type tp = value.GetType();
-            FindTargetType target = type;
-            switch (target)
+            switch (type)
             {
                 case FindTargetType.All:
                     if (FindByName(text, value, matchCase, wholeWord) ||
@@ -545,8 +543,6 @@ namespace Quarinix.DeviceUICtrls
             // PropertyChanged to set the property's icon from its current status.
             if (m_ShowPropertyValue && prop.Table == null)
             {
-                string name = prop.DisplayName; 
-                object value = prop.GetValue(true);
                 node = root.Nodes.Add(prop.DisplayName + " " + prop.GetValue(true));
             }
             else
@@ -1710,7 +1706,6 @@ namespace Quarinix.DeviceUICtrls
                 // For the whole list the map is cleared and the tree rebuilt, since every node may
                 // change.
                 m_ObjectSwapNode.Clear();
-                object tmp = e.Item;
                 UpdateTree(false);
                 return;
             }
