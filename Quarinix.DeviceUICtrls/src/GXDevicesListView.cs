@@ -116,8 +116,7 @@ namespace Quarinix.DeviceUICtrls
             CreateColumns();
             EnableTransactionProgress = true;
             this.SmallImageList = new ImageList();
-            System.Reflection.Assembly assembly = this.GetType().Assembly;
-            Quarinix.DeviceUICtrls.GXDevicesTreeView.LoadDefaultImages(assembly,
+            Quarinix.DeviceUICtrls.GXDevicesTreeView.LoadDefaultImages(this.GetType().Assembly,
                 this.SmallImageList.Images);
         }
         
@@ -1049,8 +1048,7 @@ namespace Quarinix.DeviceUICtrls
             if (this.IsHandleCreated)
             {
                 //If error process is called from non UI thread.
-                System.IO.ErrorEventHandler d = new System.IO.ErrorEventHandler(AddError);
-                this.BeginInvoke(d, new object[] { sender, e });
+                this.BeginInvoke(new System.IO.ErrorEventHandler(AddError), new object[] { sender, e });
             }
         }
         
@@ -1172,8 +1170,7 @@ namespace Quarinix.DeviceUICtrls
                 if (e.Item is GXDevice)
                 {
                     //If StateChange process is called from non UI thread.
-                    ItemUpdatedEventHandler d = new ItemUpdatedEventHandler(DeviceStateChange);
-                    this.BeginInvoke(d, new object[] { sender, e });
+                    this.BeginInvoke(new ItemUpdatedEventHandler(DeviceStateChange), new object[] { sender, e });
                 }
             }
         }
@@ -1389,8 +1386,7 @@ namespace Quarinix.DeviceUICtrls
         {
             if (this.IsHandleCreated)
             {
-                TransactionProgressEventHandler d = new TransactionProgressEventHandler(TransactionProgress);
-                this.BeginInvoke(d, new object[] { sender, e });
+                this.BeginInvoke(new TransactionProgressEventHandler(TransactionProgress), new object[] { sender, e });
             }
         }
 
