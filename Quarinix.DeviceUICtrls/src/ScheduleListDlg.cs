@@ -357,8 +357,7 @@ namespace Quarinix.DeviceUICtrls
         void TotalCountTimer_Tick(object sender, EventArgs e)
         {
             string str;
-            int tmp = ScheduleList1.GetSchedules().RunCount;
-            str = tmp.ToString();
+            str = ScheduleList1.GetSchedules().RunCount.ToString();
             // The text is only written when it changed, to avoid needless repaints on every five
             // second tick.
             if (TotalRunCountTb.Text != str)
