@@ -504,11 +504,9 @@ namespace Quarinix.DeviceUICtrls
                             {
                                 if (it.Checked)
                                 {
-                                    GXDevice device = ((GXDevice)it.Tag);
                                     // Clones are added so the group does not share the instances
                                     // held by the result list.
-                                    GXDevice device2 = device.Clone();
-                                    group.Devices.Add(device2);
+                                    group.Devices.Add(((GXDevice)it.Tag).Clone());
                                 }
                             }
                             this.DialogResult = DialogResult.OK;
