@@ -48,7 +48,7 @@ namespace Quarinix.DeviceUICtrls
                 // The list needs the device list before any schedule is created, edited or
                 // counted, so this assignment has to come before the first count refresh below.
                 ScheduleList1.DeviceList = deviceList;
-                UpdateResouces();                
+                UpdateResources();                
                 // The handler is attached before the timer starts so no tick is missed.
                 m_TotalCountTimer.Tick += new EventHandler(TotalCountTimer_Tick);
                 // The counters are filled once at once so the boxes are not blank for the first
@@ -69,7 +69,7 @@ namespace Quarinix.DeviceUICtrls
         /// Replaces the designer default texts with localized resource strings and sets the context
         /// help text for each control.
         /// </summary>
-        private void UpdateResouces()
+        private void UpdateResources()
         {
             AddBtn.Text = Quarinix.DeviceUICtrls.Properties.Resources.AddTxt;
             DeleteBtn.Text = Quarinix.DeviceUICtrls.Properties.Resources.DeleteTxt;
@@ -338,13 +338,13 @@ namespace Quarinix.DeviceUICtrls
         {
             // The popup is anchored to the child under the mouse; this is null when the pointer is
             // over no child control.
-            Control Parent = GetChildAtPoint(PointToClient(hevent.MousePos));
+            Control child = GetChildAtPoint(PointToClient(hevent.MousePos));
             string txt = Quarinix.DeviceUICtrls.Properties.Resources.HelpNotAvailable;
             // The popup is skipped when the resource text is empty, but the request is still
             // marked handled so no default help runs.
             if (txt != "")
             {
-                Help.ShowPopup(Parent, txt, hevent.MousePos);
+                Help.ShowPopup(child, txt, hevent.MousePos);
             }
             // Marking the event handled stops the request from bubbling to the parent form.
             hevent.Handled = true;
