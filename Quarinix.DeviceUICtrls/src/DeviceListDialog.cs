@@ -210,10 +210,10 @@ namespace Quarinix.DeviceUICtrls
         protected override void OnHelpRequested(HelpEventArgs hevent)
         {
             Control control = this.GetChildAtPoint(this.PointToClient(hevent.MousePos));
-            string Text = Quarinix.DeviceUICtrls.Properties.Resources.HelpNotAvailable;
-            if (Text != "")
+            string helpStr = Quarinix.DeviceUICtrls.Properties.Resources.HelpNotAvailable;
+            if (helpStr != "")
             {
-                Help.ShowPopup(control, Text, hevent.MousePos);
+                Help.ShowPopup(control, helpStr, hevent.MousePos);
             }
             // Marked handled so the default help processing does not also run.
             hevent.Handled = true;
