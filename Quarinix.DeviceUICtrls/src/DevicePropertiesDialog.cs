@@ -688,7 +688,7 @@ namespace Quarinix.DeviceUICtrls
             {
                 if (!init)
                 {
-                    GXDeviceType oldType = this.DeviceTypeCb.SelectedItem as GXDeviceType;
+                    GXDeviceType selectedType = this.DeviceTypeCb.SelectedItem as GXDeviceType;
                     // A device that the dialog made is disposed; a device of a group is replaced
                     // on OK, so that Cancel keeps it.
                     if (m_Device.Parent == null)
@@ -701,7 +701,7 @@ namespace Quarinix.DeviceUICtrls
                     }
                     // A new device is built for the selected type. It takes the name typed so far,
                     // not the old device's settings.
-                    m_Device = GXDevice.Create(oldType.Protocol, oldType.Name, this.DeviceNameTb.Text);
+                    m_Device = GXDevice.Create(selectedType.Protocol, selectedType.Name, this.DeviceNameTb.Text);
                 }
                 this.MediaListCb.Items.Clear();
                 if (this.DeviceTypeCb.SelectedIndex == -1)
@@ -759,7 +759,7 @@ namespace Quarinix.DeviceUICtrls
                 {
                     throw new Exception(Quarinix.DeviceUICtrls.Properties.Resources.ErrNameEmptyTxt);
                 }
-                double tmpTimeout;
+                double parsedCount;
                 // -3 is kept when the resend box is read only, so the "not set" state survives
                 // saving.
                 int resendCount = -3;
@@ -773,11 +773,11 @@ namespace Quarinix.DeviceUICtrls
                     // Only integer text is accepted, with an optional sign and surrounding white
                     // space. The parsed double is truncated to int.
                     if (!double.TryParse(tmp, System.Globalization.NumberStyles.Integer,
-                        System.Globalization.NumberFormatInfo.CurrentInfo, out tmpTimeout))
+                        System.Globalization.NumberFormatInfo.CurrentInfo, out parsedCount))
                     {
                         throw new Exception(Quarinix.DeviceUICtrls.Properties.Resources.IncorrectResendCountTxt);
                     }
-                    resendCount = (int)tmpTimeout;
+                    resendCount = (int)parsedCount;
                 }
 
                 // Same -3 rule as the resend count. It applies when the picker is disabled.
