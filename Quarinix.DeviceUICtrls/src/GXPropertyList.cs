@@ -85,11 +85,11 @@ namespace Quarinix.DeviceUICtrls
                 string ToolTipText = string.Empty;
                 // The row is looked up at x = 2, near the left edge, so the pointer is matched to
                 // its row whatever column it is over.
-                object org = GetItemAt(2, e.Y);
-                if (org is System.Windows.Forms.ListViewItem &&
-                    ((System.Windows.Forms.ListViewItem)org).Tag is GXProperty)
+                object item = GetItemAt(2, e.Y);
+                if (item is System.Windows.Forms.ListViewItem &&
+                    ((System.Windows.Forms.ListViewItem)item).Tag is GXProperty)
                 {
-                    GXProperty prop = (GXProperty)((System.Windows.Forms.ListViewItem)org).Tag;
+                    GXProperty prop = (GXProperty)((System.Windows.Forms.ListViewItem)item).Tag;
                     GXValueItemCollection list = prop.Values;
                     // The tooltip is turned on only for bit-mask properties that have value items.
                     if (prop.BitMask && list != null && list.Count != 0)
@@ -641,13 +641,13 @@ namespace Quarinix.DeviceUICtrls
                     List<System.Windows.Forms.ListViewItem> rows = new List<System.Windows.Forms.ListViewItem>();
                     foreach (GXProperty p in props)
                     {
-                        System.Windows.Forms.ListViewItem IT = CreateFullRow();
-                        IT.Tag = p;
+                        System.Windows.Forms.ListViewItem row = CreateFullRow();
+                        row.Tag = p;
                         // Hashtable.Add throws if the same property is added twice, so each
                         // property may have only one row.
-                        m_PropItemHash.Add(p, IT);
-                        rows.Add(IT);
-                        ((GXListViewItem)IT).OriginalIndex = m_PropItemHash.Count;
+                        m_PropItemHash.Add(p, row);
+                        rows.Add(row);
+                        ((GXListViewItem)row).OriginalIndex = m_PropItemHash.Count;
                     }
                     // Rows are added in one batch before the refresh pass, so every property
                     // already has a row when PropertyChanged looks it up.
@@ -661,11 +661,11 @@ namespace Quarinix.DeviceUICtrls
             else if (items is GXProperty)
             {
                 GXProperty p = (GXProperty)items;
-                System.Windows.Forms.ListViewItem IT = CreateFullRow();
-                IT.Tag = p;
-                m_PropItemHash.Add(p, IT);
-                ((GXListViewItem)IT).OriginalIndex = m_PropItemHash.Count;
-                Items.Add(IT);
+                System.Windows.Forms.ListViewItem row = CreateFullRow();
+                row.Tag = p;
+                m_PropItemHash.Add(p, row);
+                ((GXListViewItem)row).OriginalIndex = m_PropItemHash.Count;
+                Items.Add(row);
                 this.PropertyChanged(this, new GXPropertyEventArgs(p, (PropertyStates)(-1)));
             }
             EndUpdate();
