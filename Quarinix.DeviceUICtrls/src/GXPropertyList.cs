@@ -495,8 +495,8 @@ namespace Quarinix.DeviceUICtrls
             {
                 GXProperty p = (GXProperty)SelectedItems[0].Tag;
                 // The dialog gets true as its second argument when the device is connected.
-                bool Enabled = ((p.Device.Status & States.Connected) == 0);
-                ModifyValueDialog dlg = new ModifyValueDialog(p, !Enabled, DataIOSource.UseUIValue);
+                bool disconnected = ((p.Device.Status & States.Connected) == 0);
+                ModifyValueDialog dlg = new ModifyValueDialog(p, !disconnected, DataIOSource.UseUIValue);
                 dlg.ShowDialog();
             }
         }
