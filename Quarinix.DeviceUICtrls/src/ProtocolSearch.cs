@@ -249,9 +249,9 @@ namespace Quarinix.DeviceUICtrls
             {
                 // The elapsed seconds are kept only in the label text and advanced once per tick
                 // of the 1000 ms timer.
-                UInt64 o = Convert.ToUInt64(ElapsedTime.Text);
-                ++o;
-                ElapsedTime.Text = o.ToString();
+                UInt64 seconds = Convert.ToUInt64(ElapsedTime.Text);
+                ++seconds;
+                ElapsedTime.Text = seconds.ToString();
             }
             catch (Exception Ex)
             {
@@ -484,10 +484,10 @@ namespace Quarinix.DeviceUICtrls
                             // the device list itself is selected, creating a "Default" group if
                             // none exists.
                             GXDeviceGroup group = null;
-                            object p = DeviceList.SelectedItem;
-                            if (p is GXDeviceGroup)
+                            object selected = DeviceList.SelectedItem;
+                            if (selected is GXDeviceGroup)
                             {
-                                group = (GXDeviceGroup)p;
+                                group = (GXDeviceGroup)selected;
                             }
                             else //if user selected the device list.
                             {
