@@ -26,11 +26,11 @@ namespace Quarinix.DeviceUICtrls
             Type typeToDeserialize = Type.GetType(typeName);
             if (typeToDeserialize == null)
             {
-                string[] params1 = assemblyName.Split(',');
+                string[] parts = assemblyName.Split(',');
                 Assembly ass = null;
                 foreach (Assembly it in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    if (it.GetName().Name.Equals(params1[0]))
+                    if (it.GetName().Name.Equals(parts[0]))
                     {
                         ass = it;
                         break;
