@@ -365,19 +365,19 @@ namespace Quarinix.DeviceUICtrls
                 {
                     if (node.Tag is GXDeviceGroup)
                     {
-                        TreeNode spare2 = Find2(node, text, type, matchCase, wholeWord);
-                        if (spare2 != null && !skipList.Contains(spare2))
+                        TreeNode match = Find2(node, text, type, matchCase, wholeWord);
+                        if (match != null && !skipList.Contains(match))
                         {
-                            return spare2;
+                            return match;
                         }
                         foreach (TreeNode sub in node.Nodes)
                         {
                             if (sub.Tag is GXDeviceGroup)
                             {
-                                TreeNode spare = Find(sub, text, type, matchCase, wholeWord);
-                                if (spare != null && !skipList.Contains(spare))
+                                TreeNode subMatch = Find(sub, text, type, matchCase, wholeWord);
+                                if (subMatch != null && !skipList.Contains(subMatch))
                                 {
-                                    return spare;
+                                    return subMatch;
                                 }
                             }
                         }
@@ -392,18 +392,18 @@ namespace Quarinix.DeviceUICtrls
                     // first, with the node tested before its children.
                     startToFind = Nodes[0];
                 }
-                TreeNode spare = Find2(startToFind, text, type, matchCase, wholeWord);
-                if (spare != null && !skipList.Contains(spare))
+                TreeNode match = Find2(startToFind, text, type, matchCase, wholeWord);
+                if (match != null && !skipList.Contains(match))
                 {
-                    return spare;
+                    return match;
                 }
                 foreach (TreeNode node in startToFind.Nodes)
                 {
                     // skipList holds matches already returned, so "find next" passes them in to
                     // get the following match.
-                    if ((spare = Find(node, text, type, matchCase, wholeWord, skipList)) != null)
+                    if ((match = Find(node, text, type, matchCase, wholeWord, skipList)) != null)
                     {
-                        return spare;
+                        return match;
                     }
                 }
             }
