@@ -1608,17 +1608,17 @@ namespace Quarinix.DeviceUICtrls
             {
                 return;
             }
-            GXDeviceEventArgs it = e as GXDeviceEventArgs;
+            GXDeviceEventArgs args = e as GXDeviceEventArgs;
             GXDevice dev = e.Item as GXDevice;
             // The cast to GXDeviceEventArgs assumes the event carries device state. Updated only
             // forwards events whose Item is a GXDevice, and those are device events or were
             // rewritten into one.
-            States target = it.Status;
+            States changed = args.Status;
             // States.None only refreshes the node text and leaves the icon as it is. Every other
             // state picks one image, checked in order of priority: error, dirty, reading, writing,
             // monitoring, then plain connected. The event tells which states changed; the device
             // tells whether it is still reading or writing.
-            if (target == States.None)
+            if (changed == States.None)
             {
                 TreeNode deviceNode = (TreeNode)m_ObjectSwapNode[dev];
                 deviceNode.Text = dev.Name;
@@ -1637,7 +1637,7 @@ namespace Quarinix.DeviceUICtrls
                 {
                     node.SelectedImageIndex = node.ImageIndex = 9;
                 }
-                else if ((dev.Status & States.Reading) != 0 || (target & States.ColumnDelete) != 0)
+                else if ((dev.Status & States.Reading) != 0 || (changed & States.ColumnDelete) != 0)
                 {
                     node.SelectedImageIndex = node.ImageIndex = 10;
                 }
