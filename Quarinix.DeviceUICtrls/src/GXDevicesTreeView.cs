@@ -2243,36 +2243,36 @@ namespace Quarinix.DeviceUICtrls
                 GXDeviceGroupCollection groups = e.Item as GXDeviceGroupCollection;
                 if (groups != null)
                 {
-                    foreach (GXDeviceGroup dev in groups)
+                    foreach (GXDeviceGroup group in groups)
                     {
-                        OnRemoved(e.Item, new GXItemEventArgs(dev));
+                        OnRemoved(e.Item, new GXItemEventArgs(group));
                     }
                     return;
                 }
                 GXTableCollection tables = e.Item as GXTableCollection;
                 if (tables != null)
                 {
-                    foreach (GXTable dev in tables)
+                    foreach (GXTable table in tables)
                     {
-                        OnRemoved(e.Item, new GXItemEventArgs(dev));
+                        OnRemoved(e.Item, new GXItemEventArgs(table));
                     }
                     return;
                 }
                 GXCategoryCollection cats = e.Item as GXCategoryCollection;
                 if (cats != null)
                 {
-                    foreach (GXCategory dev in cats)
+                    foreach (GXCategory cat in cats)
                     {
-                        OnRemoved(e.Item, new GXItemEventArgs(dev));
+                        OnRemoved(e.Item, new GXItemEventArgs(cat));
                     }
                     return;
                 }
                 GXPropertyCollection props = e.Item as GXPropertyCollection;
                 if (props != null)
                 {
-                    foreach (GXProperty dev in props)
+                    foreach (GXProperty prop in props)
                     {
-                        OnRemoved(e.Item, new GXItemEventArgs(dev));
+                        OnRemoved(e.Item, new GXItemEventArgs(prop));
                     }
                     return;
                 }
@@ -2350,11 +2350,11 @@ namespace Quarinix.DeviceUICtrls
         {
             try
             {
-                GXTable group = e.Item as GXTable;
-                TreeNode node = (TreeNode)m_ObjectSwapNode[group];
+                GXTable table = e.Item as GXTable;
+                TreeNode node = (TreeNode)m_ObjectSwapNode[table];
                 if (node != null)
                 {
-                    node.Text = group.DisplayName;
+                    node.Text = table.DisplayName;
                 }
             }
             catch (Exception ex)
