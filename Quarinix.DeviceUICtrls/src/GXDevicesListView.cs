@@ -211,7 +211,7 @@ namespace Quarinix.DeviceUICtrls
             }
             for (int pos2 = startIndex; pos2 < pos; ++pos2)
             {
-                item = this.Find2(this.Items[pos2], text, matchCase, wholeWord, nameOnly);
+                item = this.MatchItem(this.Items[pos2], text, matchCase, wholeWord, nameOnly);
                 if (item != null)
                 {
                     break;
@@ -232,7 +232,7 @@ namespace Quarinix.DeviceUICtrls
         /// Find and select next item from the list.
         /// </summary>
         /// <returns></returns>
-        public ListViewItem Find2(ListViewItem item, string text, bool matchCase, bool wholeWord, bool nameOnly)
+        public ListViewItem MatchItem(ListViewItem item, string text, bool matchCase, bool wholeWord, bool nameOnly)
         {
             if (Compare(text, item.Text, matchCase, wholeWord))
             {

@@ -248,7 +248,7 @@ namespace Quarinix.DeviceUICtrls
             return false;
         }
 
-        public TreeNode Find2(TreeNode node, string text, FindTargetType type,
+        public TreeNode MatchNode(TreeNode node, string text, FindTargetType type,
                             bool matchCase, bool wholeWord)
         {
             //If nothing content.
@@ -365,7 +365,7 @@ namespace Quarinix.DeviceUICtrls
                 {
                     if (node.Tag is GXDeviceGroup)
                     {
-                        TreeNode match = Find2(node, text, type, matchCase, wholeWord);
+                        TreeNode match = MatchNode(node, text, type, matchCase, wholeWord);
                         if (match != null && !skipList.Contains(match))
                         {
                             return match;
@@ -392,7 +392,7 @@ namespace Quarinix.DeviceUICtrls
                     // first, with the node tested before its children.
                     startToFind = Nodes[0];
                 }
-                TreeNode match = Find2(startToFind, text, type, matchCase, wholeWord);
+                TreeNode match = MatchNode(startToFind, text, type, matchCase, wholeWord);
                 if (match != null && !skipList.Contains(match))
                 {
                     return match;
