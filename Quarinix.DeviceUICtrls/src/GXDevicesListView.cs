@@ -204,14 +204,14 @@ namespace Quarinix.DeviceUICtrls
                 text = text.ToLower();
             }
             ListViewItem item = null;
-            int pos = this.Items.Count;
+            int end = this.Items.Count;
             if (this.m_FindStopper != -1)
             {
-                pos = this.m_FindStopper;
+                end = this.m_FindStopper;
             }
-            for (int pos2 = startIndex; pos2 < pos; ++pos2)
+            for (int pos = startIndex; pos < end; ++pos)
             {
-                item = this.MatchItem(this.Items[pos2], text, matchCase, wholeWord, nameOnly);
+                item = this.MatchItem(this.Items[pos], text, matchCase, wholeWord, nameOnly);
                 if (item != null)
                 {
                     break;
