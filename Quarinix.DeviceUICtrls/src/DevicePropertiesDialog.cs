@@ -165,15 +165,14 @@ namespace Quarinix.DeviceUICtrls
                 SetupMediaList();
                 this.MediaListCb.SelectedIndexChanged += new EventHandler(this.OnSelectedMediaChanged);
 
-                string devType = m_Device.DeviceType;
                 // UpdateInterval is in seconds and the picker holds it as an offset from MinDate,
                 // at 10,000,000 ticks per second. For example, 90 s becomes MinDate plus
                 // 900,000,000 ticks and shows as 00:01:30. Only hours, minutes and seconds are
                 // read back, so the value round-trips only below 86400 s.
-                RefreshRateTp.Value = new DateTime(m_Device.UpdateInterval * 10000000L + RefreshRateTp.MinDate.Ticks);
+                RefreshRateTp.Value = new DateTime(m_Device.UpdateInterval * TimeSpan.TicksPerSecond + RefreshRateTp.MinDate.Ticks);
                 // If either of these two status bits is set, media, type and OK are disabled, so
                 // the device cannot be changed from this dialog.
-                this.MediaListCb.Enabled = this.DeviceTypeCb.Enabled = OKBtn.Enabled = ((int)m_Device.Status & 0x102) == 0;
+                this.MediaListCb.Enabled = this.DeviceTypeCb.Enabled = OKBtn.Enabled = (m_Device.Status & (States.Connected | States.Monitoring)) == 0;
                 m_DisActions = new DisabledAction(m_Device, m_Device.DisabledActions);
                 tabControl1.TabPages.Add(m_DisActions.DisabledActionsTB);
                 // The refresh rate is editable only when the device is not being added to the
@@ -211,9 +210,8 @@ namespace Quarinix.DeviceUICtrls
                 // caller sets up the media list itself.
                 DeviceTypeCb.SelectedIndex = defaultIndex;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string tmp = ex.Message;
                 m_Device = null;
                 DeviceTypeCb.Items.RemoveAt(defaultIndex);
                 SelectDefaultDevice(0);
@@ -690,7 +688,7 @@ namespace Quarinix.DeviceUICtrls
             {
                 if (!init)
                 {
-                    GXDeviceType oldType = this.DeviceTypeCb.SelectedItem as GXDeviceType;
+                    GXDeviceType selectedType = this.DeviceTypeCb.SelectedItem as GXDeviceType;
                     // A device that the dialog made is disposed; a device of a group is replaced
                     // on OK, so that Cancel keeps it.
                     if (m_Device.Parent == null)
@@ -703,7 +701,7 @@ namespace Quarinix.DeviceUICtrls
                     }
                     // A new device is built for the selected type. It takes the name typed so far,
                     // not the old device's settings.
-                    m_Device = GXDevice.Create(oldType.Protocol, oldType.Name, this.DeviceNameTb.Text);
+                    m_Device = GXDevice.Create(selectedType.Protocol, selectedType.Name, this.DeviceNameTb.Text);
                 }
                 this.MediaListCb.Items.Clear();
                 if (this.DeviceTypeCb.SelectedIndex == -1)
@@ -761,7 +759,7 @@ namespace Quarinix.DeviceUICtrls
                 {
                     throw new Exception(Quarinix.DeviceUICtrls.Properties.Resources.ErrNameEmptyTxt);
                 }
-                double tmpTimeout;
+                double parsedCount;
                 // -3 is kept when the resend box is read only, so the "not set" state survives
                 // saving.
                 int resendCount = -3;
@@ -775,11 +773,11 @@ namespace Quarinix.DeviceUICtrls
                     // Only integer text is accepted, with an optional sign and surrounding white
                     // space. The parsed double is truncated to int.
                     if (!double.TryParse(tmp, System.Globalization.NumberStyles.Integer,
-                        System.Globalization.NumberFormatInfo.CurrentInfo, out tmpTimeout))
+                        System.Globalization.NumberFormatInfo.CurrentInfo, out parsedCount))
                     {
                         throw new Exception(Quarinix.DeviceUICtrls.Properties.Resources.IncorrectResendCountTxt);
                     }
-                    resendCount = (int)tmpTimeout;
+                    resendCount = (int)parsedCount;
                 }
 
                 // Same -3 rule as the resend count. It applies when the picker is disabled.

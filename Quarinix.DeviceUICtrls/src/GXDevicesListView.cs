@@ -116,8 +116,7 @@ namespace Quarinix.DeviceUICtrls
             CreateColumns();
             EnableTransactionProgress = true;
             this.SmallImageList = new ImageList();
-            System.Reflection.Assembly assembly = this.GetType().Assembly;
-            Quarinix.DeviceUICtrls.GXDevicesTreeView.LoadDefaultImages(assembly,
+            Quarinix.DeviceUICtrls.GXDevicesTreeView.LoadDefaultImages(this.GetType().Assembly,
                 this.SmallImageList.Images);
         }
         
@@ -205,14 +204,14 @@ namespace Quarinix.DeviceUICtrls
                 text = text.ToLower();
             }
             ListViewItem item = null;
-            int pos = this.Items.Count;
+            int end = this.Items.Count;
             if (this.m_FindStopper != -1)
             {
-                pos = this.m_FindStopper;
+                end = this.m_FindStopper;
             }
-            for (int pos2 = startIndex; pos2 < pos; ++pos2)
+            for (int pos = startIndex; pos < end; ++pos)
             {
-                item = this.Find2(this.Items[pos2], text, matchCase, wholeWord, nameOnly);
+                item = this.MatchItem(this.Items[pos], text, matchCase, wholeWord, nameOnly);
                 if (item != null)
                 {
                     break;
@@ -233,7 +232,7 @@ namespace Quarinix.DeviceUICtrls
         /// Find and select next item from the list.
         /// </summary>
         /// <returns></returns>
-        public ListViewItem Find2(ListViewItem item, string text, bool matchCase, bool wholeWord, bool nameOnly)
+        public ListViewItem MatchItem(ListViewItem item, string text, bool matchCase, bool wholeWord, bool nameOnly)
         {
             if (Compare(text, item.Text, matchCase, wholeWord))
             {
@@ -319,7 +318,7 @@ namespace Quarinix.DeviceUICtrls
             if (this.Visible)
             {
                 //Reflected WM_NOTIFY.
-                if (msg.Msg == 0x204E)
+                if (msg.Msg == Quarinix.Win32.User32.WM_REFLECT_NOTIFY)
                 {
                     Quarinix.Win32.NMLISTVIEW nm = (Quarinix.Win32.NMLISTVIEW)msg.GetLParam(typeof(Quarinix.Win32.NMLISTVIEW));
                     //LVN_ITEMCHANGING with LVIF_STATE.
@@ -1049,8 +1048,7 @@ namespace Quarinix.DeviceUICtrls
             if (this.IsHandleCreated)
             {
                 //If error process is called from non UI thread.
-                System.IO.ErrorEventHandler d = new System.IO.ErrorEventHandler(AddError);
-                this.BeginInvoke(d, new object[] { sender, e });
+                this.BeginInvoke(new System.IO.ErrorEventHandler(AddError), new object[] { sender, e });
             }
         }
         
@@ -1172,8 +1170,7 @@ namespace Quarinix.DeviceUICtrls
                 if (e.Item is GXDevice)
                 {
                     //If StateChange process is called from non UI thread.
-                    ItemUpdatedEventHandler d = new ItemUpdatedEventHandler(DeviceStateChange);
-                    this.BeginInvoke(d, new object[] { sender, e });
+                    this.BeginInvoke(new ItemUpdatedEventHandler(DeviceStateChange), new object[] { sender, e });
                 }
             }
         }
@@ -1389,8 +1386,7 @@ namespace Quarinix.DeviceUICtrls
         {
             if (this.IsHandleCreated)
             {
-                TransactionProgressEventHandler d = new TransactionProgressEventHandler(TransactionProgress);
-                this.BeginInvoke(d, new object[] { sender, e });
+                this.BeginInvoke(new TransactionProgressEventHandler(TransactionProgress), new object[] { sender, e });
             }
         }
 

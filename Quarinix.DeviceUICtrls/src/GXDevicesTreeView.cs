@@ -248,7 +248,7 @@ namespace Quarinix.DeviceUICtrls
             return false;
         }
 
-        public TreeNode Find2(TreeNode node, string text, FindTargetType type,
+        public TreeNode MatchNode(TreeNode node, string text, FindTargetType type,
                             bool matchCase, bool wholeWord)
         {
             //If nothing content.
@@ -257,9 +257,7 @@ namespace Quarinix.DeviceUICtrls
                 return null;
             }
             object value = node.Tag;
-            Type tp = value.GetType();
-            FindTargetType target = type;
-            switch (target)
+            switch (type)
             {
                 case FindTargetType.All:
                     if (FindByName(text, value, matchCase, wholeWord) ||
@@ -367,19 +365,19 @@ namespace Quarinix.DeviceUICtrls
                 {
                     if (node.Tag is GXDeviceGroup)
                     {
-                        TreeNode spare2 = Find2(node, text, type, matchCase, wholeWord);
-                        if (spare2 != null && !skipList.Contains(spare2))
+                        TreeNode match = MatchNode(node, text, type, matchCase, wholeWord);
+                        if (match != null && !skipList.Contains(match))
                         {
-                            return spare2;
+                            return match;
                         }
                         foreach (TreeNode sub in node.Nodes)
                         {
                             if (sub.Tag is GXDeviceGroup)
                             {
-                                TreeNode spare = Find(sub, text, type, matchCase, wholeWord);
-                                if (spare != null && !skipList.Contains(spare))
+                                TreeNode subMatch = Find(sub, text, type, matchCase, wholeWord);
+                                if (subMatch != null && !skipList.Contains(subMatch))
                                 {
-                                    return spare;
+                                    return subMatch;
                                 }
                             }
                         }
@@ -394,18 +392,18 @@ namespace Quarinix.DeviceUICtrls
                     // first, with the node tested before its children.
                     startToFind = Nodes[0];
                 }
-                TreeNode spare = Find2(startToFind, text, type, matchCase, wholeWord);
-                if (spare != null && !skipList.Contains(spare))
+                TreeNode match = MatchNode(startToFind, text, type, matchCase, wholeWord);
+                if (match != null && !skipList.Contains(match))
                 {
-                    return spare;
+                    return match;
                 }
                 foreach (TreeNode node in startToFind.Nodes)
                 {
                     // skipList holds matches already returned, so "find next" passes them in to
                     // get the following match.
-                    if ((spare = Find(node, text, type, matchCase, wholeWord, skipList)) != null)
+                    if ((match = Find(node, text, type, matchCase, wholeWord, skipList)) != null)
                     {
-                        return spare;
+                        return match;
                     }
                 }
             }
@@ -545,8 +543,6 @@ namespace Quarinix.DeviceUICtrls
             // PropertyChanged to set the property's icon from its current status.
             if (m_ShowPropertyValue && prop.Table == null)
             {
-                string name = prop.DisplayName; 
-                object value = prop.GetValue(true);
                 node = root.Nodes.Add(prop.DisplayName + " " + prop.GetValue(true));
             }
             else
@@ -1612,17 +1608,17 @@ namespace Quarinix.DeviceUICtrls
             {
                 return;
             }
-            GXDeviceEventArgs it = e as GXDeviceEventArgs;
+            GXDeviceEventArgs args = e as GXDeviceEventArgs;
             GXDevice dev = e.Item as GXDevice;
             // The cast to GXDeviceEventArgs assumes the event carries device state. Updated only
             // forwards events whose Item is a GXDevice, and those are device events or were
             // rewritten into one.
-            States target = it.Status;
+            States changed = args.Status;
             // States.None only refreshes the node text and leaves the icon as it is. Every other
             // state picks one image, checked in order of priority: error, dirty, reading, writing,
             // monitoring, then plain connected. The event tells which states changed; the device
             // tells whether it is still reading or writing.
-            if (target == States.None)
+            if (changed == States.None)
             {
                 TreeNode deviceNode = (TreeNode)m_ObjectSwapNode[dev];
                 deviceNode.Text = dev.Name;
@@ -1641,7 +1637,7 @@ namespace Quarinix.DeviceUICtrls
                 {
                     node.SelectedImageIndex = node.ImageIndex = 9;
                 }
-                else if ((dev.Status & States.Reading) != 0 || (target & States.ColumnDelete) != 0)
+                else if ((dev.Status & States.Reading) != 0 || (changed & States.ColumnDelete) != 0)
                 {
                     node.SelectedImageIndex = node.ImageIndex = 10;
                 }
@@ -1710,7 +1706,6 @@ namespace Quarinix.DeviceUICtrls
                 // For the whole list the map is cleared and the tree rebuilt, since every node may
                 // change.
                 m_ObjectSwapNode.Clear();
-                object tmp = e.Item;
                 UpdateTree(false);
                 return;
             }
@@ -2248,36 +2243,36 @@ namespace Quarinix.DeviceUICtrls
                 GXDeviceGroupCollection groups = e.Item as GXDeviceGroupCollection;
                 if (groups != null)
                 {
-                    foreach (GXDeviceGroup dev in groups)
+                    foreach (GXDeviceGroup group in groups)
                     {
-                        OnRemoved(e.Item, new GXItemEventArgs(dev));
+                        OnRemoved(e.Item, new GXItemEventArgs(group));
                     }
                     return;
                 }
                 GXTableCollection tables = e.Item as GXTableCollection;
                 if (tables != null)
                 {
-                    foreach (GXTable dev in tables)
+                    foreach (GXTable table in tables)
                     {
-                        OnRemoved(e.Item, new GXItemEventArgs(dev));
+                        OnRemoved(e.Item, new GXItemEventArgs(table));
                     }
                     return;
                 }
                 GXCategoryCollection cats = e.Item as GXCategoryCollection;
                 if (cats != null)
                 {
-                    foreach (GXCategory dev in cats)
+                    foreach (GXCategory cat in cats)
                     {
-                        OnRemoved(e.Item, new GXItemEventArgs(dev));
+                        OnRemoved(e.Item, new GXItemEventArgs(cat));
                     }
                     return;
                 }
                 GXPropertyCollection props = e.Item as GXPropertyCollection;
                 if (props != null)
                 {
-                    foreach (GXProperty dev in props)
+                    foreach (GXProperty prop in props)
                     {
-                        OnRemoved(e.Item, new GXItemEventArgs(dev));
+                        OnRemoved(e.Item, new GXItemEventArgs(prop));
                     }
                     return;
                 }
@@ -2355,11 +2350,11 @@ namespace Quarinix.DeviceUICtrls
         {
             try
             {
-                GXTable group = e.Item as GXTable;
-                TreeNode node = (TreeNode)m_ObjectSwapNode[group];
+                GXTable table = e.Item as GXTable;
+                TreeNode node = (TreeNode)m_ObjectSwapNode[table];
                 if (node != null)
                 {
-                    node.Text = group.DisplayName;
+                    node.Text = table.DisplayName;
                 }
             }
             catch (Exception ex)
