@@ -49,7 +49,7 @@ namespace GXDeviceEditor
     	GXPropertyWnd m_Properties = new GXPropertyWnd();
     	GXToolboxForm m_Toolbox;
         private ContextMenu contextMenu1;
-        private MenuItem BrinToFronPopUpMnu;
+        private MenuItem BringToFrontPopUpMnu;
         private MenuItem SendToBackPopUpMnu;
         private MenuItem menuItem5;
         private MenuItem CutPopUpMnu;
@@ -631,7 +631,7 @@ namespace GXDeviceEditor
             this.toolBarButtonTasks = new System.Windows.Forms.ToolBarButton();
             this.toolBarButtonDialogs = new System.Windows.Forms.ToolBarButton();
             this.contextMenu1 = new System.Windows.Forms.ContextMenu();
-            this.BrinToFronPopUpMnu = new System.Windows.Forms.MenuItem();
+            this.BringToFrontPopUpMnu = new System.Windows.Forms.MenuItem();
             this.SendToBackPopUpMnu = new System.Windows.Forms.MenuItem();
             this.menuItem5 = new System.Windows.Forms.MenuItem();
             this.LockPopUpMnu = new System.Windows.Forms.MenuItem();
@@ -1114,7 +1114,7 @@ namespace GXDeviceEditor
             // contextMenu1
             // 
             this.contextMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-            this.BrinToFronPopUpMnu,
+            this.BringToFrontPopUpMnu,
             this.SendToBackPopUpMnu,
             this.menuItem5,
             this.LockPopUpMnu,
@@ -1126,11 +1126,11 @@ namespace GXDeviceEditor
             this.menuItem10,
             this.PropertiesPopUpMnu});
             // 
-            // BrinToFronPopUpMnu
+            // BringToFrontPopUpMnu
             // 
-            this.BrinToFronPopUpMnu.Index = 0;
-            this.BrinToFronPopUpMnu.Text = "Bring to Front";
-            this.BrinToFronPopUpMnu.Click += new System.EventHandler(this.BrinToFronPopUpMnu_Click);
+            this.BringToFrontPopUpMnu.Index = 0;
+            this.BringToFrontPopUpMnu.Text = "Bring to Front";
+            this.BringToFrontPopUpMnu.Click += new System.EventHandler(this.BringToFrontPopUpMnu_Click);
             // 
             // SendToBackPopUpMnu
             // 
@@ -1552,7 +1552,7 @@ namespace GXDeviceEditor
             menuItemAbout.Text = GXDeviceEditor.Properties.Resources.AboutGXDeviceEditorTxt;
             LibraryVersionsMnu.Text = GXDeviceEditor.Properties.Resources.LibraryVersionsTxt;
             UpdatesMnu.Text = GXDeviceEditor.Properties.Resources.CheckForUpdatesTxt;
-            BrinToFronPopUpMnu.Text = GXDeviceEditor.Properties.Resources.BringToFrontTxt;
+            BringToFrontPopUpMnu.Text = GXDeviceEditor.Properties.Resources.BringToFrontTxt;
             SendToBackPopUpMnu.Text = GXDeviceEditor.Properties.Resources.SendToBackTxt;            
             LockPopUpMnu.Text = GXDeviceEditor.Properties.Resources.LockControlsTxt;
             CutPopUpMnu.Text = GXDeviceEditor.Properties.Resources.CutTxt;
@@ -1582,7 +1582,7 @@ namespace GXDeviceEditor
 
             // Arrange, Cut, Copy and Delete act on the selection, so they need at least one
             // selected item.
-            BrinToFronPopUpMnu.Enabled = SendToBackPopUpMnu.Enabled = 
+            BringToFrontPopUpMnu.Enabled = SendToBackPopUpMnu.Enabled = 
                 CutPopUpMnu.Enabled = CopyPopUpMnu.Enabled = 
                 DeletePopUpMnu.Enabled = m_DesignForm.DesignPanel.SelectionCount > 0;
             //Update paste.
@@ -1655,7 +1655,7 @@ namespace GXDeviceEditor
             m_DesignForm.DesignPanel.SelectAll();
         }
 
-        private void BrinToFronPopUpMnu_Click(object sender, EventArgs e)
+        private void BringToFrontPopUpMnu_Click(object sender, EventArgs e)
         {
             m_DesignForm.DesignPanel.BringToFront();
         }
