@@ -28,7 +28,7 @@ using System.Collections.Generic;
         private System.ComponentModel.IContainer m_Components = null;
         private MenuItem ExpandMnu;
         private MenuItem ShowWizardMnu;
-        private MenuItem WizSplitteMnu;
+        private MenuItem WizSplitterMnu;
         private MenuItem ExpandSplitterMnu;
         private MenuItem CollapseMnu;
         private System.ComponentModel.IContainer components;
@@ -258,7 +258,7 @@ using System.Collections.Generic;
             this.ExpandSplitterMnu = new System.Windows.Forms.MenuItem();
             this.ExpandMnu = new System.Windows.Forms.MenuItem();
             this.CollapseMnu = new System.Windows.Forms.MenuItem();
-            this.WizSplitteMnu = new System.Windows.Forms.MenuItem();
+            this.WizSplitterMnu = new System.Windows.Forms.MenuItem();
             this.ShowWizardMnu = new System.Windows.Forms.MenuItem();
             this.SuspendLayout();
             // 
@@ -302,7 +302,7 @@ using System.Collections.Generic;
             this.ExpandSplitterMnu,
             this.ExpandMnu,
             this.CollapseMnu,
-            this.WizSplitteMnu,
+            this.WizSplitterMnu,
             this.ShowWizardMnu});
             // 
             // NewMnu
@@ -334,10 +334,10 @@ using System.Collections.Generic;
             this.CollapseMnu.Text = "Collapse";
             this.CollapseMnu.Click += new System.EventHandler(this.CollapseMnu_Click);
             // 
-            // WizSplitteMnu
+            // WizSplitterMnu
             // 
-            this.WizSplitteMnu.Index = 5;
-            this.WizSplitteMnu.Text = "-";
+            this.WizSplitterMnu.Index = 5;
+            this.WizSplitterMnu.Text = "-";
             // 
             // ShowWizardMnu
             // 
@@ -721,7 +721,7 @@ using System.Collections.Generic;
             GXProtocolAddIn ip = GXDeviceList.Protocols[name];
             // Visibility depends on the add-in and the node type. The Enabled values come from the
             // add-in's Functionalities flags.
-            WizSplitteMnu.Visible = ShowWizardMnu.Visible = ip.IsWizardAvailable(target);
+            WizSplitterMnu.Visible = ShowWizardMnu.Visible = ip.IsWizardAvailable(target);
             NewMnu.Visible = RemoveMnu.Visible = ExpandSplitterMnu.Visible = !(target is GXDevice);
             GXProtocolAddIn.Functionalities f = ip.GetFunctionalities(target);
             RemoveMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Remove) != 0;
