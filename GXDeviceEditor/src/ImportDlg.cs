@@ -74,7 +74,7 @@ namespace GXDeviceEditor
         private string m_fileFilters = string.Empty;
         private bool m_UseCustomProtocol = true;
         private IContainer components;
-        private RadioButton RegistyDeviceRb;
+        private RadioButton RegistryDeviceRb;
 
         public ImportDlg(GXProtocolAddIn gxAddIn, GXDevice gxDevice, ref System.Windows.Forms.TextBox traceOutput)
         {
@@ -88,8 +88,8 @@ namespace GXDeviceEditor
                 m_GXDevice = gxDevice;
                 TraceOutput = traceOutput;
                 UpdateResources();
-                RegistyDeviceRb.Checked = true;
-                // These assignments follow RegistyDeviceRb being checked. Within a radio group,
+                RegistryDeviceRb.Checked = true;
+                // These assignments follow RegistryDeviceRb being checked. Within a radio group,
                 // the last option set to Checked wins, so "From Device" is preselected if it is
                 // enabled, otherwise the file option.
                 CustomProtocolRB.Text = gxAddIn.Name + " File";
@@ -170,7 +170,7 @@ namespace GXDeviceEditor
             this.ElapsedTime = new System.Windows.Forms.Label();
             this.DeviceListName = new System.Windows.Forms.ColumnHeader();
             this.ProtocolPanel = new System.Windows.Forms.Panel();
-            this.RegistyDeviceRb = new System.Windows.Forms.RadioButton();
+            this.RegistryDeviceRb = new System.Windows.Forms.RadioButton();
             this.DeviceRB = new System.Windows.Forms.RadioButton();
             this.CustomProtocolRB = new System.Windows.Forms.RadioButton();
             this.PropertiesPanel = new System.Windows.Forms.Panel();
@@ -331,7 +331,7 @@ namespace GXDeviceEditor
             this.ProtocolPanel.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
                         | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
-            this.ProtocolPanel.Controls.Add(this.RegistyDeviceRb);
+            this.ProtocolPanel.Controls.Add(this.RegistryDeviceRb);
             this.ProtocolPanel.Controls.Add(this.DeviceRB);
             this.ProtocolPanel.Controls.Add(this.CustomProtocolRB);
             this.ProtocolPanel.Location = new System.Drawing.Point(0, 55);
@@ -339,13 +339,13 @@ namespace GXDeviceEditor
             this.ProtocolPanel.Size = new System.Drawing.Size(514, 318);
             this.ProtocolPanel.TabIndex = 26;
             // 
-            // RegistyDeviceRb
+            // RegistryDeviceRb
             // 
-            this.RegistyDeviceRb.Location = new System.Drawing.Point(144, 104);
-            this.RegistyDeviceRb.Name = "RegistyDeviceRb";
-            this.RegistyDeviceRb.Size = new System.Drawing.Size(168, 24);
-            this.RegistyDeviceRb.TabIndex = 3;
-            this.RegistyDeviceRb.Text = "LOC_FromPublishedDevice";
+            this.RegistryDeviceRb.Location = new System.Drawing.Point(144, 104);
+            this.RegistryDeviceRb.Name = "RegistryDeviceRb";
+            this.RegistryDeviceRb.Size = new System.Drawing.Size(168, 24);
+            this.RegistryDeviceRb.TabIndex = 3;
+            this.RegistryDeviceRb.Text = "LOC_FromPublishedDevice";
             // 
             // DeviceRB
             // 
@@ -576,7 +576,7 @@ namespace GXDeviceEditor
             columnHeader2.Text = Properties.Resources.FolderTxt;
             AddMIBBtn.Text = Properties.Resources.AddFileTxt;
             DeviceListName.Text = Properties.Resources.NameTxt;            
-            RegistyDeviceRb.Text = Properties.Resources.FromPublishedDeviceTxt;
+            RegistryDeviceRb.Text = Properties.Resources.FromPublishedDeviceTxt;
             DeviceRB.Text = Properties.Resources.FromDeviceTxt;
             DeselectAllBtn.Text = Properties.Resources.DeselectAllTxt;
             SelectAllBtn.Text = Properties.Resources.SelectAllTxt;
@@ -749,7 +749,7 @@ namespace GXDeviceEditor
                 {
                     btnNext.Enabled = (MIBList.Items.Count != 0);
                 }
-                else if (m_CurrentPage == 1 && !RegistyDeviceRb.Checked)
+                else if (m_CurrentPage == 1 && !RegistryDeviceRb.Checked)
                 {
                     btnNext.Enabled = (MIBList.Items.Count > 0);
                 }
@@ -847,7 +847,7 @@ namespace GXDeviceEditor
                     // The "published device" choice sets m_UseCustomProtocol to true. Page 1 then
                     // skips the protocol's custom pages and media handling, and the import merges
                     // items from the listed device files instead of calling the add-in.
-                    m_UseCustomProtocol = RegistyDeviceRb.Checked;                                     
+                    m_UseCustomProtocol = RegistryDeviceRb.Checked;                                     
                     ++m_CurrentPage;                    
                     UpdateButtons();
                     return;
