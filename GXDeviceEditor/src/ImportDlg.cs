@@ -72,7 +72,7 @@ namespace GXDeviceEditor
         internal System.Collections.Generic.List<System.Windows.Forms.Form> m_ProtocolCustomPages = new List<Form>();
         private int m_CurrentCustomPage = -1;
         private string m_fileFilters = string.Empty;
-        private bool m_UseCustomProtocol = true;
+        private bool m_FromPublishedDevice = true;
         private IContainer components;
         private RadioButton RegistryDeviceRb;
 
@@ -844,17 +844,17 @@ namespace GXDeviceEditor
                 DefaultBtn.Visible = (m_CurrentPage == 0 && DeviceRB.Checked);
                 if (m_CurrentPage == 0)
                 {
-                    // The "published device" choice sets m_UseCustomProtocol to true. Page 1 then
+                    // The "published device" choice sets m_FromPublishedDevice to true. Page 1 then
                     // skips the protocol's custom pages and media handling, and the import merges
                     // items from the listed device files instead of calling the add-in.
-                    m_UseCustomProtocol = RegistryDeviceRb.Checked;                                     
+                    m_FromPublishedDevice = RegistryDeviceRb.Checked;                                     
                     ++m_CurrentPage;                    
                     UpdateButtons();
                     return;
                 }
                 if (m_CurrentPage == 1)
                 {
-                    if (!m_UseCustomProtocol)
+                    if (!m_FromPublishedDevice)
                     {
                         //If last page execute function and go next.
                         if (m_CurrentCustomPage == m_ProtocolCustomPages.Count - 1 && CustomPanel != null)
@@ -916,7 +916,7 @@ namespace GXDeviceEditor
                         string fileName = item.SubItems[1].Text + item.SubItems[0].Text;
                         it.Add(fileName);
                     }
-                    if (!m_UseCustomProtocol)
+                    if (!m_FromPublishedDevice)
                     {
                         // With a debugger attached, the import runs on the UI thread so it can be
                         // stepped through. SearchFinished is then called directly instead of from
