@@ -907,14 +907,14 @@ namespace GXDeviceEditor
                     btnNext.Enabled = false;
                     btnBack.Enabled = false;
                     m_Timer.Start();
-                    ArrayList it = new ArrayList();
+                    ArrayList fileNames = new ArrayList();
                     foreach (System.Windows.Forms.ListViewItem item in MIBList.Items)
                     {
                         // SubItems[1] holds the folder and SubItems[0] the name, joined with no
                         // separator. The folder text must already end with a path separator, e.g.
                         // "C:\\data\\" + "a.xml".
                         string fileName = item.SubItems[1].Text + item.SubItems[0].Text;
-                        it.Add(fileName);
+                        fileNames.Add(fileName);
                     }
                     if (!m_FromPublishedDevice)
                     {
@@ -930,7 +930,7 @@ namespace GXDeviceEditor
                             }
                             else
                             {
-                                temp = m_GXAddIn.ImportFromFile(m_GXDevice, ref TraceTB, it, ref ProgressBar1);
+                                temp = m_GXAddIn.ImportFromFile(m_GXDevice, ref TraceTB, fileNames, ref ProgressBar1);
                             }
                             SearchFinished(temp);
                         }
@@ -940,7 +940,7 @@ namespace GXDeviceEditor
                             // When it finishes, it is expected to report back through
                             // SearchFinished.
                             GXThread sc = new GXThread(this);
-                            sc.FileNames = it;
+                            sc.FileNames = fileNames;
                             sc.GXAddIn = m_GXAddIn;
                             sc.Trace = TraceTB;
                             sc.Device = m_GXDevice;
@@ -951,7 +951,7 @@ namespace GXDeviceEditor
                     }
                     else
                     {
-                        foreach (string it2 in it)
+                        foreach (string it2 in fileNames)
                         {
                             // Each listed file is read, so its protocol check and merge run once
                             // per listed file. A protocol mismatch throws, ends the loop and lands
