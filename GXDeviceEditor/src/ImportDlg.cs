@@ -923,29 +923,29 @@ namespace GXDeviceEditor
                         // GXThread.
                         if (System.Diagnostics.Debugger.IsAttached)
                         {
-                            bool temp = false;
+                            bool ret = false;
                             if (DeviceRB.Checked)
                             {
-                                temp = m_GXAddIn.ImportFromDevice(m_ProtocolCustomPages.ToArray(), m_GXDevice, ref TraceTB, SelectedMedia, ref ProgressBar1);
+                                ret = m_GXAddIn.ImportFromDevice(m_ProtocolCustomPages.ToArray(), m_GXDevice, ref TraceTB, SelectedMedia, ref ProgressBar1);
                             }
                             else
                             {
-                                temp = m_GXAddIn.ImportFromFile(m_GXDevice, ref TraceTB, fileNames, ref ProgressBar1);
+                                ret = m_GXAddIn.ImportFromFile(m_GXDevice, ref TraceTB, fileNames, ref ProgressBar1);
                             }
-                            SearchFinished(temp);
+                            SearchFinished(ret);
                         }
                         else
                         {
                             // The worker thread gets the trace box and progress bar to update.
                             // When it finishes, it is expected to report back through
                             // SearchFinished.
-                            GXThread sc = new GXThread(this);
-                            sc.FileNames = fileNames;
-                            sc.GXAddIn = m_GXAddIn;
-                            sc.Trace = TraceTB;
-                            sc.Device = m_GXDevice;
-                            sc.ProgressBar = ProgressBar1;
-                            m_SearchThread = new System.Threading.Thread(new ThreadStart(sc.SearchThread));
+                            GXThread search = new GXThread(this);
+                            search.FileNames = fileNames;
+                            search.GXAddIn = m_GXAddIn;
+                            search.Trace = TraceTB;
+                            search.Device = m_GXDevice;
+                            search.ProgressBar = ProgressBar1;
+                            m_SearchThread = new System.Threading.Thread(new ThreadStart(search.SearchThread));
                             m_SearchThread.Start();
                         }
                     }
