@@ -672,11 +672,11 @@ namespace GXDeviceEditor
                 if (text != null)
                 {
                     System.Drawing.PointF pt = new System.Drawing.PointF();
-                    int lef = 40;
+                    int left = 40;
                     // The font-based top offset is replaced at once; the text is always drawn at
                     // 40,10.
                     float top = HeaderTextFont.Size + 2;
-                    pt.X = lef;
+                    pt.X = left;
                     top = 10;
                     pt.Y = top;
                     e.Graphics.DrawString(text, HeaderTextFont, Brushes.Black, pt);
