@@ -803,21 +803,21 @@ namespace GXDeviceEditor
             {
                 Controls.Remove(CustomPanel);
             }
-            Form tmp = m_ProtocolCustomPages[m_CurrentCustomPage];
+            Form page = m_ProtocolCustomPages[m_CurrentCustomPage];
             CustomPanel = new System.Windows.Forms.Panel();
             CustomPanel.Visible = true;
-            CustomPanel.Tag = tmp;
+            CustomPanel.Tag = page;
             // The custom panel takes the media panel's bounds and anchors, so it fills the same
             // body area as the other pages.
             CustomPanel.Bounds = MediaPanel.Bounds;
             CustomPanel.Anchor = MediaPanel.Anchor;
             Controls.Add(CustomPanel);
-            tmp.Bounds = CustomPanel.Bounds;
+            page.Bounds = CustomPanel.Bounds;
             // Adding a control to another container removes it from its current one. Because of
             // that, the loop always takes index 0 until the form is empty.
-            while (tmp.Controls.Count != 0)
+            while (page.Controls.Count != 0)
             {
-                CustomPanel.Controls.Add(tmp.Controls[0]);
+                CustomPanel.Controls.Add(page.Controls[0]);
             }
             ((IGXPropertyPage)CustomPanel.Tag).SetDevice(m_GXDevice);
         }
@@ -826,12 +826,12 @@ namespace GXDeviceEditor
         {
             // This is the reverse of LoadCustomPanel: the controls go back to their owning form,
             // which is stored again in its slot.
-            Form tmp = (Form)CustomPanel.Tag;
+            Form page = (Form)CustomPanel.Tag;
             while (CustomPanel.Controls.Count != 0)
             {
-                tmp.Controls.Add(CustomPanel.Controls[0]);
+                page.Controls.Add(CustomPanel.Controls[0]);
             }
-            m_ProtocolCustomPages[m_CurrentCustomPage] = tmp;
+            m_ProtocolCustomPages[m_CurrentCustomPage] = page;
             Controls.Remove(CustomPanel);
         }
 
@@ -1262,19 +1262,19 @@ namespace GXDeviceEditor
                 {
                     System.Type typ = System.Type.GetTypeFromCLSID(it);
                     object act2 = System.Activator.CreateInstance(typ);
-                    IPropertyPage tmp2 = (IPropertyPage)act2;
-                    tmp2.SetPageSite(m_MediaFrame);
-                    tmp2.SetObjects(1, objects);
+                    IPropertyPage page = (IPropertyPage)act2;
+                    page.SetPageSite(m_MediaFrame);
+                    page.SetObjects(1, objects);
                     Rectangle rect = Rectangle.Empty;
                     PROPPAGEINFO info = new PROPPAGEINFO();
-                    tmp2.GetPageInfo(ref info);
+                    page.GetPageInfo(ref info);
                     // The size reported by the page is used; the origin stays at 0,0 inside the
                     // frame.
                     rect.Width = info.size.Width;
                     rect.Height = info.size.Height;
-                    m_MediaPropertyPages.Add(tmp2);
-                    tmp2.Activate(m_MediaFrame.Handle, ref rect, false);
-                    tmp2.Show(1);
+                    m_MediaPropertyPages.Add(page);
+                    page.Activate(m_MediaFrame.Handle, ref rect, false);
+                    page.Show(1);
                 }
             }
             catch (Exception Ex)
