@@ -96,7 +96,6 @@ namespace GXDeviceEditor
                 m_fileFilters = gxAddIn.FileTypesFilter;
                 CustomProtocolRB.Checked = CustomProtocolRB.Enabled = gxAddIn.ImportFromFileEnabled;
                 DeviceRB.Enabled = DeviceRB.Checked = gxAddIn.ImportFromDeviceEnabled;
-                object actSource;
                 IGXPropertyPages pageSource;
                 System.Windows.Forms.Form[] pages;
                 // Every type in the add-in's assembly that implements IGXPropertyPages is created
@@ -110,8 +109,7 @@ namespace GXDeviceEditor
                         {
                             if (thisType.GetInterface(typeof(IGXPropertyPages).ToString()) != null)
                             {
-                                actSource = Activator.CreateInstance(thisType);
-                                pageSource = (IGXPropertyPages)actSource;
+                                pageSource = (IGXPropertyPages)Activator.CreateInstance(thisType);
                                 pages = pageSource.GetPages(gxAddIn.Name, GXPropertyPageType.OtherPage, m_GXDevice);
                                 if (pages != null)
                                 {
@@ -1004,15 +1002,13 @@ namespace GXDeviceEditor
                     // categories.
                     foreach (GXTable tb in m_GXDevice.Tables)
                     {
-                        System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                        item = listView1.Items.Add("Tables." + tb.Name);
+                        System.Windows.Forms.ListViewItem item = listView1.Items.Add("Tables." + tb.Name);
                         item.ImageIndex = 5;
                         item.Tag = tb;
                     }
                     foreach (GXCategory cat in m_GXDevice.Categories)
                     {
-                        System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                        item = listView1.Items.Add("Categories." + cat.Name);
+                        System.Windows.Forms.ListViewItem item = listView1.Items.Add("Categories." + cat.Name);
                         item.ImageIndex = 3;
                         item.Tag = cat;
                     }
@@ -1020,15 +1016,13 @@ namespace GXDeviceEditor
                     {
                         foreach (GXCategory cat in m_GXDevice.Events.Categories)
                         {
-                            System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                            item = listView1.Items.Add("Notifies.Categories." + cat.Name);
+                            System.Windows.Forms.ListViewItem item = listView1.Items.Add("Notifies.Categories." + cat.Name);
                             item.ImageIndex = 3;
                             item.Tag = cat;
                         }
                         foreach (GXTable tb in m_GXDevice.Events.Tables)
                         {
-                            System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                            item = listView1.Items.Add("Notifies.Tables." + tb.Name);
+                            System.Windows.Forms.ListViewItem item = listView1.Items.Add("Notifies.Tables." + tb.Name);
                             item.ImageIndex = 5;
                             item.Tag = tb;
                         }
@@ -1261,8 +1255,7 @@ namespace GXDeviceEditor
                 foreach (Guid it in guids)
                 {
                     System.Type typ = System.Type.GetTypeFromCLSID(it);
-                    object act2 = System.Activator.CreateInstance(typ);
-                    IPropertyPage page = (IPropertyPage)act2;
+                    IPropertyPage page = (IPropertyPage)System.Activator.CreateInstance(typ);
                     page.SetPageSite(m_MediaFrame);
                     page.SetObjects(1, objects);
                     Rectangle rect = Rectangle.Empty;
