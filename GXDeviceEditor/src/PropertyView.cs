@@ -149,12 +149,12 @@ using System.Collections.Generic;
             string name = device.ProtocolName;
             // The protocol add-in decides which branches are shown and which menu actions are
             // allowed, so the tree cannot be built without it.
-            GXProtocolAddIn ip = GXDeviceList.Protocols[name];
-            if (ip == null)
+            GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
+            if (addIn == null)
             {
                 throw new Exception(string.Format("Failed to locate protocol Add-In {0}.", name));
             }
-            GXProtocolAddIn.VisibilityItems items = ip.ItemVisibility;            
+            GXProtocolAddIn.VisibilityItems items = addIn.ItemVisibility;            
             // Every node's Tag holds the model object it shows, and the other handlers dispatch on
             // that type; a new node that has no Tag is ignored by selection, removal and the
             // menus.
@@ -590,7 +590,7 @@ using System.Collections.Generic;
                     return;
                 }
                 string name = m_device.ProtocolName;
-                GXProtocolAddIn ip = GXDeviceList.Protocols[name];
+                GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
                 TreeNode node = null;
                 object target = PropertyList.SelectedNode.Tag;
                 if (target is GXCategoryCollection)
@@ -598,7 +598,7 @@ using System.Collections.Generic;
                     GXCategoryCollection cats = target as GXCategoryCollection;
                     // The add-in supplies the possible new item types; only the first one is given
                     // to the wizard.
-                    GXCategory[] cat = ip.GetCategories(cats);
+                    GXCategory[] cat = addIn.GetCategories(cats);
                     if (cat.Length == 0)
                     {
                         throw new Exception("No category types found.");
@@ -606,7 +606,7 @@ using System.Collections.Generic;
                     GXCategory newCategory = cat[0];
                     node = PropertyList.SelectedNode;
                     //Show category wizard.
-                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, ip, null, newCategory, cats.Parent);
+                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, null, newCategory, cats.Parent);
                     if (dlg.ShowDialog() == DialogResult.Cancel)
                     {
                         return;
@@ -620,7 +620,7 @@ using System.Collections.Generic;
                 else if (target is GXTableCollection)
                 {
                     GXTableCollection cats = target as GXTableCollection;
-                    GXTable[] cat = ip.GetTables(cats);
+                    GXTable[] cat = addIn.GetTables(cats);
                     if (cat.Length == 0)
                     {
                         throw new Exception("No table types found.");
@@ -628,7 +628,7 @@ using System.Collections.Generic;
                     GXTable newCategory = cat[0];
                     node = PropertyList.SelectedNode;
                     //Show table wizard.
-                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, ip, null, newCategory, cats.Parent);
+                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, null, newCategory, cats.Parent);
                     if (dlg.ShowDialog() == DialogResult.Cancel)
                     {
                         return;
@@ -672,14 +672,14 @@ using System.Collections.Generic;
                     {
                         throw new Exception("Unknown error while adding property.");
                     }
-                    GXProperty[] prop = ip.GetProperties(target);
+                    GXProperty[] prop = addIn.GetProperties(target);
                     if (prop.Length == 0)
                     {
                         throw new Exception("No property types found.");
                     }
                     GXProperty newProperty = prop[0];
                     //Show property wizard.
-                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, ip, null, newProperty, parentObject);
+                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, null, newProperty, parentObject);
                     if (dlg.ShowDialog() == DialogResult.Cancel)
                     {
                         return;
@@ -718,12 +718,12 @@ using System.Collections.Generic;
             object type = PropertyList.SelectedNode.Tag.GetType();
             object target = PropertyList.SelectedNode.Tag;
             string name = m_device.ProtocolName;
-            GXProtocolAddIn ip = GXDeviceList.Protocols[name];
+            GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
             // Visibility depends on the add-in and the node type. The Enabled values come from the
             // add-in's Functionalities flags.
-            WizSplitterMnu.Visible = ShowWizardMnu.Visible = ip.IsWizardAvailable(target);
+            WizSplitterMnu.Visible = ShowWizardMnu.Visible = addIn.IsWizardAvailable(target);
             NewMnu.Visible = RemoveMnu.Visible = ExpandSplitterMnu.Visible = !(target is GXDevice);
-            GXProtocolAddIn.Functionalities f = ip.GetFunctionalities(target);
+            GXProtocolAddIn.Functionalities f = addIn.GetFunctionalities(target);
             RemoveMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Remove) != 0;
             ShowWizardMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Properties) != 0;
             NewMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Add) != 0;
@@ -870,7 +870,7 @@ using System.Collections.Generic;
             // This reads the protocol through DesignPanel.Device and not m_device, so both must
             // refer to the same device.
             string name = DesignPanel.Device.ProtocolName;
-            GXProtocolAddIn ip = GXDeviceList.Protocols[name];
+            GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
             object target = PropertyList.SelectedNode.Tag;
             object parent = null;
             if (target is GXProperty)
@@ -887,7 +887,7 @@ using System.Collections.Generic;
             {
                 parent = ((GXTable)target).Parent.Parent;
             }
-            GXWizardDlg dlg = new GXWizardDlg(DesignPanel, ip, target.ToString(), target, parent);
+            GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, target.ToString(), target, parent);
             dlg.ShowDialog();
         }
 
