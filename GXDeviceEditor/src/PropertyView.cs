@@ -619,16 +619,16 @@ using System.Collections.Generic;
                 }
                 else if (target is GXTableCollection)
                 {
-                    GXTableCollection cats = target as GXTableCollection;
-                    GXTable[] cat = addIn.GetTables(cats);
-                    if (cat.Length == 0)
+                    GXTableCollection tables = target as GXTableCollection;
+                    GXTable[] types = addIn.GetTables(tables);
+                    if (types.Length == 0)
                     {
                         throw new Exception("No table types found.");
                     }
-                    GXTable newCategory = cat[0];
+                    GXTable newTable = types[0];
                     node = PropertyList.SelectedNode;
                     //Show table wizard.
-                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, null, newCategory, cats.Parent);
+                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, null, newTable, tables.Parent);
                     if (dlg.ShowDialog() == DialogResult.Cancel)
                     {
                         return;
