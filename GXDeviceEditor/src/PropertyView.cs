@@ -437,8 +437,8 @@ using System.Collections.Generic;
                 }
                 else if (target is GXTable)
                 {
-                    GXTable it = target as GXTable;
-                    string str = string.Format(GXDeviceEditor.Properties.Resources.RemoveItemTxt, it.Name);
+                    GXTable table = target as GXTable;
+                    string str = string.Format(GXDeviceEditor.Properties.Resources.RemoveItemTxt, table.Name);
                     DialogResult ret = GXCommon.ShowExclamation(this, str);
                     if (ret != DialogResult.Yes)
                     {
@@ -451,7 +451,7 @@ using System.Collections.Generic;
                             string.Format(GXDeviceEditor.Properties.Resources.FailedToRemoveItemTxt,
                             target.ToString(), form.Name, comp.Site.Name));
                     }
-                    it.Parent.Remove(it);
+                    table.Parent.Remove(table);
                     m_device.Dirty = true;
                 }
                 else if (target is GXProperty)
@@ -486,17 +486,17 @@ using System.Collections.Generic;
                     if (PropertyList.SelectedNode.Nodes.Count > 0)
                     {
                         DialogResult ret = DialogResult.None;
-                        GXCategoryCollection cat = null;
-                        GXTableCollection it = null;
+                        GXCategoryCollection categories = null;
+                        GXTableCollection tables = null;
                         if (target is GXCategoryCollection)
                         {
                             ret = GXCommon.ShowExclamation(this, GXDeviceEditor.Properties.Resources.RemoveAllCategoriesTxt);
-                            cat = target as GXCategoryCollection;
+                            categories = target as GXCategoryCollection;
                         }
                         else if (target is GXTableCollection)
                         {
                             ret = GXCommon.ShowExclamation(this, GXDeviceEditor.Properties.Resources.RemoveAllTablesTxt);
-                            it = target as GXTableCollection;
+                            tables = target as GXTableCollection;
                         }
                         if (ret != DialogResult.Yes)
                         {
@@ -529,15 +529,15 @@ using System.Collections.Generic;
                                     }
                                 }
                             }
-                            if (it != null)
+                            if (tables != null)
                             {
                                 // Only table and category collections are emptied; a child of any
                                 // other group is still removed from the tree.
-                                it.Remove(val);
+                                tables.Remove(val);
                             }
-                            else if (cat != null)
+                            else if (categories != null)
                             {
-                                cat.Remove(val);
+                                categories.Remove(val);
                             }
                             DesignPanel.RemoveGXObject(val);
                             node.Remove();
