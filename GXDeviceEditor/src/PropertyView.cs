@@ -772,11 +772,11 @@ using System.Collections.Generic;
 
         private void PropertyList_ItemDrag(object sender, ItemDragEventArgs e)
         {
-            TreeNode test = (TreeNode)e.Item;
-            PropertyList.SelectedNode = test;
+            TreeNode node = (TreeNode)e.Item;
+            PropertyList.SelectedNode = node;
             // Only property nodes can be dragged; selecting on drag makes the grid show the item
             // being moved.
-            if (test.Tag is GXProperty)
+            if (node.Tag is GXProperty)
             {
                 DoDragDrop(e.Item, DragDropEffects.Move);
             }
