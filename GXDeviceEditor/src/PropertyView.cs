@@ -818,23 +818,22 @@ using System.Collections.Generic;
                 {
                     return;
                 }                
-                GXProperty t = (GXProperty)tn.Tag;
                 TreeNode newNode = (TreeNode)tn.Clone();
                 if (dest.Tag is GXCategory)
                 {
                     GXCategory cat = dest.Tag as GXCategory;
                     // Inside the same category the model is not changed, but the node still moves
                     // to the end of the category in the tree.
-                    if (t.Parent != cat.Properties)
+                    if (source.Parent != cat.Properties)
                     {
                         // Names must be unique within a category. The check runs before the
                         // removal, so a clash leaves the property where it was.
-                        if (cat.Properties.Find(t.Name, null) != null)
+                        if (cat.Properties.Find(source.Name, null) != null)
                         {
                             throw new Exception(GXDeviceEditor.Properties.Resources.CollectionAlreadyContainsSameNameTxt);
                         }
-                        t.Parent.Remove(t);
-                        cat.Properties.Add(t);
+                        source.Parent.Remove(source);
+                        cat.Properties.Add(source);
                     }
                 }
                 else
