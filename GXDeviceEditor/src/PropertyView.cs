@@ -715,7 +715,6 @@ using System.Collections.Generic;
             {
                 return;
             }   
-            object type = PropertyList.SelectedNode.Tag.GetType();
             object target = PropertyList.SelectedNode.Tag;
             string name = m_device.ProtocolName;
             GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
