@@ -386,7 +386,7 @@ using System.Collections.Generic;
             {
                 // When the tree gets focus with nothing selected, the grid is cleared instead of
                 // keeping an object from another view.
-                m_PropertyDlg.Select((object[])null, false);
+                m_PropertyDlg.Select(null, false);
             }
         }
 
