@@ -373,7 +373,6 @@ namespace GXDeviceEditor
         /// </summary>
         static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
-            Assembly MyAssembly;
             string[] ss = args.Name.Split(',');
             if (ss.Length == 4)
             {
@@ -384,8 +383,7 @@ namespace GXDeviceEditor
                     // a shared library binds to the copy already in the domain.
                     if (string.Compare(it.GetName().Name, ss[0], true) == 0)
                     {
-                        MyAssembly = it;
-                        return MyAssembly;
+                        return it;
                     }
                 }
             }
@@ -394,13 +392,11 @@ namespace GXDeviceEditor
             {
                 if (it.GetName().Name.Equals(args.Name))
                 {
-                    MyAssembly = it;
-                    return MyAssembly;
+                    return it;
                 }
             }
             // Reached only when nothing loaded matches; args.Name is used as a path here.
-            MyAssembly = Assembly.LoadFrom(args.Name);
-            return MyAssembly;
+            return Assembly.LoadFrom(args.Name);
         }
 
         /// <summary>
@@ -411,7 +407,6 @@ namespace GXDeviceEditor
         /// </summary>
         static Assembly CurrentDomain_TypeResolve(object sender, ResolveEventArgs args)
         {
-            Assembly MyAssembly;      
             int pos = args.Name.LastIndexOf('.');
             if (pos != -1)
             {
@@ -426,8 +421,7 @@ namespace GXDeviceEditor
                         //Assembly might be loaded partial trusted without management assembly.
                         if (it.GetType(args.Name, false, true) != null)
                         {
-                            MyAssembly = it;
-                            return MyAssembly;
+                            return it;
                         }
                     }
                 }
@@ -443,8 +437,7 @@ namespace GXDeviceEditor
                     // holding a type whose short or full name equals the request wins.
                     if (type.Name == args.Name || type.FullName == args.Name)
                     {
-                        MyAssembly = it;
-                        return MyAssembly;
+                        return it;
                     }
                 }
             }
