@@ -366,22 +366,22 @@ namespace GXDeviceEditor
         /// <summary>
         /// Resolves assemblies the runtime cannot find by itself. A request with exactly four
         /// comma-separated parts is a full display name ("Name, Version, Culture, PublicKeyToken").
-        /// For that, any already loaded assembly whose simple name matches ss[0], ignoring case, is
+        /// For that, any already loaded assembly whose simple name matches parts[0], ignoring case, is
         /// returned whatever its version. Otherwise the whole requested string must equal a loaded
         /// simple name exactly. As a last resort the requested name is passed to LoadFrom as a file
         /// path, which throws if no such file exists.
         /// </summary>
         static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
-            string[] ss = args.Name.Split(',');
-            if (ss.Length == 4)
+            string[] parts = args.Name.Split(',');
+            if (parts.Length == 4)
             {
                 //Get current assemlies.
                 foreach (Assembly it in AppDomain.CurrentDomain.GetAssemblies())
                 {
                     // Compares only the simple name, so an add-in built against another version of
                     // a shared library binds to the copy already in the domain.
-                    if (string.Compare(it.GetName().Name, ss[0], true) == 0)
+                    if (string.Compare(it.GetName().Name, parts[0], true) == 0)
                     {
                         return it;
                     }
