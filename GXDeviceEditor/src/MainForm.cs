@@ -1331,9 +1331,9 @@ namespace GXDeviceEditor
                 foreach (FileInfo it in cacheDir.GetFiles("*.dll"))
                 {
                     //Move new Add-ins.
-                    string str = Path.Combine(GXCommon.ProtocolAddInsPath, Path.GetFileName(it.FullName));
-                    File.Copy(it.FullName, str, true);
-                    GXCommon.UpdateFileSecurity(str);
+                    string file = Path.Combine(GXCommon.ProtocolAddInsPath, Path.GetFileName(it.FullName));
+                    File.Copy(it.FullName, file, true);
+                    GXCommon.UpdateFileSecurity(file);
                     File.Delete(it.FullName);                    
                 }
                 // Delete without recursion needs an empty folder; any non-DLL file left in
