@@ -1346,8 +1346,7 @@ namespace GXDeviceEditor
             {
                 // The global exception handler is installed only when no debugger is attached, so
                 // exceptions reach the debugger during development.
-                Assembly MyAssembly = Assembly.GetExecutingAssembly();
-                FileVersionInfo info = FileVersionInfo.GetVersionInfo(MyAssembly.Location);
+                FileVersionInfo info = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
                 GXExceptionHandler.Install("GXDeviceEditor", info, FlagsType.SaveDebugFile | FlagsType.SaveLogFile, MinidumpType.ExceptionDataStreamOnly);
             }
             else 
@@ -1803,8 +1802,7 @@ namespace GXDeviceEditor
                     targetPath = Application.StartupPath;
                 }
                 targetPath += @"\GXDeviceEditor.chm";
-                bool IsFileExist = File.Exists(targetPath);
-                if (IsFileExist)
+                if (File.Exists(targetPath))
                 {
                     Help.ShowHelp(null, targetPath);
                 }
@@ -1923,8 +1921,7 @@ namespace GXDeviceEditor
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {                    
                     GXDevice device = m_DesignForm.DesignPanel.Device;
-                    string path = dlg.FileName;
-                    GXZip.Export(device, path);
+                    GXZip.Export(device, dlg.FileName);
                     MessageBox.Show("\"" + device.DeviceType + "\" " + GXDeviceEditor.Properties.Resources.WasExportedTxt, GXDeviceEditor.Properties.Resources.DoneTxt);
                 }                
 
