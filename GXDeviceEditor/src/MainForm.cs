@@ -2113,7 +2113,7 @@ namespace GXDeviceEditor
                 {
                     return;
                 }
-                this.LoadDevice(dlg.Checked);
+                this.LoadDevice(dlg.DeviceType);
             }
             catch (Exception Ex)
             {

@@ -49,7 +49,7 @@ namespace GXDeviceEditor
         /// <summary>
         /// The chosen device type.
         /// </summary>
-        public GXDeviceType Checked
+        public GXDeviceType DeviceType
         {
             get
             {
@@ -59,7 +59,7 @@ namespace GXDeviceEditor
 
         private void OKBtn_Click(object sender, EventArgs e)
         {
-            if (Checked != null)
+            if (DeviceType != null)
             {
                 DialogResult = DialogResult.OK;
             }
