@@ -72,9 +72,9 @@ namespace GXDeviceEditor
         internal System.Collections.Generic.List<System.Windows.Forms.Form> m_ProtocolCustomPages = new List<Form>();
         private int m_CurrentCustomPage = -1;
         private string m_fileFilters = string.Empty;
-        private bool m_UseCustomProtocol = true;
+        private bool m_FromPublishedDevice = true;
         private IContainer components;
-        private RadioButton RegistyDeviceRb;
+        private RadioButton RegistryDeviceRb;
 
         public ImportDlg(GXProtocolAddIn gxAddIn, GXDevice gxDevice, ref System.Windows.Forms.TextBox traceOutput)
         {
@@ -88,15 +88,14 @@ namespace GXDeviceEditor
                 m_GXDevice = gxDevice;
                 TraceOutput = traceOutput;
                 UpdateResources();
-                RegistyDeviceRb.Checked = true;
-                // These assignments follow RegistyDeviceRb being checked. Within a radio group,
+                RegistryDeviceRb.Checked = true;
+                // These assignments follow RegistryDeviceRb being checked. Within a radio group,
                 // the last option set to Checked wins, so "From Device" is preselected if it is
                 // enabled, otherwise the file option.
                 CustomProtocolRB.Text = gxAddIn.Name + " File";
                 m_fileFilters = gxAddIn.FileTypesFilter;
                 CustomProtocolRB.Checked = CustomProtocolRB.Enabled = gxAddIn.ImportFromFileEnabled;
                 DeviceRB.Enabled = DeviceRB.Checked = gxAddIn.ImportFromDeviceEnabled;
-                object actSource;
                 IGXPropertyPages pageSource;
                 System.Windows.Forms.Form[] pages;
                 // Every type in the add-in's assembly that implements IGXPropertyPages is created
@@ -110,8 +109,7 @@ namespace GXDeviceEditor
                         {
                             if (thisType.GetInterface(typeof(IGXPropertyPages).ToString()) != null)
                             {
-                                actSource = Activator.CreateInstance(thisType);
-                                pageSource = (IGXPropertyPages)actSource;
+                                pageSource = (IGXPropertyPages)Activator.CreateInstance(thisType);
                                 pages = pageSource.GetPages(gxAddIn.Name, GXPropertyPageType.OtherPage, m_GXDevice);
                                 if (pages != null)
                                 {
@@ -170,7 +168,7 @@ namespace GXDeviceEditor
             this.ElapsedTime = new System.Windows.Forms.Label();
             this.DeviceListName = new System.Windows.Forms.ColumnHeader();
             this.ProtocolPanel = new System.Windows.Forms.Panel();
-            this.RegistyDeviceRb = new System.Windows.Forms.RadioButton();
+            this.RegistryDeviceRb = new System.Windows.Forms.RadioButton();
             this.DeviceRB = new System.Windows.Forms.RadioButton();
             this.CustomProtocolRB = new System.Windows.Forms.RadioButton();
             this.PropertiesPanel = new System.Windows.Forms.Panel();
@@ -331,7 +329,7 @@ namespace GXDeviceEditor
             this.ProtocolPanel.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
                         | System.Windows.Forms.AnchorStyles.Left)
                         | System.Windows.Forms.AnchorStyles.Right)));
-            this.ProtocolPanel.Controls.Add(this.RegistyDeviceRb);
+            this.ProtocolPanel.Controls.Add(this.RegistryDeviceRb);
             this.ProtocolPanel.Controls.Add(this.DeviceRB);
             this.ProtocolPanel.Controls.Add(this.CustomProtocolRB);
             this.ProtocolPanel.Location = new System.Drawing.Point(0, 55);
@@ -339,13 +337,13 @@ namespace GXDeviceEditor
             this.ProtocolPanel.Size = new System.Drawing.Size(514, 318);
             this.ProtocolPanel.TabIndex = 26;
             // 
-            // RegistyDeviceRb
+            // RegistryDeviceRb
             // 
-            this.RegistyDeviceRb.Location = new System.Drawing.Point(144, 104);
-            this.RegistyDeviceRb.Name = "RegistyDeviceRb";
-            this.RegistyDeviceRb.Size = new System.Drawing.Size(168, 24);
-            this.RegistyDeviceRb.TabIndex = 3;
-            this.RegistyDeviceRb.Text = "LOC_FromPublishedDevice";
+            this.RegistryDeviceRb.Location = new System.Drawing.Point(144, 104);
+            this.RegistryDeviceRb.Name = "RegistryDeviceRb";
+            this.RegistryDeviceRb.Size = new System.Drawing.Size(168, 24);
+            this.RegistryDeviceRb.TabIndex = 3;
+            this.RegistryDeviceRb.Text = "LOC_FromPublishedDevice";
             // 
             // DeviceRB
             // 
@@ -576,7 +574,7 @@ namespace GXDeviceEditor
             columnHeader2.Text = Properties.Resources.FolderTxt;
             AddMIBBtn.Text = Properties.Resources.AddFileTxt;
             DeviceListName.Text = Properties.Resources.NameTxt;            
-            RegistyDeviceRb.Text = Properties.Resources.FromPublishedDeviceTxt;
+            RegistryDeviceRb.Text = Properties.Resources.FromPublishedDeviceTxt;
             DeviceRB.Text = Properties.Resources.FromDeviceTxt;
             DeselectAllBtn.Text = Properties.Resources.DeselectAllTxt;
             SelectAllBtn.Text = Properties.Resources.SelectAllTxt;
@@ -672,11 +670,11 @@ namespace GXDeviceEditor
                 if (text != null)
                 {
                     System.Drawing.PointF pt = new System.Drawing.PointF();
-                    int lef = 40;
+                    int left = 40;
                     // The font-based top offset is replaced at once; the text is always drawn at
                     // 40,10.
                     float top = HeaderTextFont.Size + 2;
-                    pt.X = lef;
+                    pt.X = left;
                     top = 10;
                     pt.Y = top;
                     e.Graphics.DrawString(text, HeaderTextFont, Brushes.Black, pt);
@@ -749,7 +747,7 @@ namespace GXDeviceEditor
                 {
                     btnNext.Enabled = (MIBList.Items.Count != 0);
                 }
-                else if (m_CurrentPage == 1 && !RegistyDeviceRb.Checked)
+                else if (m_CurrentPage == 1 && !RegistryDeviceRb.Checked)
                 {
                     btnNext.Enabled = (MIBList.Items.Count > 0);
                 }
@@ -803,21 +801,21 @@ namespace GXDeviceEditor
             {
                 Controls.Remove(CustomPanel);
             }
-            Form tmp = m_ProtocolCustomPages[m_CurrentCustomPage];
+            Form page = m_ProtocolCustomPages[m_CurrentCustomPage];
             CustomPanel = new System.Windows.Forms.Panel();
             CustomPanel.Visible = true;
-            CustomPanel.Tag = tmp;
+            CustomPanel.Tag = page;
             // The custom panel takes the media panel's bounds and anchors, so it fills the same
             // body area as the other pages.
             CustomPanel.Bounds = MediaPanel.Bounds;
             CustomPanel.Anchor = MediaPanel.Anchor;
             Controls.Add(CustomPanel);
-            tmp.Bounds = CustomPanel.Bounds;
+            page.Bounds = CustomPanel.Bounds;
             // Adding a control to another container removes it from its current one. Because of
             // that, the loop always takes index 0 until the form is empty.
-            while (tmp.Controls.Count != 0)
+            while (page.Controls.Count != 0)
             {
-                CustomPanel.Controls.Add(tmp.Controls[0]);
+                CustomPanel.Controls.Add(page.Controls[0]);
             }
             ((IGXPropertyPage)CustomPanel.Tag).SetDevice(m_GXDevice);
         }
@@ -826,12 +824,12 @@ namespace GXDeviceEditor
         {
             // This is the reverse of LoadCustomPanel: the controls go back to their owning form,
             // which is stored again in its slot.
-            Form tmp = (Form)CustomPanel.Tag;
+            Form page = (Form)CustomPanel.Tag;
             while (CustomPanel.Controls.Count != 0)
             {
-                tmp.Controls.Add(CustomPanel.Controls[0]);
+                page.Controls.Add(CustomPanel.Controls[0]);
             }
-            m_ProtocolCustomPages[m_CurrentCustomPage] = tmp;
+            m_ProtocolCustomPages[m_CurrentCustomPage] = page;
             Controls.Remove(CustomPanel);
         }
 
@@ -844,17 +842,17 @@ namespace GXDeviceEditor
                 DefaultBtn.Visible = (m_CurrentPage == 0 && DeviceRB.Checked);
                 if (m_CurrentPage == 0)
                 {
-                    // The "published device" choice sets m_UseCustomProtocol to true. Page 1 then
+                    // The "published device" choice sets m_FromPublishedDevice to true. Page 1 then
                     // skips the protocol's custom pages and media handling, and the import merges
                     // items from the listed device files instead of calling the add-in.
-                    m_UseCustomProtocol = RegistyDeviceRb.Checked;                                     
+                    m_FromPublishedDevice = RegistryDeviceRb.Checked;                                     
                     ++m_CurrentPage;                    
                     UpdateButtons();
                     return;
                 }
                 if (m_CurrentPage == 1)
                 {
-                    if (!m_UseCustomProtocol)
+                    if (!m_FromPublishedDevice)
                     {
                         //If last page execute function and go next.
                         if (m_CurrentCustomPage == m_ProtocolCustomPages.Count - 1 && CustomPanel != null)
@@ -907,51 +905,51 @@ namespace GXDeviceEditor
                     btnNext.Enabled = false;
                     btnBack.Enabled = false;
                     m_Timer.Start();
-                    ArrayList it = new ArrayList();
+                    ArrayList fileNames = new ArrayList();
                     foreach (System.Windows.Forms.ListViewItem item in MIBList.Items)
                     {
                         // SubItems[1] holds the folder and SubItems[0] the name, joined with no
                         // separator. The folder text must already end with a path separator, e.g.
                         // "C:\\data\\" + "a.xml".
                         string fileName = item.SubItems[1].Text + item.SubItems[0].Text;
-                        it.Add(fileName);
+                        fileNames.Add(fileName);
                     }
-                    if (!m_UseCustomProtocol)
+                    if (!m_FromPublishedDevice)
                     {
                         // With a debugger attached, the import runs on the UI thread so it can be
                         // stepped through. SearchFinished is then called directly instead of from
                         // GXThread.
                         if (System.Diagnostics.Debugger.IsAttached)
                         {
-                            bool temp = false;
+                            bool ret = false;
                             if (DeviceRB.Checked)
                             {
-                                temp = m_GXAddIn.ImportFromDevice(m_ProtocolCustomPages.ToArray(), m_GXDevice, ref TraceTB, SelectedMedia, ref ProgressBar1);
+                                ret = m_GXAddIn.ImportFromDevice(m_ProtocolCustomPages.ToArray(), m_GXDevice, ref TraceTB, SelectedMedia, ref ProgressBar1);
                             }
                             else
                             {
-                                temp = m_GXAddIn.ImportFromFile(m_GXDevice, ref TraceTB, it, ref ProgressBar1);
+                                ret = m_GXAddIn.ImportFromFile(m_GXDevice, ref TraceTB, fileNames, ref ProgressBar1);
                             }
-                            SearchFinished(temp);
+                            SearchFinished(ret);
                         }
                         else
                         {
                             // The worker thread gets the trace box and progress bar to update.
                             // When it finishes, it is expected to report back through
                             // SearchFinished.
-                            GXThread sc = new GXThread(this);
-                            sc.FileNames = it;
-                            sc.GXAddIn = m_GXAddIn;
-                            sc.Trace = TraceTB;
-                            sc.Device = m_GXDevice;
-                            sc.ProgressBar = ProgressBar1;
-                            m_SearchThread = new System.Threading.Thread(new ThreadStart(sc.SearchThread));
+                            GXThread search = new GXThread(this);
+                            search.FileNames = fileNames;
+                            search.GXAddIn = m_GXAddIn;
+                            search.Trace = TraceTB;
+                            search.Device = m_GXDevice;
+                            search.ProgressBar = ProgressBar1;
+                            m_SearchThread = new System.Threading.Thread(new ThreadStart(search.SearchThread));
                             m_SearchThread.Start();
                         }
                     }
                     else
                     {
-                        foreach (string it2 in it)
+                        foreach (string it2 in fileNames)
                         {
                             // Each listed file is read, so its protocol check and merge run once
                             // per listed file. A protocol mismatch throws, ends the loop and lands
@@ -1004,15 +1002,13 @@ namespace GXDeviceEditor
                     // categories.
                     foreach (GXTable tb in m_GXDevice.Tables)
                     {
-                        System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                        item = listView1.Items.Add("Tables." + tb.Name);
+                        System.Windows.Forms.ListViewItem item = listView1.Items.Add("Tables." + tb.Name);
                         item.ImageIndex = 5;
                         item.Tag = tb;
                     }
                     foreach (GXCategory cat in m_GXDevice.Categories)
                     {
-                        System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                        item = listView1.Items.Add("Categories." + cat.Name);
+                        System.Windows.Forms.ListViewItem item = listView1.Items.Add("Categories." + cat.Name);
                         item.ImageIndex = 3;
                         item.Tag = cat;
                     }
@@ -1020,15 +1016,13 @@ namespace GXDeviceEditor
                     {
                         foreach (GXCategory cat in m_GXDevice.Events.Categories)
                         {
-                            System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                            item = listView1.Items.Add("Notifies.Categories." + cat.Name);
+                            System.Windows.Forms.ListViewItem item = listView1.Items.Add("Notifies.Categories." + cat.Name);
                             item.ImageIndex = 3;
                             item.Tag = cat;
                         }
                         foreach (GXTable tb in m_GXDevice.Events.Tables)
                         {
-                            System.Windows.Forms.ListViewItem item = new System.Windows.Forms.ListViewItem();
-                            item = listView1.Items.Add("Notifies.Tables." + tb.Name);
+                            System.Windows.Forms.ListViewItem item = listView1.Items.Add("Notifies.Tables." + tb.Name);
                             item.ImageIndex = 5;
                             item.Tag = tb;
                         }
@@ -1261,20 +1255,19 @@ namespace GXDeviceEditor
                 foreach (Guid it in guids)
                 {
                     System.Type typ = System.Type.GetTypeFromCLSID(it);
-                    object act2 = System.Activator.CreateInstance(typ);
-                    IPropertyPage tmp2 = (IPropertyPage)act2;
-                    tmp2.SetPageSite(m_MediaFrame);
-                    tmp2.SetObjects(1, objects);
+                    IPropertyPage page = (IPropertyPage)System.Activator.CreateInstance(typ);
+                    page.SetPageSite(m_MediaFrame);
+                    page.SetObjects(1, objects);
                     Rectangle rect = Rectangle.Empty;
                     PROPPAGEINFO info = new PROPPAGEINFO();
-                    tmp2.GetPageInfo(ref info);
+                    page.GetPageInfo(ref info);
                     // The size reported by the page is used; the origin stays at 0,0 inside the
                     // frame.
                     rect.Width = info.size.Width;
                     rect.Height = info.size.Height;
-                    m_MediaPropertyPages.Add(tmp2);
-                    tmp2.Activate(m_MediaFrame.Handle, ref rect, false);
-                    tmp2.Show(1);
+                    m_MediaPropertyPages.Add(page);
+                    page.Activate(m_MediaFrame.Handle, ref rect, false);
+                    page.Show(1);
                 }
             }
             catch (Exception Ex)

@@ -49,7 +49,7 @@ namespace GXDeviceEditor
     	GXPropertyWnd m_Properties = new GXPropertyWnd();
     	GXToolboxForm m_Toolbox;
         private ContextMenu contextMenu1;
-        private MenuItem BrinToFronPopUpMnu;
+        private MenuItem BringToFrontPopUpMnu;
         private MenuItem SendToBackPopUpMnu;
         private MenuItem menuItem5;
         private MenuItem CutPopUpMnu;
@@ -366,26 +366,24 @@ namespace GXDeviceEditor
         /// <summary>
         /// Resolves assemblies the runtime cannot find by itself. A request with exactly four
         /// comma-separated parts is a full display name ("Name, Version, Culture, PublicKeyToken").
-        /// For that, any already loaded assembly whose simple name matches ss[0], ignoring case, is
+        /// For that, any already loaded assembly whose simple name matches parts[0], ignoring case, is
         /// returned whatever its version. Otherwise the whole requested string must equal a loaded
         /// simple name exactly. As a last resort the requested name is passed to LoadFrom as a file
         /// path, which throws if no such file exists.
         /// </summary>
         static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args)
         {
-            Assembly MyAssembly;
-            string[] ss = args.Name.Split(',');
-            if (ss.Length == 4)
+            string[] parts = args.Name.Split(',');
+            if (parts.Length == 4)
             {
                 //Get current assemlies.
                 foreach (Assembly it in AppDomain.CurrentDomain.GetAssemblies())
                 {
                     // Compares only the simple name, so an add-in built against another version of
                     // a shared library binds to the copy already in the domain.
-                    if (string.Compare(it.GetName().Name, ss[0], true) == 0)
+                    if (string.Compare(it.GetName().Name, parts[0], true) == 0)
                     {
-                        MyAssembly = it;
-                        return MyAssembly;
+                        return it;
                     }
                 }
             }
@@ -394,13 +392,11 @@ namespace GXDeviceEditor
             {
                 if (it.GetName().Name.Equals(args.Name))
                 {
-                    MyAssembly = it;
-                    return MyAssembly;
+                    return it;
                 }
             }
             // Reached only when nothing loaded matches; args.Name is used as a path here.
-            MyAssembly = Assembly.LoadFrom(args.Name);
-            return MyAssembly;
+            return Assembly.LoadFrom(args.Name);
         }
 
         /// <summary>
@@ -411,7 +407,6 @@ namespace GXDeviceEditor
         /// </summary>
         static Assembly CurrentDomain_TypeResolve(object sender, ResolveEventArgs args)
         {
-            Assembly MyAssembly;      
             int pos = args.Name.LastIndexOf('.');
             if (pos != -1)
             {
@@ -426,8 +421,7 @@ namespace GXDeviceEditor
                         //Assembly might be loaded partial trusted without management assembly.
                         if (it.GetType(args.Name, false, true) != null)
                         {
-                            MyAssembly = it;
-                            return MyAssembly;
+                            return it;
                         }
                     }
                 }
@@ -443,8 +437,7 @@ namespace GXDeviceEditor
                     // holding a type whose short or full name equals the request wins.
                     if (type.Name == args.Name || type.FullName == args.Name)
                     {
-                        MyAssembly = it;
-                        return MyAssembly;
+                        return it;
                     }
                 }
             }
@@ -631,7 +624,7 @@ namespace GXDeviceEditor
             this.toolBarButtonTasks = new System.Windows.Forms.ToolBarButton();
             this.toolBarButtonDialogs = new System.Windows.Forms.ToolBarButton();
             this.contextMenu1 = new System.Windows.Forms.ContextMenu();
-            this.BrinToFronPopUpMnu = new System.Windows.Forms.MenuItem();
+            this.BringToFrontPopUpMnu = new System.Windows.Forms.MenuItem();
             this.SendToBackPopUpMnu = new System.Windows.Forms.MenuItem();
             this.menuItem5 = new System.Windows.Forms.MenuItem();
             this.LockPopUpMnu = new System.Windows.Forms.MenuItem();
@@ -1114,7 +1107,7 @@ namespace GXDeviceEditor
             // contextMenu1
             // 
             this.contextMenu1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-            this.BrinToFronPopUpMnu,
+            this.BringToFrontPopUpMnu,
             this.SendToBackPopUpMnu,
             this.menuItem5,
             this.LockPopUpMnu,
@@ -1126,11 +1119,11 @@ namespace GXDeviceEditor
             this.menuItem10,
             this.PropertiesPopUpMnu});
             // 
-            // BrinToFronPopUpMnu
+            // BringToFrontPopUpMnu
             // 
-            this.BrinToFronPopUpMnu.Index = 0;
-            this.BrinToFronPopUpMnu.Text = "Bring to Front";
-            this.BrinToFronPopUpMnu.Click += new System.EventHandler(this.BrinToFronPopUpMnu_Click);
+            this.BringToFrontPopUpMnu.Index = 0;
+            this.BringToFrontPopUpMnu.Text = "Bring to Front";
+            this.BringToFrontPopUpMnu.Click += new System.EventHandler(this.BringToFrontPopUpMnu_Click);
             // 
             // SendToBackPopUpMnu
             // 
@@ -1338,9 +1331,9 @@ namespace GXDeviceEditor
                 foreach (FileInfo it in cacheDir.GetFiles("*.dll"))
                 {
                     //Move new Add-ins.
-                    string str = Path.Combine(GXCommon.ProtocolAddInsPath, Path.GetFileName(it.FullName));
-                    File.Copy(it.FullName, str, true);
-                    GXCommon.UpdateFileSecurity(str);
+                    string file = Path.Combine(GXCommon.ProtocolAddInsPath, Path.GetFileName(it.FullName));
+                    File.Copy(it.FullName, file, true);
+                    GXCommon.UpdateFileSecurity(file);
                     File.Delete(it.FullName);                    
                 }
                 // Delete without recursion needs an empty folder; any non-DLL file left in
@@ -1353,8 +1346,7 @@ namespace GXDeviceEditor
             {
                 // The global exception handler is installed only when no debugger is attached, so
                 // exceptions reach the debugger during development.
-                Assembly MyAssembly = Assembly.GetExecutingAssembly();
-                FileVersionInfo info = FileVersionInfo.GetVersionInfo(MyAssembly.Location);
+                FileVersionInfo info = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
                 GXExceptionHandler.Install("GXDeviceEditor", info, FlagsType.SaveDebugFile | FlagsType.SaveLogFile, MinidumpType.ExceptionDataStreamOnly);
             }
             else 
@@ -1552,7 +1544,7 @@ namespace GXDeviceEditor
             menuItemAbout.Text = GXDeviceEditor.Properties.Resources.AboutGXDeviceEditorTxt;
             LibraryVersionsMnu.Text = GXDeviceEditor.Properties.Resources.LibraryVersionsTxt;
             UpdatesMnu.Text = GXDeviceEditor.Properties.Resources.CheckForUpdatesTxt;
-            BrinToFronPopUpMnu.Text = GXDeviceEditor.Properties.Resources.BringToFrontTxt;
+            BringToFrontPopUpMnu.Text = GXDeviceEditor.Properties.Resources.BringToFrontTxt;
             SendToBackPopUpMnu.Text = GXDeviceEditor.Properties.Resources.SendToBackTxt;            
             LockPopUpMnu.Text = GXDeviceEditor.Properties.Resources.LockControlsTxt;
             CutPopUpMnu.Text = GXDeviceEditor.Properties.Resources.CutTxt;
@@ -1582,7 +1574,7 @@ namespace GXDeviceEditor
 
             // Arrange, Cut, Copy and Delete act on the selection, so they need at least one
             // selected item.
-            BrinToFronPopUpMnu.Enabled = SendToBackPopUpMnu.Enabled = 
+            BringToFrontPopUpMnu.Enabled = SendToBackPopUpMnu.Enabled = 
                 CutPopUpMnu.Enabled = CopyPopUpMnu.Enabled = 
                 DeletePopUpMnu.Enabled = m_DesignForm.DesignPanel.SelectionCount > 0;
             //Update paste.
@@ -1655,7 +1647,7 @@ namespace GXDeviceEditor
             m_DesignForm.DesignPanel.SelectAll();
         }
 
-        private void BrinToFronPopUpMnu_Click(object sender, EventArgs e)
+        private void BringToFrontPopUpMnu_Click(object sender, EventArgs e)
         {
             m_DesignForm.DesignPanel.BringToFront();
         }
@@ -1810,8 +1802,7 @@ namespace GXDeviceEditor
                     targetPath = Application.StartupPath;
                 }
                 targetPath += @"\GXDeviceEditor.chm";
-                bool IsFileExist = File.Exists(targetPath);
-                if (IsFileExist)
+                if (File.Exists(targetPath))
                 {
                     Help.ShowHelp(null, targetPath);
                 }
@@ -1930,8 +1921,7 @@ namespace GXDeviceEditor
                 if (dlg.ShowDialog() == DialogResult.OK)
                 {                    
                     GXDevice device = m_DesignForm.DesignPanel.Device;
-                    string path = dlg.FileName;
-                    GXZip.Export(device, path);
+                    GXZip.Export(device, dlg.FileName);
                     MessageBox.Show("\"" + device.DeviceType + "\" " + GXDeviceEditor.Properties.Resources.WasExportedTxt, GXDeviceEditor.Properties.Resources.DoneTxt);
                 }                
 
@@ -2123,7 +2113,7 @@ namespace GXDeviceEditor
                 {
                     return;
                 }
-                this.LoadDevice(dlg.Checked);
+                this.LoadDevice(dlg.DeviceType);
             }
             catch (Exception Ex)
             {

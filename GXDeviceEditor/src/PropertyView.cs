@@ -28,7 +28,7 @@ using System.Collections.Generic;
         private System.ComponentModel.IContainer m_Components = null;
         private MenuItem ExpandMnu;
         private MenuItem ShowWizardMnu;
-        private MenuItem WizSplitteMnu;
+        private MenuItem WizSplitterMnu;
         private MenuItem ExpandSplitterMnu;
         private MenuItem CollapseMnu;
         private System.ComponentModel.IContainer components;
@@ -149,12 +149,12 @@ using System.Collections.Generic;
             string name = device.ProtocolName;
             // The protocol add-in decides which branches are shown and which menu actions are
             // allowed, so the tree cannot be built without it.
-            GXProtocolAddIn ip = GXDeviceList.Protocols[name];
-            if (ip == null)
+            GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
+            if (addIn == null)
             {
                 throw new Exception(string.Format("Failed to locate protocol Add-In {0}.", name));
             }
-            GXProtocolAddIn.VisibilityItems items = ip.ItemVisibility;            
+            GXProtocolAddIn.VisibilityItems items = addIn.ItemVisibility;            
             // Every node's Tag holds the model object it shows, and the other handlers dispatch on
             // that type; a new node that has no Tag is ignored by selection, removal and the
             // menus.
@@ -258,7 +258,7 @@ using System.Collections.Generic;
             this.ExpandSplitterMnu = new System.Windows.Forms.MenuItem();
             this.ExpandMnu = new System.Windows.Forms.MenuItem();
             this.CollapseMnu = new System.Windows.Forms.MenuItem();
-            this.WizSplitteMnu = new System.Windows.Forms.MenuItem();
+            this.WizSplitterMnu = new System.Windows.Forms.MenuItem();
             this.ShowWizardMnu = new System.Windows.Forms.MenuItem();
             this.SuspendLayout();
             // 
@@ -302,7 +302,7 @@ using System.Collections.Generic;
             this.ExpandSplitterMnu,
             this.ExpandMnu,
             this.CollapseMnu,
-            this.WizSplitteMnu,
+            this.WizSplitterMnu,
             this.ShowWizardMnu});
             // 
             // NewMnu
@@ -334,10 +334,10 @@ using System.Collections.Generic;
             this.CollapseMnu.Text = "Collapse";
             this.CollapseMnu.Click += new System.EventHandler(this.CollapseMnu_Click);
             // 
-            // WizSplitteMnu
+            // WizSplitterMnu
             // 
-            this.WizSplitteMnu.Index = 5;
-            this.WizSplitteMnu.Text = "-";
+            this.WizSplitterMnu.Index = 5;
+            this.WizSplitterMnu.Text = "-";
             // 
             // ShowWizardMnu
             // 
@@ -386,7 +386,7 @@ using System.Collections.Generic;
             {
                 // When the tree gets focus with nothing selected, the grid is cleared instead of
                 // keeping an object from another view.
-                m_PropertyDlg.Select((object[])null, false);
+                m_PropertyDlg.Select(null, false);
             }
         }
 
@@ -437,8 +437,8 @@ using System.Collections.Generic;
                 }
                 else if (target is GXTable)
                 {
-                    GXTable it = target as GXTable;
-                    string str = string.Format(GXDeviceEditor.Properties.Resources.RemoveItemTxt, it.Name);
+                    GXTable table = target as GXTable;
+                    string str = string.Format(GXDeviceEditor.Properties.Resources.RemoveItemTxt, table.Name);
                     DialogResult ret = GXCommon.ShowExclamation(this, str);
                     if (ret != DialogResult.Yes)
                     {
@@ -451,7 +451,7 @@ using System.Collections.Generic;
                             string.Format(GXDeviceEditor.Properties.Resources.FailedToRemoveItemTxt,
                             target.ToString(), form.Name, comp.Site.Name));
                     }
-                    it.Parent.Remove(it);
+                    table.Parent.Remove(table);
                     m_device.Dirty = true;
                 }
                 else if (target is GXProperty)
@@ -486,17 +486,17 @@ using System.Collections.Generic;
                     if (PropertyList.SelectedNode.Nodes.Count > 0)
                     {
                         DialogResult ret = DialogResult.None;
-                        GXCategoryCollection cat = null;
-                        GXTableCollection it = null;
+                        GXCategoryCollection categories = null;
+                        GXTableCollection tables = null;
                         if (target is GXCategoryCollection)
                         {
                             ret = GXCommon.ShowExclamation(this, GXDeviceEditor.Properties.Resources.RemoveAllCategoriesTxt);
-                            cat = target as GXCategoryCollection;
+                            categories = target as GXCategoryCollection;
                         }
                         else if (target is GXTableCollection)
                         {
                             ret = GXCommon.ShowExclamation(this, GXDeviceEditor.Properties.Resources.RemoveAllTablesTxt);
-                            it = target as GXTableCollection;
+                            tables = target as GXTableCollection;
                         }
                         if (ret != DialogResult.Yes)
                         {
@@ -529,15 +529,15 @@ using System.Collections.Generic;
                                     }
                                 }
                             }
-                            if (it != null)
+                            if (tables != null)
                             {
                                 // Only table and category collections are emptied; a child of any
                                 // other group is still removed from the tree.
-                                it.Remove(val);
+                                tables.Remove(val);
                             }
-                            else if (cat != null)
+                            else if (categories != null)
                             {
-                                cat.Remove(val);
+                                categories.Remove(val);
                             }
                             DesignPanel.RemoveGXObject(val);
                             node.Remove();
@@ -590,7 +590,7 @@ using System.Collections.Generic;
                     return;
                 }
                 string name = m_device.ProtocolName;
-                GXProtocolAddIn ip = GXDeviceList.Protocols[name];
+                GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
                 TreeNode node = null;
                 object target = PropertyList.SelectedNode.Tag;
                 if (target is GXCategoryCollection)
@@ -598,7 +598,7 @@ using System.Collections.Generic;
                     GXCategoryCollection cats = target as GXCategoryCollection;
                     // The add-in supplies the possible new item types; only the first one is given
                     // to the wizard.
-                    GXCategory[] cat = ip.GetCategories(cats);
+                    GXCategory[] cat = addIn.GetCategories(cats);
                     if (cat.Length == 0)
                     {
                         throw new Exception("No category types found.");
@@ -606,7 +606,7 @@ using System.Collections.Generic;
                     GXCategory newCategory = cat[0];
                     node = PropertyList.SelectedNode;
                     //Show category wizard.
-                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, ip, null, newCategory, cats.Parent);
+                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, null, newCategory, cats.Parent);
                     if (dlg.ShowDialog() == DialogResult.Cancel)
                     {
                         return;
@@ -619,16 +619,16 @@ using System.Collections.Generic;
                 }
                 else if (target is GXTableCollection)
                 {
-                    GXTableCollection cats = target as GXTableCollection;
-                    GXTable[] cat = ip.GetTables(cats);
-                    if (cat.Length == 0)
+                    GXTableCollection tables = target as GXTableCollection;
+                    GXTable[] types = addIn.GetTables(tables);
+                    if (types.Length == 0)
                     {
                         throw new Exception("No table types found.");
                     }
-                    GXTable newCategory = cat[0];
+                    GXTable newTable = types[0];
                     node = PropertyList.SelectedNode;
                     //Show table wizard.
-                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, ip, null, newCategory, cats.Parent);
+                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, null, newTable, tables.Parent);
                     if (dlg.ShowDialog() == DialogResult.Cancel)
                     {
                         return;
@@ -672,14 +672,14 @@ using System.Collections.Generic;
                     {
                         throw new Exception("Unknown error while adding property.");
                     }
-                    GXProperty[] prop = ip.GetProperties(target);
+                    GXProperty[] prop = addIn.GetProperties(target);
                     if (prop.Length == 0)
                     {
                         throw new Exception("No property types found.");
                     }
                     GXProperty newProperty = prop[0];
                     //Show property wizard.
-                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, ip, null, newProperty, parentObject);
+                    GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, null, newProperty, parentObject);
                     if (dlg.ShowDialog() == DialogResult.Cancel)
                     {
                         return;
@@ -715,15 +715,14 @@ using System.Collections.Generic;
             {
                 return;
             }   
-            object type = PropertyList.SelectedNode.Tag.GetType();
             object target = PropertyList.SelectedNode.Tag;
             string name = m_device.ProtocolName;
-            GXProtocolAddIn ip = GXDeviceList.Protocols[name];
+            GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
             // Visibility depends on the add-in and the node type. The Enabled values come from the
             // add-in's Functionalities flags.
-            WizSplitteMnu.Visible = ShowWizardMnu.Visible = ip.IsWizardAvailable(target);
+            WizSplitterMnu.Visible = ShowWizardMnu.Visible = addIn.IsWizardAvailable(target);
             NewMnu.Visible = RemoveMnu.Visible = ExpandSplitterMnu.Visible = !(target is GXDevice);
-            GXProtocolAddIn.Functionalities f = ip.GetFunctionalities(target);
+            GXProtocolAddIn.Functionalities f = addIn.GetFunctionalities(target);
             RemoveMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Remove) != 0;
             ShowWizardMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Properties) != 0;
             NewMnu.Enabled = (f & GXProtocolAddIn.Functionalities.Add) != 0;
@@ -772,11 +771,11 @@ using System.Collections.Generic;
 
         private void PropertyList_ItemDrag(object sender, ItemDragEventArgs e)
         {
-            TreeNode test = (TreeNode)e.Item;
-            PropertyList.SelectedNode = test;
+            TreeNode node = (TreeNode)e.Item;
+            PropertyList.SelectedNode = node;
             // Only property nodes can be dragged; selecting on drag makes the grid show the item
             // being moved.
-            if (test.Tag is GXProperty)
+            if (node.Tag is GXProperty)
             {
                 DoDragDrop(e.Item, DragDropEffects.Move);
             }
@@ -818,23 +817,22 @@ using System.Collections.Generic;
                 {
                     return;
                 }                
-                GXProperty t = (GXProperty)tn.Tag;
                 TreeNode newNode = (TreeNode)tn.Clone();
                 if (dest.Tag is GXCategory)
                 {
                     GXCategory cat = dest.Tag as GXCategory;
                     // Inside the same category the model is not changed, but the node still moves
                     // to the end of the category in the tree.
-                    if (t.Parent != cat.Properties)
+                    if (source.Parent != cat.Properties)
                     {
                         // Names must be unique within a category. The check runs before the
                         // removal, so a clash leaves the property where it was.
-                        if (cat.Properties.Find(t.Name, null) != null)
+                        if (cat.Properties.Find(source.Name, null) != null)
                         {
                             throw new Exception(GXDeviceEditor.Properties.Resources.CollectionAlreadyContainsSameNameTxt);
                         }
-                        t.Parent.Remove(t);
-                        cat.Properties.Add(t);
+                        source.Parent.Remove(source);
+                        cat.Properties.Add(source);
                     }
                 }
                 else
@@ -870,7 +868,7 @@ using System.Collections.Generic;
             // This reads the protocol through DesignPanel.Device and not m_device, so both must
             // refer to the same device.
             string name = DesignPanel.Device.ProtocolName;
-            GXProtocolAddIn ip = GXDeviceList.Protocols[name];
+            GXProtocolAddIn addIn = GXDeviceList.Protocols[name];
             object target = PropertyList.SelectedNode.Tag;
             object parent = null;
             if (target is GXProperty)
@@ -887,7 +885,7 @@ using System.Collections.Generic;
             {
                 parent = ((GXTable)target).Parent.Parent;
             }
-            GXWizardDlg dlg = new GXWizardDlg(DesignPanel, ip, target.ToString(), target, parent);
+            GXWizardDlg dlg = new GXWizardDlg(DesignPanel, addIn, target.ToString(), target, parent);
             dlg.ShowDialog();
         }
 
